@@ -1,0 +1,13 @@
+namespace Core.BLE.Models
+{
+    /// <summary>
+    /// Unknown comes last, so it is the highest value, not the default zero.
+    /// </summary>
+    public enum DeviceType
+    {
+        SmartRock2,
+        SmartConcrete,
+        EvraVel2,
+        Unknown
+    }
+}

@@ -1,0 +1,12 @@
+namespace Core.BLE.Models
+{
+    /// <summary>
+    /// Tells whether connected firmware is too old, too new, or usable.
+    /// </summary>
+    public enum FirmwareSupportStatus
+    {
+        Supported,
+        OldUnsupported,
+        NewUnsupported
+    }
+}

@@ -1,0 +1,14 @@
+namespace Core.DAL.SmartRock.RefitInternalGenerated
+{
+    /// <summary>
+    /// Marker attribute for linkers; members are declared but nothing in this file reads them.
+    /// </summary>
+    [global::System.Diagnostics.CodeAnalysis.ExcludeFromCodeCoverage]
+    [global::System.AttributeUsage(global::System.AttributeTargets.Class | global::System.AttributeTargets.Constructor | global::System.AttributeTargets.Delegate | global::System.AttributeTargets.Enum | global::System.AttributeTargets.Event | global::System.AttributeTargets.Field | global::System.AttributeTargets.Interface | global::System.AttributeTargets.Method | global::System.AttributeTargets.Property | global::System.AttributeTargets.Struct)]
+    internal sealed class PreserveAttribute : global::System.Attribute
+    {
+        public bool AllMembers;
+
+        public bool Conditional;
+    }
+}

@@ -1,0 +1,7 @@
+namespace SharedCode.UI.Scene.ProjectLocation
+{
+    public class ProjectLocationModel
+    {
+
+    }
+}

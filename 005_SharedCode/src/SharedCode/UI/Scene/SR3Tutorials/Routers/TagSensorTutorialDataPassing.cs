@@ -1,0 +1,12 @@
+using Core.UI.Scene.SR3Tutorials;
+
+namespace SharedCode.UI.Scene.SR3Tutorials.Routers
+{
+    /// <summary>
+    /// Shares TutorialsDataStore with the other tutorial scenes.
+    /// </summary>
+    public interface TagSensorTutorialDataPassing
+    {
+        TutorialsDataStore DataStore { get; set; }
+    }
+}

@@ -1,0 +1,14 @@
+using SharedCode.UI.Scene.SmartRockDetail.Tabs.BatteryLUX;
+using Xamarin.Forms.Internals;
+
+namespace SharedCode.UI.Scene.SR3Tutorials.Templates
+{
+    [Preserve( AllMembers = true)]
+    public partial class TagSensorTutorialView
+    {
+        public TagSensorTutorialView()
+        {
+            InitializeComponent();
+        }
+    }
+}

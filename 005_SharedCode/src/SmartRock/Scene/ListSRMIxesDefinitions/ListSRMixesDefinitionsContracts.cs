@@ -1,0 +1,10 @@
+using SmartRock.Controls;
+using Xamarin.Forms;
+
+using SmartRock.Annotations;
+using SharedCode.UI.Scene.ListProducerMixes;
+
+
+namespace SmartRock.Scene.ListSRMIxesDefinitions
+{
+}

@@ -1,0 +1,7 @@
+using SmartRock.Annotations;
+using SmartRock.Controls;
+using Xamarin.Forms;
+
+namespace SmartRock.Scene.ListSRMIxesDefinitions
+{
+}

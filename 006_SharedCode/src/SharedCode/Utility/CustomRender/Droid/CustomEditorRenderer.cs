@@ -1,0 +1,18 @@
+using Android.Graphics;
+using Xamarin.Forms.Platform.Android;
+
+namespace SharedCode.Utility.CustomRender.Droid
+{
+    public class CustomEditorRenderer : EditorRenderer
+    {
+        protected override void OnElementChanged(ElementChangedEventArgs<Xamarin.Forms.Editor> e)
+        {
+            base.OnElementChanged(e);
+            if (Control != null) 
+            {
+                // A color background replaces the native EditText's themed underline drawable.
+                Control.SetBackgroundColor(Color.Transparent);
+            }
+        }
+    } 
+}
