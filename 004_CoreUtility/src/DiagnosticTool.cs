@@ -7,6 +7,7 @@ using Microsoft.AppCenter;
 using Microsoft.AppCenter.Analytics;
 using Microsoft.AppCenter.Crashes;
 using Sentry;
+using User = Sentry.SentryUser;
 using Xamarin.Forms;
 using Core.Utility.Messages;
 

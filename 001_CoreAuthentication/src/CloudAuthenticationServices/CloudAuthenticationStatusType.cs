@@ -8,6 +8,10 @@ namespace Core.Authentication.CloudAuthenticationServices
     {
         Anonymous = 0,
         OnPasswordLogin = 1,
-        PasswordLoggedIn = 2
+        PasswordLoggedIn = 2,
+        /// <summary>
+        /// A password account is asked for, but no user is signed in.
+        /// </summary>
+        UNAUTHENTICATE = 3
     }
 }

@@ -8,6 +8,7 @@ namespace Core.Authentication.Model {
 	{
 		Unknown = 0,
 		Android  = 1,
-		IOS  = 2
+		IOS  = 2,
+		Iphone = IOS
 	} 
 }

@@ -6,6 +6,7 @@ namespace Core.Authentication.Model
     public enum PlatformCompanyType
     {
         Producer = 0,
-        Construction = 1
+        Construction = 1,
+        SmartConcrete = 2
     }
 }

@@ -36,11 +36,11 @@ namespace Core.Utility.Views
         /// <summary>
         /// Does nothing when no handler is subscribed.
         /// </summary>
-        public void StartScanning(EventArgs e)
+        public void StartScanning(System.EventArgs e)
         {
             StartScan?.Invoke(this, e);
         }
-        public void StopScanning(EventArgs e)
+        public void StopScanning(System.EventArgs e)
         {
             StopScan?.Invoke(this, e);
         }

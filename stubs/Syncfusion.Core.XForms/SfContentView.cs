@@ -1,0 +1,26 @@
+// Stand-in for the Syncfusion Core controls: content hosts (SfBorder, SfEffectsView) and their base.
+using Xamarin.Forms;
+
+namespace Syncfusion.XForms
+{
+    /// <summary>Base of the Core content hosts: a view showing one content view.</summary>
+    public class SfContentView : ContentView
+    {
+    }
+}
+
+namespace Syncfusion.XForms.Border
+{
+    /// <summary>A frame around its content.</summary>
+    public class SfBorder : Syncfusion.XForms.SfContentView
+    {
+    }
+}
+
+namespace Syncfusion.XForms.EffectsView
+{
+    /// <summary>Shows touch effects over its content.</summary>
+    public class SfEffectsView : Syncfusion.XForms.SfContentView
+    {
+    }
+}
