@@ -4,13 +4,16 @@ namespace Core.Utility
     /// Which app build is running (GlobalValues.App). SmartRock is the default build, so it takes
     /// the value 0 that default(AppType) gives. The number is sent to the server as the app type,
     /// and the name is matched case-insensitively against a company's allowed apps.
-    /// Names that differ from another member only by case (Smartrock, Evravel) are the same app.
+    /// Names that differ from another member only by case (Smartrock, Evravel) are the same app;
+    /// they are declared in the order that makes ToString() give "SmartRock" and "EvraVel".
     /// </summary>
     public enum AppType
     {
-        SmartRock = 0,
+        Smartrock = 0,
+        SmartRock = Smartrock,
         SmartConcrete = 1,
         EvraVel = 2,
+        Evravel = EvraVel,
         SmartResponse = 3,
         SmartCast = 4,
         BluRock = 5,
@@ -43,8 +46,5 @@ namespace Core.Utility
         /// Not an app: asks the scanning code to use the running app's own filters.
         /// </summary>
         AllApps = 100,
-
-        Smartrock = SmartRock,
-        Evravel = EvraVel,
     }
 }

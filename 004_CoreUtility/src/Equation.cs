@@ -5,7 +5,7 @@ using Core.Utility.Extentions;
 
 namespace Core.Utility
 {
-    public class Equation
+    public partial class Equation
     {
         public static double? ConvertCelsiusToFahrenheit(double celsius)
         {

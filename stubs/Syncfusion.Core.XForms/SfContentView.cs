@@ -1,4 +1,5 @@
-// Stand-in for the Syncfusion Core controls: content hosts (SfBorder, SfEffectsView) and their base.
+// Stand-in for the Syncfusion Core controls: content hosts (SfBorder, SfEffectsView), their base,
+// and the ToObservableCollection extension the app calls with "using Syncfusion.XForms".
 using Xamarin.Forms;
 
 namespace Syncfusion.XForms
@@ -22,5 +23,15 @@ namespace Syncfusion.XForms.EffectsView
     /// <summary>Shows touch effects over its content.</summary>
     public class SfEffectsView : Syncfusion.XForms.SfContentView
     {
+    }
+}
+
+namespace Syncfusion.XForms
+{
+    public static class SfEnumerableExtensions
+    {
+        /// <summary>The items in a new ObservableCollection.</summary>
+        public static System.Collections.ObjectModel.ObservableCollection<T> ToObservableCollection<T>(this System.Collections.Generic.IEnumerable<T> items) =>
+            new System.Collections.ObjectModel.ObservableCollection<T>(items);
     }
 }

@@ -123,11 +123,11 @@ namespace Syncfusion.SfImageEditor.XForms
         {
             if (Source == null)
                 return;
-            // The image loads after the source is set, as on a device.
-            if (Device.PlatformServices != null)
-                Device.BeginInvokeOnMainThread(() => ImageLoaded?.Invoke(this, new ImageLoadedEventArgs()));
-            else
-                ImageLoaded?.Invoke(this, new ImageLoadedEventArgs());
+            // The image loads after the source is set, as on a device; without a started Forms
+            // host it is reported at once.
+            void Loaded() => ImageLoaded?.Invoke(this, new ImageLoadedEventArgs());
+            try { Device.BeginInvokeOnMainThread(Loaded); }
+            catch (InvalidOperationException) { Loaded(); }
         }
     }
 }

@@ -178,10 +178,17 @@ namespace Syncfusion.ListView.XForms
 
         void OnSourceCollectionChanged(object sender, NotifyCollectionChangedEventArgs e)
         {
-            if (Device.PlatformServices != null && Device.IsInvokeRequired)
+            if (OffMainThread())
                 Device.BeginInvokeOnMainThread(Rebuild);
             else
                 Rebuild();
+        }
+
+        /// <summary>True on a worker thread; without a started Forms host there is only one thread.</summary>
+        static bool OffMainThread()
+        {
+            try { return Device.IsInvokeRequired; }
+            catch (InvalidOperationException) { return false; }
         }
 
         void Rebuild()

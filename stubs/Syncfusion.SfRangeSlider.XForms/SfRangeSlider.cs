@@ -50,9 +50,9 @@ namespace Syncfusion.SfRangeSlider.XForms
 
         public SfRangeSlider()
         {
-            single.ValueChanged += (s, e) => Dragged(v => Value = v, single);
-            start.ValueChanged += (s, e) => Dragged(v => RangeStart = Math.Min(v, RangeEnd), start);
-            end.ValueChanged += (s, e) => Dragged(v => RangeEnd = Math.Max(v, RangeStart), end);
+            single.ValueChanged += (s, e) => Dragged(Value, v => Value = v, single);
+            start.ValueChanged += (s, e) => Dragged(RangeStart, v => RangeStart = Math.Min(v, RangeEnd), start);
+            end.ValueChanged += (s, e) => Dragged(RangeEnd, v => RangeEnd = Math.Max(v, RangeStart), end);
             Content = new StackLayout { Spacing = 0, Children = { single, start, end } };
             Sync();
         }
@@ -75,14 +75,18 @@ namespace Syncfusion.SfRangeSlider.XForms
         public event EventHandler<ValueEventArgs> ValueChanging;
         public event EventHandler<DragThumbEventArgs> DragCompleted;
 
-        void Dragged(Action<double> set, Slider slider)
+        void Dragged(double current, Action<double> set, Slider slider)
         {
             if (syncing)
                 return;
             var value = slider.Value;
             if (StepFrequency > 0)
                 value = Minimum + Math.Round((value - Minimum) / StepFrequency) * StepFrequency;
-            set(Math.Max(Minimum, Math.Min(Maximum, value)));
+            value = Math.Max(Minimum, Math.Min(Maximum, value));
+            // The inner slider reports the snapped value again once it is shown; that is no drag.
+            if (value == current)
+                return;
+            set(value);
             ValueChanging?.Invoke(this, new ValueEventArgs { RangeSlider = this, Value = slider == end ? RangeEnd : slider == start ? RangeStart : Value });
             DragCompleted?.Invoke(this, new DragThumbEventArgs());
         }

@@ -207,8 +207,8 @@ namespace Core.DAL.DBModel
             // The UUID the constructor generated is replaced only if CopyPrimitiveFields copies
             // strings.
             VersusTool<ParameterThreshold, ParameterThreshold>.CopyPrimitiveFields(
-                    destination: obj,
-                    source: this
+                    to: obj,
+                    from: this
                 );
             return obj;
         }

@@ -11,7 +11,7 @@ namespace Core.Utility.Messages
     /// (alert, confirmation, toast, menu, input...) or a diagnostic event. Type tells the receiver
     /// how to present it; the other fields are used as that presentation needs them.
     /// </summary>
-    public class Message
+    public partial class Message
     {
         #region Content
         public MessageType Type { get; set; }

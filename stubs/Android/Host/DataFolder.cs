@@ -14,6 +14,7 @@ namespace Android.Runtime
                 var dir = System.Environment.GetEnvironmentVariable("APP_DATA_DIR");
                 if (string.IsNullOrEmpty(dir))
                     dir = System.IO.Path.Combine(Directory.GetCurrentDirectory(), "data");
+                dir = System.IO.Path.GetFullPath(dir);
                 Directory.CreateDirectory(dir);
                 return dir;
             }

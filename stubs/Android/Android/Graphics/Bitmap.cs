@@ -37,6 +37,14 @@ namespace Android.Graphics
             return new Bitmap(src.Native.Resize(new SKImageInfo(dstWidth, dstHeight, src.Native.ColorType, src.Native.AlphaType), sampling));
         }
 
+        // ARGB values of a rectangle of pixels, row by row (stride values apart).
+        public void GetPixels(int[] pixels, int offset, int stride, int x, int y, int width, int height)
+        {
+            for (var row = 0; row < height; row++)
+                for (var col = 0; col < width; col++)
+                    pixels[offset + row * stride + col] = unchecked((int)(uint)Native.GetPixel(x + col, y + row));
+        }
+
         // JPEG has no alpha: transparent pixels come out black, as Android's encoder makes them.
         public bool Compress(CompressFormat format, int quality, Stream stream)
         {

@@ -22,11 +22,11 @@ namespace Android.Views
 
     public class SurfaceView : View
     {
-        readonly Holder holder;
+        readonly SurfaceHolder holder;
 
         public SurfaceView(Context context) : base(context)
         {
-            holder = new Holder(this);
+            holder = new SurfaceHolder(this);
         }
 
         public ISurfaceHolder Holder => holder;
@@ -47,14 +47,14 @@ namespace Android.Views
             base.OnDetachedFromWindow();
         }
 
-        sealed class Holder : Java.Lang.Object, ISurfaceHolder
+        sealed class SurfaceHolder : Java.Lang.Object, ISurfaceHolder
         {
             readonly SurfaceView view;
             readonly List<ISurfaceHolderCallback> callbacks = new List<ISurfaceHolderCallback>();
             int fixedWidth, fixedHeight;
             bool created;
 
-            public Holder(SurfaceView view) { this.view = view; }
+            public SurfaceHolder(SurfaceView view) { this.view = view; }
 
             public void AddCallback(ISurfaceHolderCallback callback)
             {
