@@ -1,6 +1,6 @@
 // Stand-in for Xamarin.Forms.Forms of the Android platform assembly: Init installs the headless
 // platform services, device info, system styles and property store, and registers the exported
-// renderers, cells and effects of the loaded assemblies.
+// renderers and effects of the loaded assemblies.
 using System.Collections.Generic;
 using System.Threading;
 using Xamarin.Forms.Internals;
@@ -36,7 +36,7 @@ namespace Xamarin.Forms
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
                 DependencyService.Register<IDeserializer, Deserializer>();
-                Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute), typeof(ExportCellAttribute), typeof(ExportImageSourceHandlerAttribute) });
+                Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
                 IsInitialized = true;
             }
         }

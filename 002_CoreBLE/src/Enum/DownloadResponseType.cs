@@ -7,6 +7,10 @@ namespace Core.BLE.Enum
     {
         BAD_DATA,
         INCOMPLETE_DOWNLOAD,
-        CANCELLATION_NOT_REQUESTED
+        CANCELLATION_NOT_REQUESTED,
+        /// <summary>
+        /// The whole log was read; added last so the values above keep their numbers.
+        /// </summary>
+        Complete
     }
 }

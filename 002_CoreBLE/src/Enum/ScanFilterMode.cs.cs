@@ -10,5 +10,10 @@ namespace Core.BLE.Enum
         None,
         ByName,
         ByServiceId,
+        // Other names for the same modes, as the shared code and the Android head call them.
+        ByNameOrAgeData = ByName,
+        Name = ByName,
+        ByService = ByServiceId,
+        Service = ByServiceId,
     }
 }

@@ -19,7 +19,10 @@ namespace Core.BLE.EventArgs
     public enum BluetoothAvailability
     {
         BluetoothDisabled = 0,
-        BluetoothEnabled = 1
+        BluetoothEnabled = 1,
+        // The Android head's names for the same two values.
+        Unpowered = BluetoothDisabled,
+        Powered = BluetoothEnabled
     }
 
     /// <summary>

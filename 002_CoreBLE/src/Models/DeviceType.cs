@@ -8,6 +8,9 @@ namespace Core.BLE.Models
         SmartRock2,
         SmartConcrete,
         EvraVel2,
-        Unknown
+        Unknown,
+        // Names used by the app for the first and third types; same stored numbers.
+        SmartRock = SmartRock2,
+        EvraVel = EvraVel2
     }
 }

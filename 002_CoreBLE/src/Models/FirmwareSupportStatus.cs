@@ -7,6 +7,11 @@ namespace Core.BLE.Models
     {
         Supported,
         OldUnsupported,
-        NewUnsupported
+        NewUnsupported,
+        // Other names the app uses for the two unsupported cases.
+        TooOld = OldUnsupported,
+        FirmwareTooOld = OldUnsupported,
+        TooNew = NewUnsupported,
+        FirmwareTooNew = NewUnsupported
     }
 }

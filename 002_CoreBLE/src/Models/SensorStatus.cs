@@ -12,6 +12,10 @@ namespace Core.BLE.Models
         Busy = 3,
         Ack = 4,
         Nack = 5,
-        Unknown = 0xff
+        Unknown = 0xff,
+        /// <summary>
+        /// The app's name for Active: the sensor is logging.
+        /// </summary>
+        Recording = Active
     };
 }

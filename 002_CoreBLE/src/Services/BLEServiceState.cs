@@ -8,5 +8,20 @@ namespace Core.BLE.Services
         Unknown = 0,
         StartScanning = 3,
         StopScanning = 4,
+        /// <summary>
+        /// Raised after StopScanning when the scan that stopped found at least one device.
+        /// </summary>
+        Discovered = 5,
+        /// <summary>
+        /// Bluetooth was turned off.
+        /// </summary>
+        Disabled = 6,
+        // Other names the app uses for the scanning states.
+        StartedScanning = StartScanning,
+        Scanning = StartScanning,
+        Scaning = StartScanning,
+        StoppedScanning = StopScanning,
+        Stopped = StopScanning,
+        Idle = StopScanning,
     }
 }

@@ -1,6 +1,3 @@
-using System.Globalization;
-using System.Resources;
-
 namespace Core.Utility.Resx
 {
     /// <summary>
@@ -8,20 +5,18 @@ namespace Core.Utility.Resx
     /// </summary>
     public static class AppStringResources
     {
-        private static ResourceManager _resourceManager;
+        private static System.Resources.ResourceManager _resourceManager;
 
-        public static ResourceManager ResourceManager
+        public static System.Resources.ResourceManager ResourceManager
         {
             get
             {
                 if (_resourceManager == null)
                 {
-                    _resourceManager = new ResourceManager("Core.Utility.Resx.AppStringResources", typeof(AppStringResources).Assembly);
+                    _resourceManager = new System.Resources.ResourceManager("Core.Utility.Resx.AppStringResources", typeof(AppStringResources).Assembly);
                 }
                 return _resourceManager;
             }
         }
-
-        public static CultureInfo Culture { get; set; }
     }
 }

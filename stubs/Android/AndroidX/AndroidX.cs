@@ -257,7 +257,6 @@ namespace AndroidX.Core.App
 
         public void Notify(int id, Notification notification) => manager.Notify(id, notification);
 
-        public void Cancel(int id) => manager.Cancel(id);
     }
 }
 
@@ -279,8 +278,4 @@ namespace Google.Android.Material.BottomSheet
         public BottomSheetDialog(Context context, int theme) : base(context, theme) { }
     }
 
-    public class BottomSheetDialogFragment : AndroidX.AppCompat.App.AppCompatDialogFragment
-    {
-        public override Dialog OnCreateDialog(Bundle savedInstanceState) => new BottomSheetDialog(Activity);
-    }
 }

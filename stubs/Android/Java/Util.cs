@@ -17,10 +17,6 @@ namespace Java.Util
             return new UUID(guid);
         }
 
-        public static UUID RandomUUID() => new UUID(Guid.NewGuid());
-
-        internal static UUID FromGuid(Guid guid) => new UUID(guid);
-
         // Java prints the canonical lower-case 8-4-4-4-12 form, as Guid's "D" format does.
         public override string ToString() => value.ToString("D");
 

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Threading;
 using System.Threading.Tasks;
-using Core.BLE.Delegates;
 using Core.BLE.EventArgs;
 using Core.Utility;
 

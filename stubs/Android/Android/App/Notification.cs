@@ -57,11 +57,6 @@ namespace Android.App
             }
         }
 
-        public NotificationChannel GetNotificationChannel(string channelId)
-        {
-            lock (channels) return channels.TryGetValue(channelId, out var c) ? c : null;
-        }
-
         public void Notify(int id, Notification notification)
         {
             lock (active)
@@ -81,7 +76,7 @@ namespace Android.App
 
     public sealed class PendingIntent : Java.Lang.Object
     {
-        enum Kind { Activity, Service, Broadcast }
+        enum Kind { Activity, Service }
 
         static readonly List<PendingIntent> existing = new List<PendingIntent>();
 
@@ -102,9 +97,6 @@ namespace Android.App
 
         public static PendingIntent GetService(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
             => Get(Kind.Service, requestCode, intent, flags);
-
-        public static PendingIntent GetBroadcast(Context context, int requestCode, Intent intent, PendingIntentFlags flags)
-            => Get(Kind.Broadcast, requestCode, intent, flags);
 
         // Intents that differ only in their extras are the same PendingIntent; UpdateCurrent puts
         // the new extras into it.
@@ -137,7 +129,6 @@ namespace Android.App
             {
                 case Kind.Activity: context.StartActivity(intent.AddFlags(ActivityFlags.NewTask)); break;
                 case Kind.Service: context.StartService(intent); break;
-                case Kind.Broadcast: context.SendBroadcast(intent); break;
             }
         }
     }

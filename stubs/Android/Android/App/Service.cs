@@ -55,8 +55,6 @@ namespace Android.App.Job
 
         public abstract bool OnStopJob(JobParameters @params);
 
-        public void JobFinished(JobParameters @params, bool wantsReschedule) { }
-
         public sealed override IBinder OnBind(Intent intent) => new Binder();
     }
 

@@ -108,15 +108,12 @@ namespace Android.Content
         public Intent PutExtra(string name, string value) { Writable.PutString(name, value); return this; }
         public Intent PutExtra(string name, int value) { Writable.PutInt(name, value); return this; }
         public Intent PutExtra(string name, long value) { Writable.PutLong(name, value); return this; }
-        public Intent PutExtra(string name, bool value) { Writable.PutBoolean(name, value); return this; }
 
         public Intent PutExtras(Bundle extras)
         {
             Writable.PutAll(extras);
             return this;
         }
-
-        public bool HasExtra(string name) => extras != null && extras.ContainsKey(name);
 
         public string GetStringExtra(string name) => extras?.GetString(name);
 

@@ -16,8 +16,6 @@ namespace Android.Graphics
         public void DrawARGB(int a, int r, int g, int b)
             => native.DrawColor(new Color(r, g, b, a).ToSK(), SKBlendMode.SrcOver);
 
-        public void DrawColor(Color color) => native.DrawColor(color.ToSK(), SKBlendMode.SrcOver);
-
         public void DrawRect(Rect r, Paint paint)
         {
             using var p = paint.ToSK();

@@ -25,8 +25,6 @@ namespace Android.OS
         public class VERSION : Java.Lang.Object
         {
             public static BuildVersionCodes SdkInt => BuildVersionCodes.Tiramisu;
-
-            public static string Release => "13";
         }
     }
 }

@@ -14,15 +14,11 @@ namespace Android.OS
             if (b != null) PutAll(b);
         }
 
-        public bool IsEmpty => values.Count == 0;
-
-        public int Size() => values.Count;
-
         public ICollection<string> KeySet() => new List<string>(values.Keys);
 
         public bool ContainsKey(string key) => values.ContainsKey(key);
 
-        // Get returns the stored value as it is (strings, ints, longs, bools).
+        // Get returns the stored value as it is (strings, ints, longs).
         public object Get(string key) => values.TryGetValue(key, out var v) ? v : null;
 
         public void PutAll(Bundle bundle)
@@ -30,17 +26,13 @@ namespace Android.OS
             foreach (var pair in bundle.values) values[pair.Key] = pair.Value;
         }
 
-        public void Remove(string key) => values.Remove(key);
-
         public void PutString(string key, string value) => values[key] = value;
         public void PutInt(string key, int value) => values[key] = value;
         public void PutLong(string key, long value) => values[key] = value;
-        public void PutBoolean(string key, bool value) => values[key] = value;
 
         public string GetString(string key) => Get(key) as string;
         public int GetInt(string key, int defaultValue = 0) => Get(key) is int i ? i : defaultValue;
         public long GetLong(string key, long defaultValue = 0)
             => Get(key) switch { long l => l, int i => i, _ => defaultValue };
-        public bool GetBoolean(string key, bool defaultValue = false) => Get(key) is bool b ? b : defaultValue;
     }
 }

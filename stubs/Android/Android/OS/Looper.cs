@@ -185,8 +185,6 @@ namespace Android.OS
             this.looper = looper ?? throw new ArgumentNullException(nameof(looper));
         }
 
-        public Looper Looper => looper;
-
         public bool Post(Action action) => looper.Enqueue(action, 0, this);
 
         public bool PostDelayed(Action action, long delayMillis) => looper.Enqueue(action, delayMillis, this);

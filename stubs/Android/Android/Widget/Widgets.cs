@@ -88,9 +88,9 @@ namespace Android.Widget
     {
         public ImageView(Context context) : base(context) { }
 
-        public int ImageResource { get; private set; }
+        internal int ImageResource { get; private set; }
 
-        public Bitmap ImageBitmap { get; private set; }
+        internal Bitmap ImageBitmap { get; private set; }
 
         public void SetImageResource(int resId)
         {

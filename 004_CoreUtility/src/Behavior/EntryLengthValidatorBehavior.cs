@@ -1,0 +1,33 @@
+using Xamarin.Forms;
+
+namespace Core.Utility.Behavior
+{
+    /// <summary>
+    /// Keeps an entry's text at most MaxLength characters: longer input is cut back to that length
+    /// as it is typed or pasted.
+    /// </summary>
+    public class EntryLengthValidatorBehavior : Behavior<Entry>
+    {
+        public int MaxLength { get; set; }
+
+        protected override void OnAttachedTo(Entry bindable)
+        {
+            base.OnAttachedTo(bindable);
+            bindable.TextChanged += OnTextChanged;
+        }
+
+        protected override void OnDetachingFrom(Entry bindable)
+        {
+            bindable.TextChanged -= OnTextChanged;
+            base.OnDetachingFrom(bindable);
+        }
+
+        void OnTextChanged(object sender, TextChangedEventArgs e)
+        {
+            if (MaxLength > 0 && e.NewTextValue != null && e.NewTextValue.Length > MaxLength)
+            {
+                ((Entry)sender).Text = e.NewTextValue.Substring(0, MaxLength);
+            }
+        }
+    }
+}

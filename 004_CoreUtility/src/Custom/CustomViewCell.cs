@@ -1,0 +1,11 @@
+using Xamarin.Forms;
+
+namespace Core.Utility.Custom
+{
+    /// <summary>
+    /// ViewCell with custom content (View) whose Tapped event is raised when the row is tapped.
+    /// </summary>
+    public class CustomViewCell : ViewCell
+    {
+    }
+}
