@@ -16,11 +16,9 @@ namespace Realms
 
         protected RealmConfigurationBase(string optionalPath)
         {
-            // A bare file name goes into the app's personal folder, as on the phone.
-            var folder = Environment.GetFolderPath(Environment.SpecialFolder.Personal);
-            if (string.IsNullOrEmpty(folder))
-                folder = Directory.GetCurrentDirectory();
-            DatabasePath = Path.Combine(folder, optionalPath ?? "default.realm");
+            // A bare file name goes into the app's own files folder, as on the phone: here the
+            // host's data folder.
+            DatabasePath = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, optionalPath ?? "default.realm");
         }
     }
 

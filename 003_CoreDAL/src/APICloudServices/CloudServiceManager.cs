@@ -40,7 +40,7 @@ namespace Core.DAL.APICloudServices
             base.UpdateHttpClientServices();
             // The sync API must be rebuilt whenever the base HttpClient is replaced, or it would
             // keep using the old client.
-            SyncApiService = RestService.For<ISyncApi>(HttpClient);
+            SyncApiService = RestService.For<ISyncApi>(HttpClient, Settings);
         }
 
         #endregion
@@ -1384,7 +1384,12 @@ namespace Core.DAL.APICloudServices
             All,
             ProducersOnly,
             LogoOnly,
-            MixesOnly
+            MixesOnly,
+
+            // Names the callers use: every producer (the default scope), and a single producer
+            // synced in full.
+            ALLPRODUCERS = All,
+            One = ProducersOnly
         }
     }
 }

@@ -3,18 +3,17 @@ using Xamarin.Forms;
 namespace Core.Utility.Custom
 {
     /// <summary>
-    /// The app's list: a ListView that clears its selection after each tap, so tapping the same
-    /// row again is reported again.
+    /// The list control of the app's list pages. XAML can set CachingStrategy as an attribute, as
+    /// on ListView; without it, cells are kept (RetainElement), as on ListView.
     /// </summary>
     public class CommonListView : ListView
     {
-        public CommonListView() : this(ListViewCachingStrategy.RecycleElement)
+        public CommonListView() : this(ListViewCachingStrategy.RetainElement)
         {
         }
 
-        public CommonListView(ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
+        public CommonListView([Parameter("CachingStrategy")] ListViewCachingStrategy cachingStrategy) : base(cachingStrategy)
         {
-            ItemTapped += (sender, e) => SelectedItem = null;
         }
     }
 }

@@ -19,7 +19,15 @@ namespace Core.Utility.Custom
 
         public static readonly BindableProperty CellAutomationIdProperty =
             BindableProperty.Create(nameof(CellAutomationId), typeof(string), typeof(FormCell), default(string),
-                propertyChanged: (bindable, oldValue, newValue) => ((FormCell)bindable).Row.AutomationId = (string)newValue);
+                propertyChanged: (bindable, oldValue, newValue) =>
+                {
+                    // Forms lets an element's AutomationId be set only once.
+                    var row = ((FormCell)bindable).Row;
+                    if (row.AutomationId == null)
+                    {
+                        row.AutomationId = (string)newValue;
+                    }
+                });
 
         public string Title
         {

@@ -4,7 +4,7 @@ namespace Core.Utility.Custom
 {
     /// <summary>
     /// Menu row bound to a TextMenuItem: optional image, title, value at the right and an optional
-    /// line under the row. Tapping the row runs the item's Command.
+    /// line under the row. The list that shows it runs the item's Command when it is selected.
     /// </summary>
     public class TextMenuCell : ViewCell
     {
@@ -32,14 +32,6 @@ namespace Core.Utility.Custom
             };
 
             View = new StackLayout { Spacing = 0, Children = { row, border } };
-
-            Tapped += (sender, e) =>
-            {
-                if (BindingContext is TextMenuItem item && item.Command != null && item.Command.CanExecute(null))
-                {
-                    item.Command.Execute(null);
-                }
-            };
         }
     }
 }

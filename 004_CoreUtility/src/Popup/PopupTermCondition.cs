@@ -17,7 +17,7 @@ namespace Core.Utility.Popup
         {
             var text = new Label
             {
-                Text = StringService.GetLocalizedString("privacy_policy_text"),
+                Text = StringService.GetLocalizedString("terms_and_conditions_text"),
                 TextColor = Color.Blue,
                 TextDecorations = TextDecorations.Underline,
                 HorizontalTextAlignment = TextAlignment.Center,
