@@ -106,6 +106,8 @@ namespace CloudServer
     public class State
     {
         public List<Role> Roles { get; set; } = new List<Role>();
+        /// <summary>The apps a company made at sign-up may use.</summary>
+        public List<string> NewCompanyAccessApps { get; set; } = new List<string>();
         public List<Company> Companies { get; set; } = new List<Company>();
         public List<User> Users { get; set; } = new List<User>();
         public List<Membership> Memberships { get; set; } = new List<Membership>();
