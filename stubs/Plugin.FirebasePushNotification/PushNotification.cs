@@ -97,8 +97,8 @@ namespace Plugin.FirebasePushNotification
 
     public class FirebasePushNotificationImplementation : IFirebasePushNotification
     {
-        const string FileName = "pushnotification.json";
-        const string KeyToken = "token";
+        internal const string FileName = "pushnotification.json";
+        internal const string KeyToken = "token";
 
         public string Token { get; private set; }
 

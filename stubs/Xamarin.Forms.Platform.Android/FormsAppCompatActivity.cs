@@ -2,7 +2,7 @@
 // activity. The page on top (the main page, or the last modal page) is shown through its page
 // renderer as the activity's content, so pages appear when their view is attached to the window
 // (after OnResume) and disappear when taken off; the activity's lifecycle becomes the
-// application's Start, Sleep and Resume.
+// application's Start, Sleep and Resume. Back closes an open flyout, else goes to the page.
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;
@@ -74,6 +74,12 @@ namespace Xamarin.Forms.Platform.Android
         public override void OnBackPressed()
         {
             var top = modals?.Top ?? application?.MainPage;
+            // An open flyout (drawer) closes first, as the flyout page's renderer does.
+            if (OpenFlyout(top) is FlyoutPage flyout)
+            {
+                flyout.IsPresented = false;
+                return;
+            }
             if (top != null && top.SendBackButtonPressed()) return;
             if (modals?.Top != null)
             {
@@ -81,6 +87,19 @@ namespace Xamarin.Forms.Platform.Android
                 return;
             }
             base.OnBackPressed();
+        }
+
+        static FlyoutPage OpenFlyout(Page page)
+        {
+            switch (page)
+            {
+                case FlyoutPage flyout:
+                    return flyout.IsPresented && !flyout.ShouldShowSplitMode ? flyout : OpenFlyout(flyout.Detail);
+                case IPageContainer<Page> container:
+                    return OpenFlyout(container.CurrentPage);
+                default:
+                    return null;
+            }
         }
 
         // The application's modal stack: a pushed page covers the page below it.

@@ -370,8 +370,13 @@ namespace Xamarin.Forms.Platform.Android
         public static IVisualElementRenderer GetRenderer(VisualElement bindable)
             => (IVisualElementRenderer)bindable.GetValue(RendererProperty);
 
+        // An element with a renderer is on the platform: a page then shows the alerts it was asked
+        // for before (Page.DisplayAlert waits for IsPlatformEnabled).
         public static void SetRenderer(VisualElement bindable, IVisualElementRenderer value)
-            => bindable.SetValue(RendererProperty, value);
+        {
+            bindable.SetValue(RendererProperty, value);
+            bindable.IsPlatformEnabled = value != null;
+        }
     }
 
     public static class ColorExtensions

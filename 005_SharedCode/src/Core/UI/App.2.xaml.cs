@@ -11,8 +11,8 @@ namespace Core.UI
         /// <summary>
         /// One instance shared app-wide; get-only, so it is never replaced.
         /// </summary>
-        public static Utility.Services.INavigationService NavigationService { get; }
-            = new Utility.Services.ViewNavigationService();
+        public static Core.Utility.Services.INavigationService NavigationService { get; }
+            = new Core.Utility.Services.ViewNavigationService();
     }
 
 }

@@ -1,19 +1,13 @@
 using Core.Authentication.Model;
-using Core.DAL.SmartRock.Models.Enums;
-using Core.DAL.SmartRock.Models.Migrations.Properties;
 using Core.Utility;
 using Core.Utility.Messages;
 using Core.Utility.Properties;
 using Core.Utility.Services;
 using Core.UI.SyncTasks;
 using Core.UI.Utility;
-using SmartRock.UI.Pages;
-using SmartRock.Utility.Helpers;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using static Xamarin.Essentials.Permissions;
-using Core.Utility.Location;
-using Core.Utility.Location.CrossLocationWrapper;
 using Sharpnado.Shades;
 using Core.UI.Utility;
 using Core.UI.SyncTasks;
@@ -77,7 +71,7 @@ namespace Core.UI
 
             if (!AppProperties.Instance().IsTermAndConditionAccepted)
             {
-                AppProperties.Instance().SensorType = (int)DAL.SmartRock.Models.Enums.SensorType.BLEOnly;
+                AppProperties.Instance().SensorType = (int)Core.Utility.SensorType.BLEOnly;
             }
 
             MessagingManager.Instance().SubscribeSendMessageEvent();

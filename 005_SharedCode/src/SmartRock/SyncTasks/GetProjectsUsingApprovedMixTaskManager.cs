@@ -12,7 +12,6 @@ using Core.Utility;
 using Core.Authentication;
 using Core.DAL.DBServices;
 using Core.Utility.Exceptions;
-using Core.Utility.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Realms;

@@ -21,7 +21,7 @@ namespace SmartRock.SyncTasks
             var result = await TaskManager.StartBackgroundTask(
                 async (token) =>
                 {                    
-                    var content = await (await ServiceLocator.GetService<ICloudAuthenticationServiceManager>().GetProducerClients()).Content.ReadAsStringAsync();
+                    var content = await ((HttpResponseMessage)await ServiceLocator.GetService<ICloudAuthenticationServiceManager>().GetProducerClients()).Content.ReadAsStringAsync();
                     return JsonConvert.DeserializeObject<List<ProducerClients>>(content);
                 });
 

@@ -8,7 +8,6 @@ using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.Utility;
 using Core.Utility.Exceptions;
-using Core.Utility.Logging;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 using Xamarin.Forms;

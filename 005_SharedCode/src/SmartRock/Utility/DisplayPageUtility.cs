@@ -1,16 +1,10 @@
 using Core.Authentication.Model;
 using Core.BLE;
 using Core.Utility;
-using Core.Utility.Messenger;
 using Core.Utility.Properties;
 using Core.Utility.Services;
-using Core.Utility.StrongToTypedMessage;
-using Core.Utility.Message;
 using SharedCode.UI.Scene.ChangePassword;
-using SharedCode.UI.Scene.CompanyRegistration;
 using SharedCode.UI.Scene.LoginAccount;
-using SharedCode.UI.UIModel;
-using Core.Utility.Shared;
 
 namespace SmartRock.Utility
 {
@@ -56,12 +50,12 @@ namespace SmartRock.Utility
             {
                 // With SmartHub on, an unknown sensor type defaults to SmartRock and the selection
                 // page is skipped.
-                if (AppProperties.Instance().IsSmartHubEnabled && AppProperties.Instance().SensorType == SensorType.Unknown)
+                if (AppProperties.Instance().IsSmartHubEnabled && AppProperties.Instance().SensorType == (int)SensorType.Unknown)
                 {
-                    AppProperties.Instance().SensorType = SensorType.SmartRock;
+                    AppProperties.Instance().SensorType = (int)SensorType.SmartRock;
                     ServiceLocator.GetService<INavigationService>().PushAsyncAsRoot("Main");
                 }
-                else if (AppProperties.Instance().SensorType == SensorType.Unknown)
+                else if (AppProperties.Instance().SensorType == (int)SensorType.Unknown)
                 {
                     ServiceLocator.GetService<INavigationService>().PushAsyncAsRoot("SelectSensorTypePage");
                 }

@@ -135,14 +135,14 @@ namespace Core.UI.Models
             get
             {
                 if (string.IsNullOrEmpty(Method)) return MethodType.None;
-                if (Method.Equals("b")) return MethodType.EstimateA;
+                if (Method.Equals("b")) return MethodType.EA;
                 return MethodType.TTF;
             }
             set
             {
                 // None is stored as null, which the getter and MethodName read back as None.
                 if (value == MethodType.None) Method = null;
-                else if (value == MethodType.EstimateA) Method = "b";
+                else if (value == MethodType.EA) Method = "b";
                 else Method = "a";
             }
         }

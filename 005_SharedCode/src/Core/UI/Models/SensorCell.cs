@@ -1,9 +1,7 @@
 using Core.Authentication.Model;
 using Core.BLE.Models;
-using Core.DAL.BCLModel;
 using Core.DAL.DBModel;
 using Core.UI.Utility;
-using Core.UI.ViewModels.Base;
 using Core.Utility;
 using Core.Utility.Custom;
 using Core.Utility.Services;

@@ -21,7 +21,7 @@ namespace Core.UI.Models
 
             Subtitle = DBEntity.LastUpdateString;
 
-            if (DBEntity.MethodType == MethodType.SELF_CURING)
+            if (DBEntity.MethodType == MethodType.None)
             {
                 LeftImage = ResourceManager.GetIconOfMix(false);
             }

@@ -7,13 +7,11 @@ using Core.Authentication.Model;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.Utility;
-using Core.Utility.Bundles;
 using Core.Utility.Exceptions;
 using Core.Utility.Extentions;
 using Core.Utility.Messages;
 using Core.Utility.Properties;
 using Core.Utility.Services;
-using Xamarin.Forms.Internals;
 
 namespace Core.UI.SyncTasks
 {

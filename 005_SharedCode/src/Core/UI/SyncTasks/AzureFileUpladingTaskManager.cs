@@ -9,6 +9,7 @@ using Core.Utility;
 using Core.Utility.Properties;
 using Core.Utility.Services;
 using PCLStorage;
+using FileAccess = PCLStorage.FileAccess;
 using Realms;
 
 namespace Core.UI.SyncTasks

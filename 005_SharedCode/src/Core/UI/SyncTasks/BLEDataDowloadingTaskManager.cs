@@ -11,9 +11,6 @@ using Core.BLE.Enum;
 using Core.BLE.Models;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
-using Core.UI.Model;
-using Core.UI.Pages.SensorRelated.CrudSensor;
-using Core.UI.VM;
 using Core.Utility;
 using Core.Utility.Extentions;
 using Core.Utility.Messages;
@@ -641,10 +638,10 @@ namespace Core.UI.SyncTasks
         public static void captureSyncStatus(string sensorUUID, SmartSensorDevice deviceWithData, Sensor sensor, bool didSyncContinue, string reason, long timeStamp)
         {
             string deviceUUID = ServiceLocator.GetService<IDeviceInformation>().DeviceUUID;
-            Sentry.User user = new Sentry.User();
+            Sentry.SentryUser user = new Sentry.SentryUser();
             if(Account.Current != null)
             {
-                user = new Sentry.User { Id = Account.Current.UUID };
+                user = new Sentry.SentryUser { Id = Account.Current.UUID };
             }
             var extraData = new Dictionary<string, object>
             {
@@ -667,10 +664,10 @@ namespace Core.UI.SyncTasks
         public static void CaptureInvalidSensorData(string sensorUUID, Sensor sensor)
         {
             string deviceUUID = ServiceLocator.GetService<IDeviceInformation>().DeviceUUID;
-            Sentry.User user = new Sentry.User();
+            Sentry.SentryUser user = new Sentry.SentryUser();
             if (Account.Current != null)
             {
-                user = new Sentry.User { Id = Account.Current.UUID };
+                user = new Sentry.SentryUser { Id = Account.Current.UUID };
             }
             Sensor logSensor = new Sensor();
             // Only primitive fields are copied, so the Sentry payload carries no Realm collections

@@ -419,7 +419,7 @@ namespace Core.UI.SyncTasks
             // Limits the BLE manager to the user's own sensors before the scan starts.
             _gtBLEManagerInstance?.SetDevicesIncludedByApp(deviceInApp, true);
 
-            var result = await BLEScanningTaskManager.ScanningAsync(scanPeriod, scanningType: ScanningType.ScanningForDownloading, AppType.SmartHub);
+            var result = await BLEScanningTaskManager.ScanningAsync(scanPeriod, mode: ScanningType.ScanningForDownloading, AppType.SmartHub);
             if (!result)
                 OnProgress("", StringService.GetLocalizedString("smarthub_scanning_failed"));
 

@@ -11,7 +11,6 @@ using Core.Authentication.Model;
 using Core.DAL.DBServices;
 using Core.DAL.DBModel;
 using Core.DAL.APICloudServices;
-using Core.DAL.FileIO;
 using Core.DAL.JsonModel;
 using Core.Utility;
 using Core.Utility.DialogUtil;

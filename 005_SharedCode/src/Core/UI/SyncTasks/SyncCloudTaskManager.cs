@@ -6,7 +6,6 @@ using Xamarin.Forms;
 
 using Core.Authentication;
 using Core.Authentication.Model;
-using Core.DAL.FileIO;
 using Core.DAL.APICloudServices;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
@@ -154,7 +153,7 @@ namespace Core.UI.SyncTasks
              
             _syncInProgress = false;
 
-            if (ret != null && ret is Utility.Exceptions.IException)
+            if (ret != null && ret is Core.Utility.Exceptions.IException)
             {
                 return false;
             }
@@ -202,7 +201,7 @@ namespace Core.UI.SyncTasks
                 ret = await TaskManager.StartNetworkBackgroundTask(async token => { await CloudServiceManager.Current.SyncProducerAsync(simpleProducer, isFor); return (object)true; }, timeOutLimitSecond: 180);
             }
 
-            if (ret != null && ret is Utility.Exceptions.IException)
+            if (ret != null && ret is Core.Utility.Exceptions.IException)
             {
                 return false;
             }
@@ -221,12 +220,12 @@ namespace Core.UI.SyncTasks
             cloudServiceManager.UpdateHttpClientServices();
             var ret = await TaskManager.StartNetworkBackgroundTask(async token => { return (object)(await cloudServiceManager.TransferRequestToBackend(request, cancellationToken)); }, StringService.GetLocalizedString("transfer_projects_loading_text"));
 
-            if (ret != null && ret is Utility.Exceptions.IException)
+            if (ret != null && ret is Core.Utility.Exceptions.IException)
             {
-                if (ret is Utility.Exceptions.BadRequestException)
-                    throw ret as Utility.Exceptions.BadRequestException;
-                else if (ret is Utility.Exceptions.InvalidTokenException)
-                    throw ret as Utility.Exceptions.InvalidTokenException;
+                if (ret is Core.Utility.Exceptions.BadRequestException)
+                    throw ret as Core.Utility.Exceptions.BadRequestException;
+                else if (ret is Core.Utility.Exceptions.InvalidTokenException)
+                    throw ret as Core.Utility.Exceptions.InvalidTokenException;
 
                 return null;
             }

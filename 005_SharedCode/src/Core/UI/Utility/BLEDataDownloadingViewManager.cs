@@ -8,7 +8,6 @@ using Core.UI.SyncTasks;
 using Core.UI.ViewModels;
 using Core.Utility;
 using Core.Utility.Custom;
-using Core.Utility.Forms;
 using Core.Utility.Messages;
 using Core.Utility.Popup;
 using Core.Utility.Services;

@@ -18,6 +18,7 @@ using SharedCode.UI.Scene.SR3Tutorials;
 using SharedCode.UI.Scene.SelectSensorType;
 using SharedCode.UI.Scene.SplashScreen;
 using SharedCode.UI.Scene.ViewSensorData;
+using NewSensorPage = SharedCode.UI.Scene.NewSensor.NewSensorPage;
 
 namespace Core.UI.Utility
 {

@@ -113,7 +113,7 @@ namespace Core.UI.Utility
 
             // Maturity mixes report a datum temperature. Other methods report a target temperature
             // and Q. The label is picked by the unit setting.
-            if (selectedMix.MethodType == MethodType.Maturity)
+            if (selectedMix.MethodType == MethodType.TTF)
             {
                 if (AppSettingValues.GetUnit() == UnitType.Metric)
                 {
@@ -236,7 +236,7 @@ namespace Core.UI.Utility
 
                 // A null mix or a maturity mix uses the unit-specific maturity title. Any other
                 // method uses the "all_maturity_d_capital" title.
-                if (selectedMix == null || selectedMix.MethodType == MethodType.Maturity)
+                if (selectedMix == null || selectedMix.MethodType == MethodType.TTF)
                 {
                     if (AppSettingValues.GetUnit() == UnitType.Metric)
                     {
@@ -350,7 +350,7 @@ namespace Core.UI.Utility
             {
                 if (selectedMix != null)
                 {
-                    if (selectedMix.MethodType == MethodType.Maturity)
+                    if (selectedMix.MethodType == MethodType.TTF)
                     {
                         maturityHeader = AppSettingValues.GetUnit() == UnitType.Metric ? StringService.GetLocalizedString("csv_maturity_title_metric") : StringService.GetLocalizedString("csv_maturity_title_imperial");
                     }
@@ -442,7 +442,7 @@ namespace Core.UI.Utility
                     string humidityString = "";
                     // The pour sample itself counts as before pouring. Only indexes greater than
                     // pourPoint are marked after pouring.
-                    status = y <= pourPoint ? Core.Utility.Services.StringService.GetLocalizedString("csv_status_beforepouring") : Core.Utility.Services.StringService.GetLocalizedString("csv_status_afterpouring");
+                    status = y <= pourPoint ? Core.Utility.StringService.GetLocalizedString("csv_status_beforepouring") : Core.Utility.StringService.GetLocalizedString("csv_status_afterpouring");
                     if (count > 0)
                     {
                         // A humidity list shorter than the temperatures leaves the cell empty. The

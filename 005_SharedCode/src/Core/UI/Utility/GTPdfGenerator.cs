@@ -219,7 +219,7 @@ namespace Core.UI.Utility
                 {
                     pdfDescription.Add(StringService.GetLocalizedString("pdf_mix_id"), concreteMix?.Name == null ? "-" : concreteMix.Name);
                     pdfDescription.Add(StringService.GetLocalizedString("pdf_method"), concreteMix?.MethodName == null ? "-" : concreteMix.MethodName);
-                    if (concreteMix.MethodType == Core.DAL.DBModel.MethodType.Maturity)
+                    if (concreteMix.MethodType == Core.DAL.DBModel.MethodType.TTF)
                     {
                         // float.Parse uses the current culture and throws on text it cannot parse.
                         // The number is then formatted back with the UI culture.
@@ -243,7 +243,7 @@ namespace Core.UI.Utility
                     
                     // Maturity-method mixes show a degree-based unit that depends on the unit
                     // setting. Other methods show maturity in days.
-                    if (concreteMix.MethodType == Core.DAL.DBModel.MethodType.Maturity)
+                    if (concreteMix.MethodType == Core.DAL.DBModel.MethodType.TTF)
                     {
                         if (AppSettingValues.GetUnit() == UnitType.Metric)
                         {

@@ -2,14 +2,11 @@ using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Acr.UserDialogs;
-using Core.Authentication.Manager;
 using Core.Authentication.Model;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
-using Core.UI.Scene.Main;
 using Core.UI.SyncTasks;
 using Core.Utility;
-using Core.Utility.Bundles;
 using Core.Utility.DialogUtil;
 using Core.Utility.Messages;
 using Core.Utility.Properties;
@@ -290,7 +287,7 @@ namespace Core.UI.Utility
                 {
                     if (user.PlatformUsers_Company.UUID == companyuuid)
                     {
-                        bool? success = await CompanySelectionTaskManager.SetCompanySelected(user);
+                        bool? success = await CompanySelectionTaskManager.SetCompanySelected(user) as bool?;
                         if (success == true)
                         {
                             await ServiceLocator.GetService<Core.Utility.Services.INavigationService>().PushAsyncAsRoot("Main");

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
 using Core.DAL.APICloudServices;
-using Core.DAL.APICloudServices.ResponseBody;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.SyncTasks;

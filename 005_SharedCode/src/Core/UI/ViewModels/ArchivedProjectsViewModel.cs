@@ -37,7 +37,7 @@ namespace Core.UI.ViewModels
         /// </summary>
         protected override void LoadListAndSubscribeListUpdate()
         {
-            subscriptionOnListUpdateInDB = DataList.SubscribeForNotifications((dbsender, changes, error) =>
+            subscriptionOnListUpdateInDB = (DataList as IQueryable<Project>).SubscribeForNotifications((dbsender, changes, error) =>
             {
                 ReloadViewData();
             });

@@ -7,7 +7,6 @@ namespace Core.UI.ViewModels
     public enum DetailPageOpenType { View, Create, Edit , Select , ViewFullImage}
     public enum SRMixesPageOpenType { Edit, Selection, View }
     public enum SCMixesPageOpenType { Selection , View }
-    public enum ThresholdsPageOpenType { Edit, Selection }
     /// <summary>
     /// Distinguishes data read offline from data read online.
     /// </summary>

@@ -6,7 +6,6 @@ using System.ComponentModel;
 using System.Linq;
 using System.Windows.Input;
 using Core.Authentication.Model;
-using Core.BLE.UI.Services;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Models;

@@ -334,7 +334,7 @@ namespace Core.UI.ViewModels
             {
                 // An uninitialized sensor type sends the user to select one before the main page
                 // is reached.
-                if (AppProperties.Instance().SensorType == SensorType.Uninitialized)
+                if (AppProperties.Instance().SensorType == (int)SensorType.Uninitialized)
                     ServiceLocator.GetService<INavigationService>().PushAsyncAsRoot("SelectSensorTypePage");
                 else
                     ServiceLocator.GetService<INavigationService>().PushAsyncAsRoot("Main");

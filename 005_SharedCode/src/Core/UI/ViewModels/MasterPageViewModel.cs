@@ -15,9 +15,7 @@ using Core.UI.Views;
 
 using Core.Utility;
 using Core.Utility.Custom;
-using Core.Utility.DAL.Tables;
 using Core.Utility.DialogUtil;
-using Core.Utility.Enum;
 using Core.Utility.Messages;
 using Core.Utility.Properties;
 using Core.Utility.Services;
@@ -33,7 +31,6 @@ using SharedCode.UI.Scene.LoginAccount;
 using SharedCode.UI.Scene.ManageUsers;
 using SharedCode.UI.Scene.MyProfile;
 using SharedCode.UI.Scene.Settings;
-using SharedCode.UI.Scene.SignUpAccount;
 
 using Xamarin.Essentials;
 using Xamarin.Forms;
@@ -92,6 +89,8 @@ namespace Core.UI.ViewModels
         }
 
         public bool IsLoginLogoutAvailable { get; set; }
+
+        private Color _appBackgroundColor;
 
         public Color AppBackgroundColor
         {

@@ -16,7 +16,6 @@ using Core.UI.Models;
 using Core.UI.SyncTasks;
 using Realms;
 using SharedCode.UI.Scene.CompanySelection;
-using SharedCode.UI.Services;
 using Syncfusion.DataSource.Extensions;
 using Xamarin.Forms;
 

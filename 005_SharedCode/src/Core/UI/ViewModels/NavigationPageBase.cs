@@ -4,7 +4,6 @@ using System.Windows.Input;
 using Core.UI.Views;
 using Core.Utility;
 using Core.Utility.Custom;
-using Core.Utility.DiskCache;
 using Core.Utility.Messages;
 using Core.Utility.Properties;
 using Core.Utility.Services;
@@ -19,7 +18,7 @@ namespace Core.UI.ViewModels
     /// Base for page view models. It provides the toolbar state, subtitle and back navigation, and
     /// the demo and read-only guards that apply to the page's Project.
     /// </summary>
-    public abstract class NavigationPageBase : ObservableObject
+    public abstract partial class NavigationPageBase : ObservableObject
     {
         private string subtitle;
         /// <summary>

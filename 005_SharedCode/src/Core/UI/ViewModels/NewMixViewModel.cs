@@ -8,7 +8,6 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Core.Authentication;
-using Core.DAL.DBApiInterface.Mapper;
 using Core.DAL.DBModel;
 using Core.UI.Models;
 using Core.UI.Utility;
@@ -1380,7 +1379,7 @@ namespace Core.UI.ViewModels
 				}
 				else
 				{
-					saveSuccessful = DalServiceManager.Update<ConcreteMix, ConcreteMix>(mix, _mix);
+					saveSuccessful = DalServiceManager.Update(mix, _mix);
 				}
 			}
 			return saveSuccessful;

@@ -1,5 +1,4 @@
 using Core.DAL.DBModel;
-using Core.UI.Pages;
 using Core.Utility;
 using Core.Utility.Messages;
 using Core.Utility.Services;

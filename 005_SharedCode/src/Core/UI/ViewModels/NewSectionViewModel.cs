@@ -3,7 +3,6 @@ using Core.UI.SyncTasks;
 using Core.UI.ViewModels;
 using Core.Utility;
 using Core.Utility.Custom.ImagePicker;
-using Core.Utility.Images;
 using Core.Utility.Messages;
 using Core.Utility.Services;
 using System;

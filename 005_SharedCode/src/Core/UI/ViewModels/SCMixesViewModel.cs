@@ -92,7 +92,7 @@ namespace Core.UI.ViewModels
                 {
                     AboutToLeave = true;
 
-                    if (OpenPageFor == SCMixesPageOpenType.Select)
+                    if (OpenPageFor == SCMixesPageOpenType.Selection)
                     {
                         SelectedMix = _selectedItem.DBEntity;
                         ServiceLocator.GetService<INavigationService>().GoBack();

@@ -3,12 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Realms;
 using Core.DAL.DBModel;
-using Core.DAL.Service;
 using Core.Utility.Services;
 using Core.Utility;
 using Xamarin.Forms;
 using Core.Utility.Messages;
-using Core.UI.View;
 using Core.UI.Views;
 using Core.UI.Utility;
 using Core.UI.Models;
@@ -41,7 +39,7 @@ namespace Core.UI.ViewModels
         public SRMixesViewModel(ContentPage page, SRMixesPageOpenType openPageFor = SRMixesPageOpenType.Edit)
             : base(page)
         {
-            InitializeToolBar(Core.Utility.Services.StringService.GetLocalizedString("mixes_title"));
+            InitializeToolBar(Core.Utility.StringService.GetLocalizedString("mixes_title"));
             LoadMenuItems();
             OpenPageFor = openPageFor;
             if (openPageFor == SRMixesPageOpenType.Selection)
@@ -255,7 +253,7 @@ namespace Core.UI.ViewModels
                         TraceEvent("Mixes -> Delete a mix", SelectedMixCell.DBEntity);
                         // Deletion only marks the record; the "i_update_data" message then asks
                         // other screens to refresh.
-                        if(DalServiceManager.MarkDeleted(SelectedMixCell.DBEntity, shouldCommit: true))
+                        if(DalServiceManager.MarkDeleted(SelectedMixCell.DBEntity, commit: true))
                         {
                             MessagingCenter.Send<object, object>(this, "i_update_data", null);
                             MessagingCenter.Send<object, Message>(this, "message", new Message { Type = MessageType.Information, Text = StringService.GetLocalizedString("mixes_deleted") });
@@ -334,7 +332,7 @@ namespace Core.UI.ViewModels
                 {
                     // Returning to this page marks the section last opened as read; a failure here
                     // is only logged so the page still shows.
-                    DalServiceManager.MarkRead((Section)SelectedEntity, shouldCommit: true);
+                    DalServiceManager.MarkRead((Section)SelectedEntity, commit: true);
                 }
             }
             catch(Exception exc)
@@ -514,7 +512,7 @@ namespace Core.UI.ViewModels
                         // As with mixes, the section deleted is the one selected at confirmation
                         // time.
                         TraceEvent("Sections -> Delete a section", SelectedSectionCell.DBEntity);
-                        if(DalServiceManager.MarkDeleted(SelectedSectionCell.DBEntity, shouldCommit: true))
+                        if(DalServiceManager.MarkDeleted(SelectedSectionCell.DBEntity, commit: true))
                         {
                             MessagingCenter.Send<object, object>(this, "i_update_data", null);
                             MessagingCenter.Send<object, Message>(this, "message", new Message { Type = MessageType.Information, Text = StringService.GetLocalizedString("sections_deleted") });

@@ -13,11 +13,9 @@ using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.SyncTasks;
 using Core.UI.Utility;
-using Core.UI.ViewModelInterfaces;
 using Core.UI.ViewModels.SensorDataPageViewModels;
 using Core.UI.Views;
 using Core.Utility;
-using Core.Utility.Constants;
 using Core.Utility.Custom;
 using Core.Utility.Custom.ImagePicker;
 using Core.Utility.EventArgs;
@@ -115,7 +113,7 @@ namespace Core.UI.ViewModels
                 // The online state needs all three: a device was passed in, it has a signal, and a
                 // connection is allowed. If any of them fails, the page opens offline and works
                 // only from stored readings.
-                DataType = _device == null || !_device.HasSignal || !CanConnectToSensor() ? SensorDataType.OffLine : SensorDataType.OnLine;
+                DataType = _device == null || !_device.HasSignal || !CanConnectToSensor() ? SensorDataType.OffLine : SensorDataType.Online;
                 if (DataType == SensorDataType.OffLine)
                 {
                     // An offline sensor with no stored readings has nothing to show, so the page

@@ -24,7 +24,7 @@ using SharedCode.UI.Scene.NewSensor;
 using SharedCode.UI.Scene.ViewSensorData;
 using Xamarin.Forms;
 using Device = Xamarin.Forms.Device;
-using TaskService = Core.UI.Services.TaskService;
+using NewSensorPage = SharedCode.UI.Scene.NewSensor.NewSensorPage;
 
 namespace Core.UI.ViewModels
 {

@@ -6,15 +6,11 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using Acr.UserDialogs;
-using Core.Authentication.Manager.User;
 using Core.BLE;
-using Core.BLE.Enums;
 using Core.BLE.EventArgs;
 using Core.BLE.Models;
 using Core.BLE.Services;
 using Core.DAL.DBModel;
-using Core.DAL.DBService;
-using Core.DAL.Realm;
 using Core.UI.Models;
 using Core.UI.Scene.SR3Tutorials;
 using Core.UI.SyncTasks;
@@ -32,7 +28,6 @@ using SharedCode.UI.Scene.NewSensor;
 using SharedCode.UI.Scene.ScanQRCode;
 using SharedCode.UI.Scene.ViewSensorData;
 using Xamarin.Forms;
-using static Core.DAL.DBEntity.DBEnum;
 
 namespace Core.UI.ViewModels
 {
@@ -62,7 +57,7 @@ namespace Core.UI.ViewModels
 
             DismissMenu = new Command(() =>
             {
-                ((PopupDialog)PopupMenu).Show = false;
+                PopupMenu.Show = false;
             });
 
             InitializeToolBar(section.Name);

@@ -1,7 +1,6 @@
 using System.Collections.ObjectModel;
 using System.Threading.Tasks;
 using Core.Authentication.Model;
-using Core.DAL.DBService;
 using Core.UI.SyncTasks;
 using Core.Utility;
 using Core.Utility.Messages;

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Core.DAL;
 using Core.DAL.DBModel;
-using Core.UI.ViewModels.Base;
 using Core.UI.Models;
 using Core.Utility;
 using Core.Utility.Custom;
@@ -122,7 +121,7 @@ namespace Core.UI.ViewModels
         {
             // Any change in the database result rebuilds the whole cell list, which also removes
             // items after a soft delete.
-            subscriptionOnListUpdateInDB = DataList.SubscribeForNotifications((dbsender, changes, error) =>
+            subscriptionOnListUpdateInDB = (DataList as IQueryable<ParameterThreshold>).SubscribeForNotifications((dbsender, changes, error) =>
             {
                 ReloadViewData();
             });

@@ -1,4 +1,3 @@
-using Core.UI.ViewModels.Base;
 using Xamarin.Forms;
 using System.Windows.Input;
 using Core.Utility;
@@ -46,6 +45,10 @@ namespace Core.UI.ViewModels
             // Visibility of the options menu is a string, passed through unchanged.
             IsMoreOptionsMenuVisible = isOptionVisible;
         }
+
+        private Color _backgroundColor;
+        private Color _textColor;
+        private Color _titleTextColor;
 
         public Color BackgroundColor
         {

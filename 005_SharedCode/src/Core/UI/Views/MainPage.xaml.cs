@@ -1,6 +1,5 @@
 using Core.UI.Scene.ListProjects;
 using Core.Utility;
-using Core.Utility.Effects;
 using Core.Utility.Services;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

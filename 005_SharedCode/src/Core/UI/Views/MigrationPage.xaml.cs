@@ -10,6 +10,8 @@ using System.Diagnostics.CodeAnalysis;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Core.Utility;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using ListView = Xamarin.Forms.ListView;
 
 namespace Core.UI.Views
 {

@@ -1,4 +1,3 @@
-using Core.Utility.Interfaces;
 using Core.UI.ViewModels;
 using Core.Utility.Pages;
 using CoreUtility = Core.Utility;
@@ -11,7 +10,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Internals;
 using Xamarin.Forms.Xaml;
 using Core.Utility.Custom;
-using Core.Utility.Constant;
 using Core.Utility.Localization;
 using Core.Utility.Popup;
 

@@ -13,8 +13,8 @@ namespace Core.UI.Views
             // parent is assigned.
             if (Parent is NavigationPage navigationPage)
             {
-                navigationPage.BarBackgroundColor = Utility.ThemeManager.Current.LannelorBackgroundColor;
-                navigationPage.BarTextColor = Utility.ThemeManager.Current.NavToolBarTextColor;
+                navigationPage.BarBackgroundColor = Core.Utility.ThemeManager.Current.LannelorBackgroundColor;
+                navigationPage.BarTextColor = Core.Utility.ThemeManager.Current.NavToolBarTextColor;
             }
         }
         #endregion

@@ -19,6 +19,24 @@ namespace SharedCode.UI.Models
             {
                 return _DBEntity;
             }
+            set
+            {
+                // The row follows its entity: the old entity's changes are no longer watched, and
+                // the displayed values are derived again from the new one.
+                if (_DBEntity is INotifyPropertyChanged oldEntity)
+                {
+                    oldEntity.PropertyChanged -= DBEntity_PropertyChanged;
+                }
+                _DBEntity = value;
+                if (_DBEntity is INotifyPropertyChanged newEntity)
+                {
+                    newEntity.PropertyChanged += DBEntity_PropertyChanged;
+                }
+                if (_DBEntity != null)
+                {
+                    SetDisplayedValues();
+                }
+            }
         }
 
         /// <summary>

@@ -4,7 +4,6 @@ using System.Threading.Tasks;
 namespace SharedCode.UI.Models
 {
     using System.Windows.Input;
-    using SharedCode.UI.Views;
 
     /// <summary>
     /// Common presenter members shared by all scenes.

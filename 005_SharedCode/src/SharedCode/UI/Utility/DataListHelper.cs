@@ -4,7 +4,7 @@ using System.Linq;
 using Core.DAL.DBModel;
 using SharedCode.UI.Models;
 using Core.Utility;
-using Core.Utility.Interfaces;
+using Core.Utility.Custom;
 using System.Collections.Concurrent;
 
 namespace SharedCode.UI.Utility

@@ -1,4 +1,3 @@
-using SmartRock.Controls;
 using Xamarin.Forms;
 
 using SmartRock.Annotations;

@@ -1,5 +1,4 @@
 using SmartRock.Annotations;
-using SmartRock.Controls;
 using Xamarin.Forms;
 
 namespace SmartRock.Scene.ListSRMIxesDefinitions

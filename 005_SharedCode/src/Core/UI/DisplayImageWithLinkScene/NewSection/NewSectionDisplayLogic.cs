@@ -1,6 +1,5 @@
 using Core.UI.Scene.NewSection;
 using Xamarin.Forms;
-using Localizations;
 using SharedCode.UI.Models;
 
 namespace Core.UI.DisplayImageWithLinkScene.NewSection

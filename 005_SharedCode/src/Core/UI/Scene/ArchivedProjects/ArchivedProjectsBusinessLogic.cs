@@ -4,7 +4,6 @@ using Core.UI.Scene.ListSections;
 using Core.Utility.Custom;
 using SharedCode.UI.Models;
 using SharedCore.UI.Scene.ArchivedProjects;
-using SmartRock.SubscriptionInteractor;
 using SharedCode.UI.Scene.ArchivedProjects;
 
 namespace Core.UI.Scene.ArchivedProjects

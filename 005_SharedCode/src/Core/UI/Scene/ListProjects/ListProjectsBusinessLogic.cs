@@ -1,7 +1,6 @@
 using Core.DAL.DBModel;
 using Core.UI.Scene.ListSections;
 using SharedCode.UI.Models;
-using SmartRock.SubscriptionInteractor;
 using System.Threading.Tasks;
 using Core.UI.Scene.NewProject;
 using Core.Utility.Custom;

@@ -6,7 +6,6 @@ using Core.Utility;
 using Core.Utility.Custom;
 using Newtonsoft.Json;
 using SharedCode.UI.Models;
-using SharedCore.Utility;
 using Xamarin.Forms;
 
 namespace Core.UI.Scene.ListProjects

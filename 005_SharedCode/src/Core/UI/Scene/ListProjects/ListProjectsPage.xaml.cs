@@ -11,12 +11,14 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 using Core.BLE;
 using Core.UI.Views;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using ListView = Xamarin.Forms.ListView;
 
 namespace Core.UI.Scene.ListProjects
 {
     using Authentication.Model;
-    using Utility;
-    using Utility.Pages;
+    using Core.Utility;
+    using Core.Utility.Pages;
     using Views;
 
     [XamlCompilation(XamlCompilationOptions.Compile)]

@@ -1,6 +1,5 @@
 using Core.DAL.DBModel;
 using Core.Utility.Custom;
-using Core.UI.Scene.ListProducerMixes;
 using SharedCode.UI.Scene.ListProducerMixes;
 
 namespace Core.UI.Scene.ListSRMixesFilter

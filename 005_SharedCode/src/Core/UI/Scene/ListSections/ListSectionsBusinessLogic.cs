@@ -3,8 +3,6 @@ using Core.DAL.DBModel;
 using Core.UI.Scene.NewSection;
 using Core.Utility.Custom;
 using SharedCode.UI.Models;
-using SharedCore.UI.Scene.ListSections;
-using SmartRock.SubscriptionInteractor;
 using SharedCode.UI.Scene.ListSensors;
 
 namespace Core.UI.Scene.ListSections

@@ -1,5 +1,4 @@
 using System.Collections.Generic;
-using SharedCore.UI.Scene.NewProject;
 using SharedCode.UI.Models;
 using System.Threading.Tasks;
 

@@ -15,6 +15,8 @@ using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Maps;
 using Application = Xamarin.Forms.Application;
 using CollectionView = Xamarin.Forms.CollectionView;
+using Entry = Xamarin.Forms.Entry;
+using Position = Xamarin.Forms.Maps.Position;
 
 namespace Core.UI.Scene.NewProject
 {

@@ -1,5 +1,4 @@
 using Core.DAL.DBModel;
-using Core.UI.Navigation;
 using Core.UI.Scene.EditImage;
 using Core.UI.ViewModels;
 using Core.Utility;

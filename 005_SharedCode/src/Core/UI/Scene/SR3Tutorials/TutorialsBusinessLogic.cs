@@ -1,6 +1,5 @@
 using Core.DAL.DBModel;
 using SharedCode.UI.Models;
-using SmartRock.SR3Tutorials;
 using Core.Utility;
 using SharedCode.UI.Scene.SR3Tutorials.Routers;
 using SharedCode.UI.Scene.SR3Tutorials;

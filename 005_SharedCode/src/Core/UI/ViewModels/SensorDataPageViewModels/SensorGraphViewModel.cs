@@ -1,5 +1,4 @@
 using Core.DAL.DBModel;
-using Core.DAL.Services;
 using Core.Utility;
 using Core.Utility.Chart;
 using Core.Utility.Services;
@@ -36,7 +35,7 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
             SelectedDate = _sensor.LocalPouringTime;
             // If mix == null, use default.
             MixIcon = concreteMix == null ? ImageSource.FromFile("all_mixtruckicon.png") :
-                concreteMix.MethodType == MethodType.EquivalentAge ? ImageSource.FromFile("all_truckEAicon.png") :
+                concreteMix.MethodType == MethodType.EA ? ImageSource.FromFile("all_truckEAicon.png") :
                 ImageSource.FromFile("all_truckTTFicon.png");
             switch (chartType)
             {
@@ -55,7 +54,7 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
                     GraphTitle = StringService.GetLocalizedString("all_maturity_uppercase");
                     // Maturity units depend on the mix: a time-to-failure mix shows degree units
                     // per the temperature unit setting, and any other mix, or no mix, shows days.
-                    DataUnitMain = concreteMix != null && concreteMix.MethodType == MethodType.Timetofailure ? AppSettingValues.GetUnit() == UnitType.Celcius ? 
+                    DataUnitMain = concreteMix != null && concreteMix.MethodType == MethodType.TTF ? AppSettingValues.GetUnit() == UnitType.Celcius ? 
                             StringService.GetLocalizedString("all_maturity_c_uppercase_units") : 
                             StringService.GetLocalizedString("all_maturity_f_uppercase_units") : StringService.GetLocalizedString("all_days_uppercase");                    
                     break;
@@ -128,7 +127,7 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
                     {
                         // Same unit rule as in the constructor, repeated so a mix change updates
                         // the maturity unit.
-                        DataUnitMain = _sensor.Mix != null && _sensor.Mix.MethodType == MethodType.Timetofailure ? AppSettingValues.GetUnit() == UnitType.Celcius ?
+                        DataUnitMain = _sensor.Mix != null && _sensor.Mix.MethodType == MethodType.TTF ? AppSettingValues.GetUnit() == UnitType.Celcius ?
                             StringService.GetLocalizedString("all_maturity_c_uppercase_units") :
                             StringService.GetLocalizedString("all_maturity_f_uppercase_units") : StringService.GetLocalizedString("all_days_uppercase");
                     }
@@ -468,7 +467,7 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
                 {
                     maturityTag = " " + StringService.GetLocalizedString("sensorgraphview_thousand");
                 }
-                if (_sensor.Mix != null && _sensor.Mix.MethodType == MethodType.Timetofailure)
+                if (_sensor.Mix != null && _sensor.Mix.MethodType == MethodType.TTF)
                 {
                     return AppSettingValues.GetUnit() == UnitType.Celcius ?
                         StringService.GetLocalizedString("all_maturity_c_uppercase") + maturityTag :

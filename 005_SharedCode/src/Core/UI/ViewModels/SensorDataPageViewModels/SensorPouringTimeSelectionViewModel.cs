@@ -1,5 +1,4 @@
 using Core.DAL.DBModel;
-using Core.DAL.Services;
 using Core.UI.ViewModels;
 using Core.Utility;
 using Core.Utility.Services;
@@ -119,6 +118,9 @@ namespace Core.UI.ViewModels.SensorDataPageViewModels
                 OnPropertyChanged("SelectAI");
             }
         }
+
+        private Color _verticalStripLineColor;
+        private Color _verticalStripLineColorAnother;
 
         public Color VerticalStripLineColor
         {

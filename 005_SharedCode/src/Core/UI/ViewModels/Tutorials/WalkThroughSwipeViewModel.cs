@@ -339,8 +339,8 @@ namespace Core.UI.ViewModels.Tutorials
             var viewModel = new WalkThroughViewModel
             {
                 PageNumber = GlobalValues.App == AppType.SmartConcrete ? 3 : 2,
-                Title = AppProperties.Instance().SensorType == (int)Constant.SensorType.TaggSensor ? string.Format(StringService.GetLocalizedString("tag_sensor_tutorial_title"), AppName.GetAppName()) : StringService.GetLocalizedString("walkthrough02_title"),
-                WalkthroughImageSource = AppProperties.Instance().SensorType == (int)Constant.SensorType.TaggSensor ? "install_two_inches_sensor_3.png" : "tutorial_walkthrough02.png",
+                Title = AppProperties.Instance().SensorType == (int)SensorType.TaggSensor ? string.Format(StringService.GetLocalizedString("tag_sensor_tutorial_title"), AppName.GetAppName()) : StringService.GetLocalizedString("walkthrough02_title"),
+                WalkthroughImageSource = AppProperties.Instance().SensorType == (int)SensorType.TaggSensor ? "install_two_inches_sensor_3.png" : "tutorial_walkthrough02.png",
                 IsNextVisible = false,
                 BtnCommand = BtnCommand
             };
@@ -351,7 +351,7 @@ namespace Core.UI.ViewModels.Tutorials
                 case AppType.SmartConcrete:
                     // The tag sensor text applies only to SmartRock and SmartConcrete; EvraVel
                     // always gets its own description.
-                    viewModel.Description = AppProperties.Instance().SensorType == (int)Constant.SensorType.TaggSensor ? string.Format(StringService.GetLocalizedString("tag_sensor_install_sr_step_2"), AppName.GetAppName()) : StringService.GetLocalizedString("walkthrough02_description");
+                    viewModel.Description = AppProperties.Instance().SensorType == (int)SensorType.TaggSensor ? string.Format(StringService.GetLocalizedString("tag_sensor_install_sr_step_2"), AppName.GetAppName()) : StringService.GetLocalizedString("walkthrough02_description");
                     break;
                 case AppType.EvraVel:
                     viewModel.Description = StringService.GetLocalizedString("evravel_walkthrough02_description");

@@ -15,9 +15,9 @@ namespace Core.UI.Views.SensorPages
 	public partial class SensorDataPage : ListViewPage
 	{
 		private SensorDataViewModel _viewModel;
-		private Utility.Chart.ChartGraphView _sensorTemperatureGraphView;
-		private Utility.Chart.ChartGraphView _sensorGraph2View;
-		private Utility.Chart.ChartGraphView _sensorGraph3View;
+		private Core.Utility.Chart.ChartGraphView _sensorTemperatureGraphView;
+		private Core.Utility.Chart.ChartGraphView _sensorGraph2View;
+		private Core.Utility.Chart.ChartGraphView _sensorGraph3View;
 		private View _sensorDetailView;
 		private View _sensorImageView;
 		private Sensor _sensor;
@@ -109,9 +109,9 @@ namespace Core.UI.Views.SensorPages
 		{
 			ItemsSource = new ObservableCollection<View>();
 			_sensorDetailView = new SensorDetailView(detailViewModel);
-			_sensorGraph2View = new Utility.Chart.ChartGraphView(SensorMaturityGraphViewModel, default(System.DateTime));
-			_sensorGraph3View = new Utility.Chart.ChartGraphView(SensorStrengthGraphViewModel, default(System.DateTime));
-			_sensorTemperatureGraphView = new Utility.Chart.ChartGraphView(SensorTemperatureGraphViewModel, default(System.DateTime));
+			_sensorGraph2View = new Core.Utility.Chart.ChartGraphView(SensorMaturityGraphViewModel, default(System.DateTime));
+			_sensorGraph3View = new Core.Utility.Chart.ChartGraphView(SensorStrengthGraphViewModel, default(System.DateTime));
+			_sensorTemperatureGraphView = new Core.Utility.Chart.ChartGraphView(SensorTemperatureGraphViewModel, default(System.DateTime));
 			_sensorImageView = new SensorImageView(_viewModel);
 
 			// The order matches the tab buttons left to right: data, temperature, maturity,

@@ -1,6 +1,4 @@
-using Core.Authentication.Models;
 using Core.Utility;
-using Core.Utility.Constants;
 using Core.Utility.Custom;
 using Core.Utility.Localization;
 using Core.Utility.Pages;

@@ -2,6 +2,7 @@ using Core.UI.ViewModels.Tutorials;
 using Core.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace Core.UI.Views.Tutorials
 {

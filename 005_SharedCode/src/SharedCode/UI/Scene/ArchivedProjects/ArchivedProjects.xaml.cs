@@ -1,8 +1,6 @@
 using Core.UI.Scene.ArchivedProjects;
-using Core.UI.Scene.Login;
 using Core.UI.Views;
 using Core.Utility;
-using Core.Utility.Cells;
 using Core.Utility.Pages;
 using SharedCode.UI;
 using System;
@@ -10,6 +8,8 @@ using System.CodeDom.Compiler;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using ListView = Xamarin.Forms.ListView;
 
 
 namespace SharedCode.UI.Scene.ArchivedProjects

@@ -1,16 +1,9 @@
-using DataSource.SQLite.Repositories.Configuration.Item;
 using System;
 using System.Linq;
 using Core.Authentication.Model;
-using DataSource.SQLite.Repositories.Configuration;
 using SmartRock.SyncTasks;
 using Core.UI.SyncTasks;
-using Core.Utility.DependencyInjection;
 using Core.Utility.Services;
-using DataSource.SQLite.Repositories.Jobsite;
-using DataSource.SQLite.Repositories.SyncCloud;
-using DataSource.SQLite.Repositories.SyncHub;
-using DataSource.SQLite.Repositories.General;
 using SharedCode.UI.Models;
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
@@ -102,7 +95,7 @@ namespace SharedCode.UI.Scene.CompanySelection
                         if (NewCompanySelected?.CompanyUUID == user.PlatformUsers_Company?.UUID)
                         {
                             var success = await CompanySelectionTaskManager.SetCompanySelected(user);
-                            if (success)
+                            if (success is true)
                             {
                                 // Checked before navigating, because PushAsyncAsRoot replaces the
                                 // stack that IsFromMainMenu inspects.
@@ -117,7 +110,7 @@ namespace SharedCode.UI.Scene.CompanySelection
                                 
                                 // Projects are synced for the new company after navigation; BLE
                                 // downloads and hub sync are then stopped.
-                                await Core.UI.SyncTasks.SyncCloudTaskManager.SyncProjects(forceSync: false, AccountType.Normal);
+                                await Core.UI.SyncTasks.SyncCloudTaskManager.SyncProjects(byUser: false, AccountType.Normal);
                                 BLEScanningDownloadingTaskManager.CancelAll();
                                 SyncHubTaskManager.StopAll();
                             }

@@ -1,6 +1,5 @@
 using Core.UI.Views;
 using Core.Utility;
-using Core.Utility.DependencyInjection;
 using Core.Utility.Services;
 using SharedCode.UI.Models;
 using Xamarin.Forms;

@@ -1,4 +1,3 @@
-using Core.Utility.DependencyInjection;
 using Syncfusion.XForms.PopupLayout;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

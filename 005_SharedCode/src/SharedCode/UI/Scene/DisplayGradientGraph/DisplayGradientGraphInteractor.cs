@@ -2,9 +2,6 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using System.Threading.Tasks;
-using SharedCode.UI.Usecase.Popup;
-using SharedCode.UI.Resources;
-using SharedCode.UI.Scene.DetailCaseTabs.ParameterChart.Models;
 using SharedCode.UI.Scene.NewGradient;
 using SharedCode.UI.Models;
 using Core.DAL.DBModel;
@@ -13,9 +10,8 @@ using Core.Utility.Custom;
 using Xamarin.Forms;
 using Core.Utility.Services;
 using Core.Utility.Properties;
-using Core.Utility.Util;
-using Requests = Core.DAL.API.Pagings.Requests;
 using Core.Utility.Chart;
+using Core.Utility;
 
 namespace SharedCode.UI.Scene.DisplayGradientGraph
 {

@@ -1,7 +1,6 @@
 using System.Collections.Generic;
 using System.Drawing;
 using Core.DAL.DBModel;
-using Core.DAL.Models;
 using Core.Utility.Chart;
 using Core.Utility.Custom;
 using SharedCode.UI.Models;

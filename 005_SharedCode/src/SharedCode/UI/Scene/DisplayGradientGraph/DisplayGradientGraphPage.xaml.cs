@@ -2,10 +2,7 @@ using Core.DAL.DBServices;
 using Core.Utility;
 using Core.Utility.Localization;
 using Core.Utility.Pages;
-using SharedCode.UI.Resources;
-using SharedCode.UI.Scene.DetailCaseTabs.ParameterChart.Models;
 using SharedCode.UI.Scene.NewGradient;
-using SharedCode.UI.Usecase.Popup;
 using Syncfusion.XForms.TabView;
 using Acr.UserDialogs;
 using Core.DAL.DBModel;
@@ -14,6 +11,7 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.DisplayGradientGraph
 {

@@ -150,7 +150,7 @@ namespace SharedCode.UI.Scene.EditProfile
 
             try
             {
-                return await UpdateUserProfileTaskManager.SyncProfileInfo(ationsaccount, useRxLinkAccessKey: false);
+                return await UpdateUserProfileTaskManager.SyncProfileInfo(ationsaccount);
             }
             catch (Exception ex)
             {

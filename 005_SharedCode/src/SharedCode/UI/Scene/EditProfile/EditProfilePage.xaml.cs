@@ -1,6 +1,8 @@
 using Core.Utility;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.PlatformConfiguration;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.EditProfile
 {

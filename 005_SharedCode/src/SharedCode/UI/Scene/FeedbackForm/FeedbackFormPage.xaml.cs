@@ -2,6 +2,7 @@ using Core.UI.Scene.FeedbackForm;
 using Core.Utility.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.PlatformConfiguration;
 
 namespace SharedCode.UI.Scene.FeedbackForm
 {

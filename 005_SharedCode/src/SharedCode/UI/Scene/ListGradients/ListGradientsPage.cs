@@ -3,6 +3,7 @@ using Syncfusion.ListView.XForms;
 using Syncfusion.SfPullToRefresh.XForms;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.ListGradients
 {

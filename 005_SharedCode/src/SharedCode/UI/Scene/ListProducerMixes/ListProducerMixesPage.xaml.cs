@@ -1,10 +1,9 @@
-using Core.Authentication.DataStore;
-using Core.DAL.SmartRock.Azure;
 using Core.Utility;
 using Core.Utility.Pages;
-using SharedCode.DAL.Realm.SQLLiteDTO;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.PlatformConfiguration;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.ListProducerMixes
 {

@@ -2,7 +2,6 @@ using System.Collections.Generic;
 using SharedCode.UI.Models;
 using Plugin.Geolocator.Abstractions;
 using Core.DAL;
-using Core.Utility.Extensions;
 
 namespace SharedCode.UI.Scene.ListSCMixes
 {

@@ -2,7 +2,6 @@ using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
 using Core.Utility.ResourceDictionaries;
 using Syncfusion.ListView.XForms;
-using Core.UI.Scene.ListSRMIxesDefinitions;
 using SmartRock.Scene.ListSRMIxesDefinitions;
 
 namespace SharedCode.UI.Scene.ListSRMIxesDefinitions

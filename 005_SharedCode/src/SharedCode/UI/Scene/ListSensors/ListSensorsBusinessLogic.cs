@@ -10,7 +10,6 @@ using SharedCode.UI.Scene.DisplayGradientGraph;
 using SharedCode.UI.Scene.EditProfile;
 using SharedCode.UI.Scene.ListGradients;
 using SharedCode.UI.Scene.ListSCMixes;
-using SharedCode.UI.Scene.ListSensors.AdditionalFiles;
 using SharedCode.UI.Scene.ListThresholds;
 using SharedCode.UI.Scene.NewGradient;
 using SharedCode.UI.Scene.NewSensor;

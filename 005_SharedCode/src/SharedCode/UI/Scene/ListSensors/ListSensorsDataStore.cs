@@ -1,6 +1,5 @@
 using Core.DAL;
 using Core.DAL.DBModel;
-using Core.DAL.DBModel.Enums;
 using Core.Utility.Custom;
 using SharedCode.UI.Models;
 using System;

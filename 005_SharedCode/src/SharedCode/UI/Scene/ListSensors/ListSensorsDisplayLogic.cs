@@ -4,7 +4,6 @@ using Core.Utility;
 using Core.Utility.Custom;
 using SharedCode.UI.Models;
 using Xamarin.Forms;
-using Core.Utility.Extensions;
 
 namespace SharedCode.UI.Scene.ListSensors
 { 
@@ -59,6 +58,11 @@ namespace SharedCode.UI.Scene.ListSensors
         /// When updateCloud is true, the removal is also sent to the server. Otherwise only the
         /// local marker changes.
         /// </summary>
-        void DeleteSensorMarker(bool updateCloud);
+        void DeleteSensorMarker(bool updateCloud = true);
+        /// <summary>
+        /// Colours of the tab bar and of its titles; they follow the status bar colour.
+        /// </summary>
+        Color TabViewColor { get; set; }
+        Color TabTitleColor { get; set; }
     }
 }

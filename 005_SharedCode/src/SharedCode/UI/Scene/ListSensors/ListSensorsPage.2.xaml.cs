@@ -2,13 +2,8 @@ using Syncfusion.ListView.XForms.Control.Helpers;
 using Xamarin.Forms;
 using Syncfusion.ListView.XForms;
 using Xamarin.Essentials;
-using SharedCode.UI.Scene.Notifications;
-using SmartRock.Scene.SensorDisplayDetails;
-using Core.BLE.Utility;
-using DisplayedSensor = Core.DAL.SmartRock.OutputParameters.GetAssignedSmartRockSensors.DisplayedSensor;
 using SharedCode.UI.Scene.DisplayBoosterPopup;
 using Core.Utility.Pages;
-using Core.Utility.Misc;
 namespace SharedCode.UI.Scene.ListSensors
 {
     public partial class ListSensorsPage : CustomNavBarPage

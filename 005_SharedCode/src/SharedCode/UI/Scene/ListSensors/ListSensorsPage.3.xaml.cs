@@ -1,12 +1,10 @@
 using Core.Utility.Pages;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;
-using Core.Event.Bus;
 using Syncfusion.ListView.XForms;
 using Syncfusion.ListView.XForms.Control.Helpers;
 using System.Collections.ObjectModel;
 using SharedCode.UI.Scene.ListSensors;
-using SharedCode.UI.Domain.Sensor.ListSensors;
 using Core.Utility.Localization;
 using Sharpnado.Shades;
 using Syncfusion.SfBusyIndicator.XForms;

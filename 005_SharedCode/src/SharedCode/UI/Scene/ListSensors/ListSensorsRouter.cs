@@ -7,6 +7,7 @@ using Core.Utility.Custom;
 using Core.UI.Scene.FeedbackForm;
 using Core.Utility.Messages;
 using Core.Utility.Services;
+using Core.Utility;
 using Core.Utility.Properties;
 using SharedCode.UI.Scene.NewGradient;
 using SharedCode.UI.Scene.NewSensor;

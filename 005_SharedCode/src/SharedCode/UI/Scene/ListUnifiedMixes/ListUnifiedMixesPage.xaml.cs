@@ -6,6 +6,8 @@ using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
+using NavigationPage = Xamarin.Forms.NavigationPage;
+using static Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.ListUnifiedMixes
 {

@@ -85,7 +85,7 @@ namespace SharedCode.UI.Scene.LoginAccount
 
 					// Project sync is started without awaiting it, so navigation is not held up by
 					// the network.
-					_ = SyncCloudTaskManager.SyncProjects(isSelectProject: false);
+					_ = SyncCloudTaskManager.SyncProjects(byUser: false);
 					SyncCloudTaskManager.StopPeriodicSync();
                     if (!GlobalValues.IsMockup)
 					{

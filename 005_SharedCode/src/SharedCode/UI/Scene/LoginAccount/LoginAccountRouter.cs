@@ -44,7 +44,7 @@ namespace SharedCode.UI.Scene.LoginAccount
                 AppProperties.Instance().IsLoginShow = false;
                 ServiceLocator.GetService<INavigationService>().PushAsyncAsRoot("Migration");
             }
-            else if (AppProperties.Instance().SensorType == SensorType.Invalid)
+            else if ((SensorType)AppProperties.Instance().SensorType == SensorType.Invalid)
             {
                 ServiceLocator.GetService<INavigationService>().PushAsyncAsRoot("SelectSensorTypePage");
             }

@@ -10,10 +10,7 @@ using System.Threading.Tasks;
 using Xamarin.Forms;
 using Core.UI.Scene.ListProjects;
 using SharedCode.UI.Scene.ListThresholds;
-using Core.Utility.Extensions;
 using Xamarin.Essentials;
-using Core.CloudData;
-using Core.DAL.DBModel.Enums;
 using SharedCode.UI.Scene.DisplayGradientGraph;
 
 namespace SharedCode.UI.Scene.NewGradient

@@ -7,6 +7,7 @@ using Core.Utility.Pages;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.AndroidSpecific;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 
 namespace SharedCode.UI.Scene.NewGradient

@@ -3,7 +3,6 @@ using SharedCode.UI.Scene.ListSensors;
 using SharedCode.UI.Scene.ListThresholds;
 using Xamarin.Forms;
 using Core.UI.Scene.ListProjects;
-using Core.UI.Scene.ListSpecs;
 using SharedCode.UI.Scene.EditProfile;
 
 namespace SharedCode.UI.Scene.NewGradient

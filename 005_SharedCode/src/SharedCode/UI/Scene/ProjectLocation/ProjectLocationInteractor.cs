@@ -8,6 +8,7 @@ using Core.UI.Scene.NewProject;
 using Newtonsoft.Json;
 using Xamarin.Essentials;
 using Xamarin.Forms.Maps;
+using Position = Xamarin.Forms.Maps.Position;
 using System.Threading.Tasks;
 
 namespace SharedCode.UI.Scene.ProjectLocation
@@ -98,7 +99,7 @@ namespace SharedCode.UI.Scene.ProjectLocation
             var outputString = string.Empty;
             // InvariantCulture keeps a '.' decimal separator in the latitude and longitude query
             // values whatever the device locale is.
-            var response = await HttpServiceManager.GetStringAsync(string.Format(CultureInfo.InvariantCulture, "{0}?latlng={1}, {2}&result_type=street_address&key={3}&sessiontoken={4}", "https://maps.googleapis.com/maps/api/geocode/json", Latitude, Longitude, "<GOOGLE_MAPS_API_KEY>", gmapSessionID));
+            var response = await HttpServiceManager.GetStringAsync(requestUri: string.Format(CultureInfo.InvariantCulture, "{0}?latlng={1}, {2}&result_type=street_address&key={3}&sessiontoken={4}", "https://maps.googleapis.com/maps/api/geocode/json", Latitude, Longitude, "<GOOGLE_MAPS_API_KEY>", gmapSessionID));
             dynamic parsedResponse = JsonConvert.DeserializeObject(response);
             // Any other status, such as no street address at this point, falls back to degrees,
             // minutes and seconds. PlaceID is cleared so the place of an earlier tap is not kept.

@@ -1,23 +1,12 @@
 using System;
 using Core.Authentication;
 using Core.Utility;
-using Core.Utility.Constants;
-using Core.Utility.CustomRenderers;
-using Core.Utility.General;
 using Realms;
 using Xamarin.Forms;
-using Core.Utility.Interfaces;
-using Core.Utility.Scene;
-using Core.Utility.Scene.ProjectCreationParametersPage.Deprecated;
-using Core.Utility.Scene.MainParameterPage;
 using Xamarin.Forms.Maps;
-using IMap = Core.Utility.Scene.MainParameterPage.IMap;
+using Position = Xamarin.Forms.Maps.Position;
 
-using SharedCode.UI.Scene.ProjectDashboard;
 using SharedCode.UI.Scene.ProjectLocation;
-using SharedCode.UI.Scene.ProjectParameter;
-using SharedCode.UI.Scene.ProjectParameter.FieldSources;
-using SharedCode.UI.Scene.ProjectParameter.PollutionSources;
 using Core.Utility.Custom;
 
 namespace SharedCode.UI.Scene.ProjectLocation

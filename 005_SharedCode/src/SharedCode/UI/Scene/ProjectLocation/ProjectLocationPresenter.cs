@@ -1,6 +1,5 @@
 using Xamarin.Forms.Maps;
 using SharedCode.UI.Models;
-using SharedCode.Utility;
 
 namespace SharedCode.UI.Scene.ProjectLocation
 {

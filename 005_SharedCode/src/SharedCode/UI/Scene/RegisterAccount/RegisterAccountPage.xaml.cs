@@ -7,6 +7,7 @@ using Core.Utility.Pages;
 using Syncfusion.SfAutoComplete.XForms;
 using Syncfusion.XForms.Buttons;
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.Xaml;
 

@@ -1,4 +1,5 @@
 using Xamarin.Forms;
+using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Core.Utility.Pages;
 using Core.UI.Scene.RegisterAccount;

@@ -2,6 +2,7 @@ using Core.Utility;
 using SharedCode.UI.Scene.SR3Tutorials.Routers;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.SR3Tutorials
 {

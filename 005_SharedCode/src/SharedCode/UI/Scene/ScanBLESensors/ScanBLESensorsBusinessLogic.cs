@@ -1,7 +1,6 @@
 using System.Threading.Tasks;
 using Core.DAL;
 using Core.DAL.DBModel;
-using Core.DAL.DBModel.Enums;
 using Core.UI.Scene.ListSRMixes;
 using Core.UI.Scene.ListUnifiedMixes;
 using Core.UI.Scene.SR3Tutorials;

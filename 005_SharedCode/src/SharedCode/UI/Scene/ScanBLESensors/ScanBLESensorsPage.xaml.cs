@@ -1,7 +1,5 @@
-using Core.BLE.Model;
 using Core.Utility;
 using Core.Utility.Pages;
-using SharedCode.UI.View.ScanBLESensors;
 using System.Threading.Tasks;
 using Xamarin.Forms;
 using Xamarin.Forms.Xaml;

@@ -3,7 +3,6 @@ using SharedCode.UI.Scene.NewSensor;
 using SharedCode.UI.Scene.ScanQRCode;
 using Core.UI.Scene.SR3Tutorials;
 using SharedCode.UI.Scene.ViewSensorData;
-using Core.UI.Scene.SR3Tutorials.AlsoBoughts;
 
 namespace SharedCode.UI.Scene.ScanBLESensors
 {

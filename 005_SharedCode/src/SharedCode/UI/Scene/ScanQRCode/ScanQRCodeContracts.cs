@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using SmartRock.Controls;
 using Xamarin.Forms;
 using Core.BLE;
 using Core.Utility;

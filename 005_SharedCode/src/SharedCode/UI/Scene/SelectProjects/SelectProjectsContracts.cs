@@ -1,10 +1,8 @@
 using System.Collections.Generic;
 using System.Collections.ObjectModel;
-using Core.Authentication.Models;
 using Core.DAL.DBModel;
-using Core.DAL.DBModel.Internal;
 using Core.Utility;
-using static Core.Utility.Utility;
+using Core.Utility.Custom;
 using Realms;
 using Syncfusion.DataSource;
 using Syncfusion.DataSource.Extensions;

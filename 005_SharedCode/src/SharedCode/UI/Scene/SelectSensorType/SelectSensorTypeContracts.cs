@@ -1,5 +1,4 @@
 using System.Threading.Tasks;
-using static Core.Utility.Utility;
 using Xamarin.Forms;
 
 namespace SharedCode.UI.Scene.SelectSensorType

@@ -1,9 +1,10 @@
 using Core.Utility;
 using Core.Utility.Services;
-using SharedCode.UI.Navigation;
 using System;
 using Xamarin.Forms;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.PlatformConfiguration;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Color = Xamarin.Forms.Color;
 using LayoutOptions = Xamarin.Forms.LayoutOptions;
 

@@ -1,10 +1,7 @@
 using Xamarin.Forms;
 using Syncfusion.SfListView.XForms;
 using Core.DAL.DBModel;
-using Core.DAL.DBModel.Internal;
 using Core.Utility;
-using static Core.Utility.Constants;
-using static Core.Utility.Utility;
 using SmartRock.Annotations;
 
 namespace SharedCode.UI.Scene.Settings

@@ -6,9 +6,7 @@ using Core.BLE;
 using Core.BLE.Models;
 using Core.DAL;
 using Core.DAL.DBModel;
-using Core.DAL.DBModel.Internal;
 using Core.UI.Scene.ListSRMixes;
-using Core.UI.Scene.TMMAccountPicker;
 using Core.Utility;
 using Core.Utility.Custom;
 using Newtonsoft.Json;
@@ -19,8 +17,6 @@ using SharedCode.UI.Scene.ListThresholds;
 using SharedCode.UI.Scene.ViewSensorData.ViewModels;
 using Syncfusion.XForms.TabView;
 using Xamarin.Forms;
-using static Core.Utility.SensorProperties;
-using static Core.Utility.Utility;
 using SharedCode.UI.Scene.EditProfile;
 
 

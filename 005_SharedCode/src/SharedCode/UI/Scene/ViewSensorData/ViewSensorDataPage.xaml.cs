@@ -3,6 +3,7 @@ using Core.Utility;
 using Core.Utility.Pages;
 using Xamarin.Forms.PlatformConfiguration;
 using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using NavigationPage = Xamarin.Forms.NavigationPage;
 using Xamarin.Essentials;
 
 namespace SharedCode.UI.Scene.ViewSensorData

@@ -1,4 +1,3 @@
-using Core.Utility.Presenters.BasePages;
 using SharedCode.UI.Models;
 using SharedCode.UI.Scene.EditProfile;
 using SharedCode.UI.Scene.ListSCMixes;

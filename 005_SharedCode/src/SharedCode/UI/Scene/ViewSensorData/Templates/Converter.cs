@@ -1,4 +1,3 @@
-using Core.Utility.BL;
 using Core.Utility.Chart;
 using Core.Utility.Services;
 using System;

@@ -1,18 +1,13 @@
 using System;
 using Syncfusion.SfChart.XForms;
 using Xamarin.Forms;
-using SharedCode.Lib.Constants;
-using SharedCode.UI.BasePages;
 using Core.Utility;
 using Core.Utility.Services;
-using Core.Utility.Vector;
 using System.Collections.ObjectModel;
 using Core.Utility.Chart;
-using Core.Utility.Chart.Hour;
 using SharedCode.UI.Scene.ViewSensorData.ViewModels;
 using Xamarin.Essentials;
-using static Core.Utility.Services.StringService;
-using GraphOrientation = Core.Utility.Models.GraphOrientation;
+using static Core.Utility.StringService;
 
 namespace SharedCode.UI.Scene.ViewSensorData.Templates
 {

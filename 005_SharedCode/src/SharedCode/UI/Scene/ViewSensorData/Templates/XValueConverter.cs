@@ -1,5 +1,6 @@
 using Core.Utility.Chart;
 using Core.Utility.Services;
+using Core.Utility;
 using System;
 using System.Collections.ObjectModel;
 using System.Globalization;
