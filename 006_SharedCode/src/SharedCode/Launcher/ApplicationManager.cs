@@ -17,9 +17,6 @@ using Core.Utility.Services;
 
 using SRInterface = Core.Utility.Services;
 using DAL = Core.DAL.APICloudServices;
-using SceneState = Core.BLE.SceneManager.SceneState;
-using SceneConfig = Core.BLE.SceneManager.SceneConfig;
-using Device = Core.BLE.PairDevice;
 
 using SharedCode.Utility.Services;
 using UDE = SharedCode.Utility.UserDialogs;

@@ -9,6 +9,7 @@ using Android.OS;
 using Android.Runtime;
 using Plugin.FirebasePushNotification;
 using Sentry;
+using User = Sentry.SentryUser;
 using Xamarin.Essentials;
 using Xamarin.Forms;
 using Xamarin.Forms.Platform.Android;
@@ -26,6 +27,7 @@ namespace SharedCode.Launcher
         {
             base.OnCreate(bundle);
             Xamarin.Essentials.Platform.Init(this, bundle);
+            ApplicationManager.SetupApplication(this, bundle);
             Forms.Init(this, bundle);
             Xamarin.FormsMaps.Init(this, bundle);
             Acr.UserDialogs.UserDialogs.Init(this);
@@ -126,7 +128,7 @@ namespace SharedCode.Launcher
                 MessagingCenter.Send<object, Core.Utility.Messages.Message>(
                     "MainActivity",
                     "message",
-                    new Core.Utility.Messages.Message { Title = Core.Utility.Services.StringService.GetLocalizedString(key: "permission_title_nearby_devices"), Text = Core.Utility.Services.StringService.GetLocalizedString(key: "permission_msg_nearby_devices"), Code = 44, Type = Core.Utility.Messages.MessageType.NotCancelConfirm, OkText = Core.Utility.Services.StringService.GetLocalizedString(key: "all_settings"), ConfirmAction = (confirmed) => {
+                    new Core.Utility.Messages.Message { Title = Core.Utility.StringService.GetLocalizedString(key: "permission_title_nearby_devices"), Text = Core.Utility.StringService.GetLocalizedString(key: "permission_msg_nearby_devices"), Code = 44, Type = Core.Utility.Messages.MessageType.NotCancelConfirm, OkText = Core.Utility.StringService.GetLocalizedString(key: "all_settings"), ConfirmAction = (confirmed) => {
                     Device.BeginInvokeOnMainThread(() =>
                     {
                         Plugin.Permissions.CrossPermissions.Current.OpenAppSettings();

@@ -71,7 +71,15 @@ namespace Core.UI.Scene.ArchivedProjects
 
         public async Task RefreshDataAsync()
         {
-            await SyncTasks.SyncCloudTaskManager.SyncProjects(true);
+            try
+            {
+                await SyncTasks.SyncCloudTaskManager.SyncProjects(true);
+            }
+            catch (Exception e)
+            {
+                // A failed sync still shows what the store holds.
+                Logger.Debug(e);
+            }
             Device.BeginInvokeOnMainThread(LoadData);
         }
 

@@ -149,7 +149,15 @@ namespace Core.UI.Scene.ListProjects
         {
             if (!AppProperties.Instance().IsLoggedOut)
             {
-                await SyncCloudTaskManager.SyncProjects(true);
+                try
+                {
+                    await SyncCloudTaskManager.SyncProjects(true);
+                }
+                catch (Exception e)
+                {
+                    // A failed sync still shows what the store holds.
+                    Logger.Debug(e);
+                }
             }
             Device.BeginInvokeOnMainThread(LoadData);
             if (Presenter != null && Presenter.ActiveTab == 1)

@@ -101,7 +101,15 @@ namespace Core.UI.Scene.ListSRMixes
 
         public async Task RefreshDataAsync()
         {
-            await SyncCloudTaskManager.SyncProjects(true);
+            try
+            {
+                await SyncCloudTaskManager.SyncProjects(true);
+            }
+            catch (Exception e)
+            {
+                // A failed sync still shows what the store holds.
+                Logger.Debug(e);
+            }
             Device.BeginInvokeOnMainThread(LoadData);
         }
         #endregion

@@ -95,7 +95,15 @@ namespace Core.UI.Scene.ListSections
         {
             if (!AppProperties.Instance().IsLoggedOut)
             {
-                await SyncCloudTaskManager.SyncProjects(true);
+                try
+                {
+                    await SyncCloudTaskManager.SyncProjects(true);
+                }
+                catch (Exception e)
+                {
+                    // A failed sync still shows what the store holds.
+                    Logger.Debug(e);
+                }
             }
             Device.BeginInvokeOnMainThread(LoadData);
         }

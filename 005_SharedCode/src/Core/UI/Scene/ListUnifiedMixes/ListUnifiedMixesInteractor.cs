@@ -106,7 +106,15 @@ namespace Core.UI.Scene.ListUnifiedMixes
         /// </summary>
         public async Task RefreshDataAsync()
         {
-            await SyncCloudTaskManager.SyncProjects(true);
+            try
+            {
+                await SyncCloudTaskManager.SyncProjects(true);
+            }
+            catch (Exception e)
+            {
+                // A failed sync still shows what the store holds.
+                Logger.Debug(e);
+            }
             try
             {
                 if (!string.IsNullOrEmpty(Account.Current.CompanyUUID))

@@ -1,11 +1,13 @@
 using Core.Utility;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
 using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.BuySensor
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class BuySensorPage : ContentPage
     {
         public BuySensorPresenter Presenter { get; private set; }

@@ -1,11 +1,13 @@
 using Core.Utility;
 using Xamarin.Forms;
-using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
 using Xamarin.Forms.PlatformConfiguration;
+using Xamarin.Forms.PlatformConfiguration.iOSSpecific;
+using Xamarin.Forms.Xaml;
 using NavigationPage = Xamarin.Forms.NavigationPage;
 
 namespace SharedCode.UI.Scene.CompanySelection
 {
+    [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class CompanySelectionPage : ContentPage
     {
         public CompanySelectionPresenter Presenter { get; private set; }

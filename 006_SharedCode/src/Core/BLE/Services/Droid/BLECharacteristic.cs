@@ -30,7 +30,7 @@ namespace Core.BLE.Services.Droid
         /// </summary>
         public override byte[] Value => nativeCharacteristic.GetValue() ?? new byte[] { };
 
-        public override DeviceCharacteristicPropertyType Properties => nativeCharacteristic.Properties;
+        public override DeviceCharacteristicPropertyType Properties => (DeviceCharacteristicPropertyType)nativeCharacteristic.Properties;
         
         public override object ToNative()
         {
