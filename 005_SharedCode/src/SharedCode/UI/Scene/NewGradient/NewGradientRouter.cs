@@ -62,11 +62,12 @@ namespace SharedCode.UI.Scene.NewGradient
             var previous = index > 0 ? stack[index - 1] : null;
 
             navigation.PushAsync(graphPage, true);
-            navigation.RemovePage(ScenePage);
+            // This page is removed last: once removed, its Navigation no longer reaches the stack.
             if (previous is DisplayGradientGraphPage && previous != stack[0])
             {
                 navigation.RemovePage(previous);
             }
+            navigation.RemovePage(ScenePage);
         }
 
         /// <summary>
