@@ -3,7 +3,9 @@ namespace Core.Utility
     /// <summary>
     /// Kind of sensor the app works with, stored as an int in AppProperties.SensorType. 0 is what
     /// an unset setting reads as, so every "not chosen yet" name is 0. SR3 sensors are tagged by
-    /// QR code (1); SmartRock 2 sensors are found over BLE only (2).
+    /// QR code (1); SmartRock 2 sensors are found over BLE (2). A fresh install stores BLEOnly
+    /// (App start, before the terms are accepted): no type is chosen yet and sensors are found by
+    /// BLE scan alone, so the sensor type choice is offered after the terms.
     /// </summary>
     public enum SensorType
     {
@@ -16,6 +18,6 @@ namespace Core.Utility
         TaggSensor = SR3,
         SR2 = SmartRock2,
         SmartRock = SmartRock2,
-        BLEOnly = SmartRock2,
+        BLEOnly = Uninitialized,
     }
 }

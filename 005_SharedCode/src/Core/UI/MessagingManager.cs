@@ -104,6 +104,11 @@ namespace Core.UI
                     message.ConfirmAction?.Invoke(true);
                     return;
 
+                case MessageType.ShowPopup:
+                    // The sender's action shows or hides its own popup on the main thread.
+                    message.ConfirmAction?.Invoke(true);
+                    return;
+
                 case MessageType.ForegroundService:
                     await ShowLoadingAsync(message);
                     return;
