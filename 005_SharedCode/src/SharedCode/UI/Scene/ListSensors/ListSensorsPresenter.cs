@@ -239,22 +239,31 @@ namespace SharedCode.UI.Scene.ListSensors
         }
 
         /// <summary>
-        /// Setting it to true asks the page to clear the selection; the page sets it back to
-        /// false, so only real changes are raised.
+        /// Setting it to true asks the page to clear the selection. Only that request is raised:
+        /// the page sets it back to false when done, silently, so the page does not clear again.
         /// </summary>
         public bool DeSelectAll
         {
             get { return _deSelectAll; }
-            set { SetProperty(ref _deSelectAll, value); }
+            set { SetRequest(ref _deSelectAll, value, nameof(DeSelectAll)); }
         }
 
         /// <summary>
-        /// Setting it to true asks the page to select every row; the page sets it back.
+        /// Setting it to true asks the page to select every row; resetting it is silent too.
         /// </summary>
         public bool IsSelectAll
         {
             get { return _isSelectAll; }
-            set { SetProperty(ref _isSelectAll, value); }
+            set { SetRequest(ref _isSelectAll, value, nameof(IsSelectAll)); }
+        }
+
+        private void SetRequest(ref bool field, bool value, string propertyName)
+        {
+            if (field == value)
+                return;
+            field = value;
+            if (value)
+                OnPropertyChanged(propertyName);
         }
 
         /// <summary>
