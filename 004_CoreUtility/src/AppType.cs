@@ -14,8 +14,12 @@ namespace Core.Utility
         SmartConcrete = 1,
         EvraVel = 2,
         Evravel = EvraVel,
-        SmartResponse = 3,
-        SmartCast = 4,
+        /// <summary>
+        /// The sync code's names for the SmartRock and SmartConcrete builds: it picks the
+        /// smartrock (SR) and smartconcrete (SC) sync and transfer paths by them.
+        /// </summary>
+        SmartResponse = SmartRock,
+        SmartCast = SmartConcrete,
         BluRock = 5,
         SmartSenor = 6,
         SmartConcreteQA = 7,

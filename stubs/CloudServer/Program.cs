@@ -501,7 +501,9 @@ app.MapPost(Api + "/" + AnyApp + "/v2/sync/response/", (HttpRequest req) => Hand
 
 app.MapPost(Api + "/smartconcrete/v2/sync/producer/", (HttpRequest req) => Handle(req, Need.Token, c => Json(Sync.Producers(c.Obj, req.Query))));
 
-// SyncTransferRequest {projects: [uuid]}: the projects move to the caller's company.
+// SyncTransferRequest {projects: [uuid]}: the projects move to the caller's company. The move is
+// their newest edit: the app marks its own copies read-only with the time the answer comes back,
+// so the move is stamped a second later for the next sync to pull the company's copy over them.
 app.MapPost(Api + "/{app:regex(^(smartrock|smartconcrete)$)}/v2/sync/transfer/", (HttpRequest req) => Handle(req, Need.User, c =>
 {
     var uuids = c.Obj["projects"]?.ToObject<List<string>>() ?? new List<string>();
@@ -510,6 +512,7 @@ app.MapPost(Api + "/{app:regex(^(smartrock|smartconcrete)$)}/v2/sync/transfer/",
     {
         project.Scope = c.Scope;
         project.Data["company_uuid"] = c.Company?.UUID;
+        project.Data["edited_at_timestamp"] = Store.Now() + 1;
         project.CreatedBy ??= c.User.UUID;
         moved++;
     }

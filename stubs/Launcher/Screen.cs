@@ -42,6 +42,9 @@ namespace Launcher
 
         public static IReadOnlyList<Target> Targets { get; private set; } = new List<Target>();
 
+        // The number of steps begun (the start, then one per command).
+        public static long Steps { get; private set; }
+
         static long Now => Environment.TickCount64;
 
         public static void Start()
@@ -55,6 +58,7 @@ namespace Launcher
         // has not changed, and then done is set.
         public static void BeginStep(ManualResetEventSlim done)
         {
+            Steps++;
             step = done;
             stepAt = seenAt = Now;
         }
@@ -360,6 +364,13 @@ namespace Launcher
             var texts = new List<string>();
             Texts(root, texts, images: false);
             if (texts.Count == 0) Texts(root, texts, images: true);
+            // A tappable area with no text or image on show is not seen: only what it holds is.
+            if (texts.Count == 0 && mark == "[tap] ")
+            {
+                foreach (var child in Children(root))
+                    Walk(child);
+                return;
+            }
             Target(mark + string.Join(" | ", texts), tap);
             var wasInItem = inItem;
             inItem = true;
@@ -513,12 +524,24 @@ namespace Launcher
             => element.GetType().GetMethods(BindingFlags.Instance | BindingFlags.Public)
                 .FirstOrDefault(m => m.Name == name && m.DeclaringType.Assembly != typeof(View).Assembly);
 
+        // A tap fires the recognizers that want one tap; a `tap` of the same view by the command
+        // right after it is a second quick tap and fires the ones that want two (a double tap).
         static Action TapAction(View view)
         {
-            var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().Where(t => t.NumberOfTapsRequired <= 1).ToList();
+            var taps = view.GestureRecognizers.OfType<TapGestureRecognizer>().ToList();
             if (taps.Count == 0) return null;
-            return () => taps.ForEach(t => t.SendTapped(view));
+            return () =>
+            {
+                var again = lastTapped.TryGetTarget(out var last) && last == view && lastTapStep == Screen.Steps - 1;
+                var count = again && taps.Any(t => t.NumberOfTapsRequired == 2) ? 2 : 1;
+                lastTapped.SetTarget(count == 1 ? view : null);
+                lastTapStep = Screen.Steps;
+                taps.Where(t => Math.Max(t.NumberOfTapsRequired, 1) == count).ToList().ForEach(t => t.SendTapped(view));
+            };
         }
+
+        static readonly WeakReference<View> lastTapped = new WeakReference<View>(null);
+        static long lastTapStep;
 
         static Action Enabled(bool enabled, Action action) => enabled ? action : null;
 

@@ -198,13 +198,15 @@ namespace Core.BLE.Models
         #region Connection
 
         /// <summary>
-        /// Called by BLEManager once the device is connected and its services are loaded. A
-        /// failing subscription is logged; the connection stays usable for downloads.
+        /// Called by BLEManager once the device is connected and its services are loaded. The
+        /// device information comes first, as the live values are decoded by model. A failing
+        /// read or subscription is logged; the connection stays usable for downloads.
         /// </summary>
         internal async Task OnConnectedAsync()
         {
             try
             {
+                await ReadDeviceInformationAsync();
                 await SubscribeCharacteristicsAsync();
             }
             catch (Exception ex)

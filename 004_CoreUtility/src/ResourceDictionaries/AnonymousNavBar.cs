@@ -3,8 +3,8 @@ using Xamarin.Forms;
 namespace Core.Utility.ResourceDictionaries
 {
     /// <summary>
-    /// Page template for screens shown before login: a bar with the page title above the page
-    /// content.
+    /// Page template for screens shown before login: a bar with the title of the page's binding
+    /// context (its presenter or view model) above the page content.
     /// </summary>
     public class AnonymousNavBar : ControlTemplate
     {
@@ -15,7 +15,7 @@ namespace Core.Utility.ResourceDictionaries
 
     /// <summary>
     /// Page template for screens of a logged-in user: like AnonymousNavBar, with a subtitle row
-    /// under the title bound to the page's Subtitle property (empty when the page has none).
+    /// under the title bound to the binding context's Subtitle (empty when it has none).
     /// </summary>
     public class LoggedInNavBar : ControlTemplate
     {
@@ -28,7 +28,7 @@ namespace Core.Utility.ResourceDictionaries
     {
         /// <summary>
         /// Title (and subtitle) bar in the theme colours, with the page content below it. The
-        /// texts bind to the templated page's Title and Subtitle.
+        /// texts bind to the Title and Subtitle of the templated page's binding context.
         /// </summary>
         internal static View Create(bool showSubTitle)
         {
@@ -38,7 +38,7 @@ namespace Core.Utility.ResourceDictionaries
                 FontSize = 18,
                 TextColor = ThemeManager.Current.NavToolBarTextColor,
             };
-            title.SetBinding(Label.TextProperty, new TemplateBinding("Title"));
+            title.SetBinding(Label.TextProperty, new TemplateBinding("BindingContext.Title"));
 
             var bar = new StackLayout
             {
@@ -54,7 +54,7 @@ namespace Core.Utility.ResourceDictionaries
                     FontSize = 13,
                     TextColor = ThemeManager.Current.NavToolBarTextColor,
                 };
-                subTitle.SetBinding(Label.TextProperty, new TemplateBinding("Subtitle"));
+                subTitle.SetBinding(Label.TextProperty, new TemplateBinding("BindingContext.Subtitle"));
                 bar.Children.Add(subTitle);
             }
 

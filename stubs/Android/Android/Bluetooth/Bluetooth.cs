@@ -1,6 +1,9 @@
 // Stand-in for Mono.Android's Android.Bluetooth: the headless device's Bluetooth LE radio. It is
-// on and works, but no device is in range yet: scans find nothing and a connection attempt fails
-// as it does on Android when the device does not answer (status 133 after the 30 s timeout).
+// on and works with the devices of ble_devices.json in the data folder (SimulatedDevices.cs): scans
+// hear the ones in range, and a GATT connection to one of them connects, discovers its services and
+// reads, writes and notifies its characteristics, each answer coming later on a binder thread as on
+// Android. A device that is not in range does not answer: the attempt fails as on Android (status 133
+// after the 30 s timeout).
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -87,7 +90,6 @@ namespace Android.Bluetooth
         static readonly Regex address = new Regex("^[0-9A-F]{2}(:[0-9A-F]{2}){5}$");
 
         readonly BluetoothLeScanner scanner = new BluetoothLeScanner();
-        readonly List<ILeScanCallback> leScans = new List<ILeScanCallback>();
 
         internal BluetoothAdapter() { }
 
@@ -126,13 +128,14 @@ namespace Android.Bluetooth
         public bool StartLeScan(UUID[] serviceUuids, ILeScanCallback callback)
         {
             if (!IsEnabled) return false;
-            lock (leScans) if (!leScans.Contains(callback)) leScans.Add(callback);
+            SimulatedRadio.Listen(callback, d => serviceUuids == null || serviceUuids.Length == 0 || serviceUuids.Any(d.Advertises),
+                (device, rssi, record) => callback.OnLeScan(device, rssi, record));
             return true;
         }
 
         public void StopLeScan(ILeScanCallback callback)
         {
-            lock (leScans) leScans.Remove(callback);
+            SimulatedRadio.Stop(callback);
         }
 
         public interface ILeScanCallback
@@ -153,8 +156,8 @@ namespace Android.Bluetooth
 
         public string Address { get; }
 
-        // Only a device that has advertised has a known name.
-        public string Name => null;
+        // The name the device advertises.
+        public string Name => SimulatedRadio.Find(Address)?.Name;
 
         public BluetoothGatt ConnectGatt(Context context, bool autoConnect, BluetoothGattCallback callback)
             => ConnectGatt(context, autoConnect, callback, BluetoothTransport.Auto);
@@ -179,8 +182,13 @@ namespace Android.Bluetooth
         const GattStatus GattError = (GattStatus)133;
 
         readonly BluetoothGattCallback callback;
-        readonly List<BluetoothGattService> services = new List<BluetoothGattService>();
+        readonly object gate = new object();
+        List<BluetoothGattService> services = new List<BluetoothGattService>();
+        readonly HashSet<BluetoothGattCharacteristic> notifying = new HashSet<BluetoothGattCharacteristic>();
+        Task answers = Task.CompletedTask;
         CancellationTokenSource attempt;
+        SimulatedDevice connected;
+        Timer notifications;
         bool closed;
 
         internal BluetoothGatt(BluetoothDevice device, BluetoothGattCallback callback)
@@ -193,11 +201,24 @@ namespace Android.Bluetooth
 
         public IList<BluetoothGattService> Services => services.ToList();
 
-        // No device answers yet, so an attempt ends in a failed, disconnected state.
+        // A device in range answers at once; otherwise the attempt ends after the timeout in a
+        // failed, disconnected state.
         internal void Connect(TimeSpan timeout)
         {
             attempt?.Cancel();
             var cts = attempt = new CancellationTokenSource();
+            var device = SimulatedRadio.Find(Device.Address);
+            if (device != null && device.InRange)
+            {
+                Answer(() =>
+                {
+                    if (cts.IsCancellationRequested) return;
+                    device.OnConnected();
+                    connected = device;
+                    callback?.OnConnectionStateChange(this, GattStatus.Success, ProfileState.Connected);
+                });
+                return;
+            }
             if (timeout == Timeout.InfiniteTimeSpan) return;
             Task.Delay(timeout, cts.Token).ContinueWith(t =>
             {
@@ -212,13 +233,18 @@ namespace Android.Bluetooth
             return true;
         }
 
-        // Stops a pending attempt; the callback hears of the disconnection.
+        // Drops the link or stops a pending attempt; the callback hears of the disconnection.
         public void Disconnect()
         {
             if (closed || attempt == null) return;
             attempt.Cancel();
             attempt = null;
-            Task.Run(() => callback?.OnConnectionStateChange(this, GattStatus.Success, ProfileState.Disconnected));
+            StopNotifications();
+            Answer(() =>
+            {
+                connected = null;
+                callback?.OnConnectionStateChange(this, GattStatus.Success, ProfileState.Disconnected);
+            });
         }
 
         public void Close()
@@ -226,22 +252,119 @@ namespace Android.Bluetooth
             closed = true;
             attempt?.Cancel();
             attempt = null;
+            connected = null;
+            StopNotifications();
         }
 
-        // Every GATT operation needs a connection, which no device gives yet.
-        public bool DiscoverServices() => false;
+        public bool DiscoverServices()
+        {
+            var device = connected;
+            if (closed || device == null) return false;
+            Answer(() =>
+            {
+                services = device.CreateServices();
+                callback?.OnServicesDiscovered(this, GattStatus.Success);
+            });
+            return true;
+        }
 
         public BluetoothGattService GetService(UUID uuid) => services.FirstOrDefault(s => Equals(s.Uuid, uuid));
 
-        public bool ReadCharacteristic(BluetoothGattCharacteristic characteristic) => false;
+        public bool ReadCharacteristic(BluetoothGattCharacteristic characteristic)
+        {
+            var device = connected;
+            if (closed || device == null || characteristic == null || !characteristic.Properties.HasFlag(GattProperty.Read)) return false;
+            Answer(() =>
+            {
+                var status = device.Read(characteristic.Uuid, out var value);
+                if (status == GattStatus.Success) characteristic.SetValue(value);
+                callback?.OnCharacteristicRead(this, characteristic, status);
+            });
+            return true;
+        }
 
-        public bool WriteCharacteristic(BluetoothGattCharacteristic characteristic) => false;
+        public bool WriteCharacteristic(BluetoothGattCharacteristic characteristic)
+        {
+            var device = connected;
+            if (closed || device == null || characteristic == null
+                || (characteristic.Properties & (GattProperty.Write | GattProperty.WriteNoResponse)) == 0) return false;
+            var value = characteristic.GetValue();
+            Answer(() => callback?.OnCharacteristicWrite(this, characteristic, device.Write(characteristic.Uuid, value)));
+            return true;
+        }
 
-        public bool WriteDescriptor(BluetoothGattDescriptor descriptor) => false;
+        // Only the phone's side: whether notifications of this characteristic reach the callback.
+        public bool SetCharacteristicNotification(BluetoothGattCharacteristic characteristic, bool enable)
+        {
+            if (closed || connected == null || characteristic == null
+                || (characteristic.Properties & (GattProperty.Notify | GattProperty.Indicate)) == 0) return false;
+            return true;
+        }
 
-        public bool SetCharacteristicNotification(BluetoothGattCharacteristic characteristic, bool enable) => false;
+        // The device's side: the client configuration descriptor turns its notifications on or off.
+        // A notifying characteristic sends its value at once and then every second.
+        public bool WriteDescriptor(BluetoothGattDescriptor descriptor)
+        {
+            var device = connected;
+            if (closed || device == null || descriptor?.Characteristic == null) return false;
+            var value = descriptor.GetValue();
+            Answer(() =>
+            {
+                var characteristic = descriptor.Characteristic;
+                var on = Equals(descriptor.Uuid, SimulatedDevice.ClientConfiguration) && value != null && value.Length > 0 && value[0] != 0;
+                lock (gate)
+                {
+                    if (on) notifying.Add(characteristic); else notifying.Remove(characteristic);
+                    if (on && notifications == null) notifications = new Timer(_ => Answer(Notify), null, 1000, 1000);
+                }
+                callback?.OnDescriptorWrite(this, descriptor, GattStatus.Success);
+                if (on) Notify();
+            });
+            return true;
+        }
 
         public bool RequestMtu(int mtu) => false;
+
+        void Notify()
+        {
+            var device = connected;
+            if (device == null) return;
+            List<BluetoothGattCharacteristic> list;
+            lock (gate) list = notifying.ToList();
+            foreach (var characteristic in list)
+            {
+                characteristic.SetValue(device.Live(characteristic.Uuid));
+                callback?.OnCharacteristicChanged(this, characteristic);
+            }
+        }
+
+        void StopNotifications()
+        {
+            lock (gate)
+            {
+                notifying.Clear();
+                notifications?.Dispose();
+                notifications = null;
+            }
+        }
+
+        // The device's answers, one after another in the order asked, after the request has
+        // returned; none after Close. An exception thrown by the app's callback ends the process,
+        // as it does on Android.
+        void Answer(Action action)
+        {
+            lock (gate)
+                answers = answers.ContinueWith(_ =>
+                {
+                    if (closed) return;
+                    try { action(); }
+                    catch (Exception e)
+                    {
+                        var error = System.Runtime.ExceptionServices.ExceptionDispatchInfo.Capture(e);
+                        new Thread(() => error.Throw()).Start();
+                    }
+                }, TaskScheduler.Default);
+        }
     }
 
     public abstract class BluetoothGattCallback : Java.Lang.Object

@@ -1,6 +1,10 @@
-// Stand-in for Mono.Android's Android.Bluetooth.LE scanner types. A scan runs until stopped; with
-// no device in range yet it reports nothing.
+// Stand-in for Mono.Android's Android.Bluetooth.LE scanner types. A scan runs until stopped and
+// reports every advertisement of the devices in range (SimulatedDevices.cs) that its filters let
+// through: a filter without a service UUID lets every device through, one with a UUID the devices
+// that advertise it.
 using System.Collections.Generic;
+using System.Diagnostics;
+using System.Linq;
 using Android.OS;
 
 namespace Android.Bluetooth.LE
@@ -31,6 +35,7 @@ namespace Android.Bluetooth.LE
     public class BluetoothLeScanner : Java.Lang.Object
     {
         readonly List<ScanCallback> scans = new List<ScanCallback>();
+        static readonly Stopwatch clock = Stopwatch.StartNew();
 
         internal BluetoothLeScanner() { }
 
@@ -47,11 +52,16 @@ namespace Android.Bluetooth.LE
                 }
                 scans.Add(callback);
             }
+            SimulatedRadio.Listen(callback,
+                d => filters == null || filters.Count == 0 || filters.Any(f => f.ServiceUuid == null || d.Advertises(f.ServiceUuid.Uuid)),
+                (device, rssi, record) => callback.OnScanResult(ScanCallbackType.AllMatches,
+                    new ScanResult(device, new ScanRecord(record), rssi, clock.Elapsed.Ticks * 100)));
         }
 
         public void StopScan(ScanCallback callback)
         {
             lock (scans) scans.Remove(callback);
+            SimulatedRadio.Stop(callback);
         }
     }
 

@@ -20,6 +20,8 @@ namespace Core.UI.Scene.About
         /// </summary>
         private static readonly string[] Environments = { "Production", "T", "D", "Local" };
 
+        private const string LocalHost = "127.0.0.1";
+
         public AboutPageDisplayLogic Presenter { get; set; }
         public AboutPageRoutingLogic Router { get; set; }
 
@@ -100,8 +102,9 @@ namespace Core.UI.Scene.About
         }
 
         /// <summary>
-        /// Stores the environment and starts the app again from the splash screen, which reads the
-        /// account and settings of that environment.
+        /// Stores the environment and starts the app again from the splash screen, which rebuilds
+        /// the cloud clients for that environment's server and reads its settings. The local
+        /// server is this device's own (127.0.0.1) until another host is stored.
         /// </summary>
         public void RestartAppWithEnvironment(string environment)
         {
@@ -110,6 +113,10 @@ namespace Core.UI.Scene.About
                 return;
             }
             AppProperties.Instance().Environment = environment;
+            if (environment == "Local" && string.IsNullOrEmpty(AppProperties.Instance().LocalApiBaseUrl))
+            {
+                AppProperties.Instance().LocalApiBaseUrl = LocalHost;
+            }
             Router?.RouteToSplashScreen();
         }
 

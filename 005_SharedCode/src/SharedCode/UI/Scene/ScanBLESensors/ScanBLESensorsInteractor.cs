@@ -221,6 +221,7 @@ namespace SharedCode.UI.Scene.ScanBLESensors
         private DisplayedBLESensor CreateRow(SmartSensorDevice device)
         {
             var sensor = FindTaggedSensor(device.MacAddress);
+            var isTagged = sensor != null;
             if (sensor == null)
             {
                 sensor = new Sensor
@@ -234,7 +235,11 @@ namespace SharedCode.UI.Scene.ScanBLESensors
             }
 
             var row = new DisplayedBLESensor { DBEntity = sensor };
-            if (string.IsNullOrEmpty(device.SensorPath))
+            if (string.IsNullOrEmpty(device.SensorName))
+            {
+                device.SensorName = row.Device?.SensorName;
+            }
+            if (isTagged && string.IsNullOrEmpty(device.SensorPath))
             {
                 device.SensorPath = row.Device?.SensorPath;
             }

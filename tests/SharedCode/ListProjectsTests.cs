@@ -1,0 +1,77 @@
+using System;
+using System.Linq;
+using Core.DAL.DBModel;
+using Core.DAL.DBServices;
+using Core.UI.Scene.ListProjects;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Tests.SharedCode
+{
+    /// <summary>
+    /// The search of the projects page: what is typed in its search bar and sent filters the
+    /// listed projects by name.
+    /// </summary>
+    public class ListProjectsTests : IClassFixture<SceneFixture>
+    {
+        // Names of this test's projects start with a word no other project has.
+        readonly string _tag = "p" + Guid.NewGuid().ToString("N").Substring(0, 8);
+        readonly Project[] _projects;
+        readonly ListProjectsPresenter _presenter;
+        readonly SearchBar _searchBar;
+
+        public ListProjectsTests()
+        {
+            SceneFixture.Start();
+            var dal = DALServiceManager.UISingleton();
+            _projects = new[] { "Bridge north", "BRIDGE south", "Dam" }.Select(name => new Project { Name = _tag + " " + name }).ToArray();
+            foreach (var project in _projects)
+            {
+                Assert.True(dal.Add(project));
+            }
+            var page = new ListProjectsPage();
+            _presenter = (ListProjectsPresenter)page.BindingContext;
+            _searchBar = page.FindByName<SearchBar>("SearchFor");
+        }
+
+        void Search(string text)
+        {
+            _searchBar.Text = text;
+            ((ISearchBarController)_searchBar).OnSearchButtonPressed();
+        }
+
+        string[] Listed()
+        {
+            return _presenter.AllItems.Select(item => item.DBEntity.UUID).ToArray();
+        }
+
+        [Fact]
+        public void SearchKeepsTheNamesHoldingTheTextInAnyCase()
+        {
+            Search("  " + _tag.ToUpperInvariant() + " bridge ");
+
+            Assert.Equal(new[] { _projects[0].UUID, _projects[1].UUID }.OrderBy(u => u), Listed().OrderBy(u => u));
+            Assert.True(_presenter.IsListVisible);
+        }
+
+        [Fact]
+        public void BlankSearchListsEveryProjectAgain()
+        {
+            Search(_tag + " Dam");
+            Assert.Equal(new[] { _projects[2].UUID }, Listed());
+
+            Search("   ");
+
+            Assert.Subset(Listed().ToHashSet(), _projects.Select(p => p.UUID).ToHashSet());
+        }
+
+        [Fact]
+        public void SearchWithoutMatchHidesTheList()
+        {
+            Search(_tag + " tunnel");
+
+            Assert.Empty(Listed());
+            Assert.False(_presenter.IsListVisible);
+        }
+    }
+}

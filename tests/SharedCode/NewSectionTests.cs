@@ -1,0 +1,75 @@
+using Core.DAL.DBModel;
+using Core.DAL.DBServices;
+using Core.UI.Views;
+using Xunit;
+
+namespace Tests.SharedCode
+{
+    /// <summary>
+    /// The section form (route "NewSection"): when its save button is enabled.
+    /// </summary>
+    public class NewSectionTests : IClassFixture<SceneFixture>
+    {
+        readonly DALServiceManager _dal;
+        readonly Project _project = new Project { Name = "Harbour" };
+
+        public NewSectionTests()
+        {
+            SceneFixture.Start();
+            _dal = DALServiceManager.UISingleton();
+            Assert.True(_dal.Add(_project));
+        }
+
+        static bool CanSave(NewSectionPage page)
+        {
+            return page.ViewModel.BottomButtonCommand.CanExecute(null);
+        }
+
+        [Fact]
+        public void ANewSectionNeedsANameThatIsNotBlank()
+        {
+            var page = new NewSectionPage(_project);
+            Assert.False(CanSave(page));
+
+            page.ViewModel.Name = "   ";
+            Assert.False(CanSave(page));
+
+            page.ViewModel.Name = "Deck";
+            Assert.True(CanSave(page));
+        }
+
+        [Fact]
+        public void AnEditedSectionNeedsAChange()
+        {
+            var section = new Section { Name = "Deck", Comment = "east" };
+            Assert.True(_dal.AddSectionToProject(section, _project));
+            var page = new NewSectionPage(section);
+            Assert.False(CanSave(page));
+
+            page.ViewModel.Comment = "west";
+            Assert.True(CanSave(page));
+        }
+
+        [Fact]
+        public void SectionsOfAnArchivedProjectCannotBeSaved()
+        {
+            Assert.True(_dal.Archive(_project));
+            var page = new NewSectionPage(_project);
+
+            page.ViewModel.Name = "Deck";
+
+            Assert.False(CanSave(page));
+        }
+
+        [Fact]
+        public void AUserWithoutTheEditRightCannotSave()
+        {
+            SceneFixture.SignInAsViewer();
+            var page = new NewSectionPage(_project);
+
+            page.ViewModel.Name = "Deck";
+
+            Assert.False(CanSave(page));
+        }
+    }
+}

@@ -1,0 +1,211 @@
+using System;
+using System.Linq;
+using System.Threading.Tasks;
+using Core.DAL.DBModel;
+using Core.DAL.DBServices;
+using Core.UI.Scene.NewThreshold;
+using Core.Utility;
+using SharedCode.UI.Scene.NewThreshold;
+using Xamarin.Forms;
+using Xunit;
+
+namespace Tests.SharedCode
+{
+    /// <summary>
+    /// The threshold form: when it may be saved, the limits a save checks (with the message each
+    /// broken limit shows) and how the chosen limits exclude each other.
+    /// </summary>
+    public class NewThresholdTests : IClassFixture<SceneFixture>, IDisposable
+    {
+        // The save button ignores a second tap within a second (MultipleTapReceiver).
+        static DateTime _lastSave = DateTime.MinValue;
+        readonly MessageLog _log = new MessageLog();
+        NewThresholdPresenter _presenter;
+
+        public NewThresholdTests()
+        {
+            SceneFixture.Start();
+        }
+
+        public void Dispose()
+        {
+            _log.Dispose();
+        }
+
+        /// <summary>
+        /// Opens the form as the thresholds page does (modal, in its own navigation page) and
+        /// shows it; a new threshold gets a name.
+        /// </summary>
+        ThresholdFormFields Open(ParameterThreshold threshold = null)
+        {
+            var page = new NewThresholdPage(new NewThresholdRouter { DataStore = new NewThresholdInteractor { Threshold = threshold } });
+            Application.Current.MainPage.Navigation.PushModalAsync(new NavigationPage(page));
+            page.SendAppearing();
+            _presenter = (NewThresholdPresenter)page.BindingContext;
+            if (threshold == null)
+            {
+                _presenter.ThresholdFormFields.Name = "Cold weather";
+            }
+            return _presenter.ThresholdFormFields;
+        }
+
+        bool CanSave => _presenter.BottomButtonCommand.CanExecute(null);
+
+        async Task<NewThresholdDataStore> Save()
+        {
+            var wait = _lastSave.AddMilliseconds(1100) - DateTime.UtcNow;
+            if (wait > TimeSpan.Zero)
+            {
+                await Task.Delay(wait);
+            }
+            Assert.True(CanSave);
+            _presenter.BottomButtonCommand.Execute(null);
+            _lastSave = DateTime.UtcNow;
+            return (NewThresholdDataStore)_presenter.Interactor;
+        }
+
+        async Task AssertRefused(int code, string text)
+        {
+            var store = await Save();
+            var message = Assert.Single(_log.Messages);
+            Assert.Equal(code, message.Code);
+            Assert.Equal(text, message.Text);
+            Assert.Null(store.CreatedThreshold);
+        }
+
+        ThresholdFormFields OpenTemperature(string minimum, string maximum)
+        {
+            var form = Open();
+            form.IsTemperatureThresholdSelected = true;
+            form.MinimumTemperature = minimum;
+            form.MaximumTemperature = maximum;
+            return form;
+        }
+
+        [Fact]
+        public void ANameIsNeededToSave()
+        {
+            var form = Open();
+            Assert.True(CanSave);
+
+            form.Name = "  ";
+
+            Assert.False(CanSave);
+        }
+
+        [Fact]
+        public async Task AtLeastOneLimitMustBeChosen()
+        {
+            Open();
+
+            await AssertRefused(15, "Please set at least one limit.");
+        }
+
+        [Fact]
+        public async Task TheMinimumTemperatureMustBeAboveMinus40()
+        {
+            OpenTemperature("-40", "30");
+
+            await AssertRefused(18, "The minimum temperature must be above -40 °C.");
+        }
+
+        [Fact]
+        public async Task TheMaximumTemperatureIsAtMost80()
+        {
+            OpenTemperature("5", "81");
+
+            await AssertRefused(19, "The maximum temperature must be at most 80 °C.");
+        }
+
+        [Fact]
+        public async Task TheMinimumTemperatureMustBeBelowTheMaximum()
+        {
+            OpenTemperature("30", "30");
+
+            await AssertRefused(20, "The maximum temperature must be greater than the minimum temperature.");
+        }
+
+        [Fact]
+        public async Task TheGradientIsAtMost80()
+        {
+            var form = Open();
+            _presenter.GradientCheckChanged.Execute(null);
+            form.GradientThreshold = "81";
+
+            await AssertRefused(43, "The gradient threshold must be at most 80 °C.");
+        }
+
+        [Fact]
+        public async Task TheStrengthIsAtMost100Mpa()
+        {
+            var form = Open();
+            _presenter.StrengthCheckChanged.Execute(null);
+            form.SpecifiedStrength = "100.6";
+            form.TargetStrength = "75";
+
+            await AssertRefused(22, "The strength limit must be between 0 and 100 MPa.");
+        }
+
+        [Fact]
+        public async Task ImperialLimitsAreStoredInCelsius()
+        {
+            AppSettingValues.SetUnit(UnitType.Imperial);
+            var form = OpenTemperature("41", "176");
+
+            var store = await Save();
+
+            Assert.Empty(_log.Messages);
+            var stored = DALServiceManager.UISingleton().GetThresholdByUUID(store.CreatedThreshold.UUID);
+            Assert.Equal(5, stored.TempLimitLower.Value, 6);
+            Assert.Equal(80, stored.TempLimitUpper.Value, 6);
+            Assert.True(stored.IsTemperatureSelected);
+            Assert.Null(stored.StrengthLimit);
+        }
+
+        [Fact]
+        public void AGradientLimitExcludesTheOthers()
+        {
+            var form = Open();
+            _presenter.TemperatureCheckChanged.Execute(null);
+            _presenter.StrengthCheckChanged.Execute(null);
+
+            _presenter.GradientCheckChanged.Execute(null);
+            Assert.False(form.IsTemperatureThresholdSelected || form.IsStrengthThresholdSelected);
+
+            _presenter.TemperatureCheckChanged.Execute(null);
+            Assert.False(form.IsGradientThresholdSelected);
+            Assert.True(form.IsTemperatureThresholdSelected);
+        }
+
+        [Fact]
+        public void AnEditedThresholdNeedsAChange()
+        {
+            var stored = new ParameterThreshold { Name = "Cold weather", TempLimitLower = 5, TempLimitUpper = 35, IsTemperatureSelected = true };
+            Assert.True(DALServiceManager.UISingleton().Add(stored));
+            var form = Open(stored);
+            Assert.Equal("35", form.MaximumTemperature);
+            Assert.False(CanSave);
+
+            form.MaximumTemperature = "30";
+
+            Assert.True(CanSave);
+        }
+
+        [Fact]
+        public void ADemoThresholdIsOnlyForViewing()
+        {
+            var demo = new ParameterThreshold { Name = "Demo limits", TempLimitLower = 5, TempLimitUpper = 35, IsTemperatureSelected = true, IsDemo = true };
+            Assert.True(DALServiceManager.UISingleton().Add(demo));
+            ThresholdFormFields form = null;
+
+            var shown = SceneFixture.DialogsDuring(() => form = Open(demo));
+            _presenter.StrengthCheckChanged.Execute(null);
+            form.Name = "Renamed";
+
+            Assert.Contains("The project \"Demo limits\" is shared with you for viewing only.", shown);
+            Assert.False(form.IsEditable);
+            Assert.False(form.IsStrengthThresholdSelected);
+            Assert.False(CanSave);
+        }
+    }
+}
