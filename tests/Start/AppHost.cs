@@ -41,49 +41,53 @@ namespace Tests.Start
 
         public AppHost(bool termsAccepted, SensorType sensorType)
         {
-            // Forms registers the [assembly: Dependency] types of the assemblies loaded at its Init,
-            // and the launcher loads the head's assembly before; here it may have come later.
-            var register = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 1);
-            foreach (var dependency in typeof(MainActivity).Assembly.GetCustomAttributesData().Where(a => a.AttributeType == typeof(DependencyAttribute)))
-            {
-                register.MakeGenericMethod((Type)dependency.ConstructorArguments[0].Value).Invoke(null, null);
-            }
-            _servicesBefore = new Dictionary<Type, object>(Services);
-            foreach (var service in _headServices ?? new Dictionary<Type, object> { [typeof(ILocalStorage)] = new LocalStorage() })
-            {
-                Services[service.Key] = service.Value;
-            }
-            // What the install's settings say when the app starts.
-            GlobalValues.App = AppType.SmartRock;
-            AppProperties.Instance().Environment = "Production";
-            AppProperties.Instance().IsTermAndConditionAccepted = termsAccepted;
-            AppProperties.Instance().SensorType = (int)sensorType;
-            AppProperties.Instance().IsLoggedOut = false;
-            AppProperties.Instance().IsLoginShow = false;
-            Account.Current.CopyFrom(new Account(AccountType.Anonymous));
-
             using (var ready = new ManualResetEventSlim())
             {
                 _thread = new Thread(() =>
                 {
-                    Looper.PrepareMainLooper();
-                    _main = new Handler(Looper.MainLooper);
-                    ready.Set();
                     try
                     {
+                        Looper.PrepareMainLooper();
+                        _main = new Handler(Looper.MainLooper);
+                        ready.Set();
                         Looper.Loop();
                     }
                     catch (Exception e)
                     {
                         _crash = e;
+                        ready.Set();
                     }
                 }) { IsBackground = true, Name = "main" };
                 _thread.Start();
                 ready.Wait();
             }
-            // What the home screen's icon sends.
-            Started(app => app.Run(() => Android.App.Application.Context.StartActivity(new Intent(Intent.ActionMain)
-                .AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask))));
+            Assert.True(_main != null, "no main looper: " + _crash?.Message);
+            _servicesBefore = new Dictionary<Type, object>(Services);
+            Started(app =>
+            {
+                // Forms registers the [assembly: Dependency] types of the assemblies loaded at its
+                // Init, and the launcher loads the head's assembly before; here it may come later.
+                var register = typeof(DependencyService).GetMethods().Single(m => m.Name == nameof(DependencyService.Register) && m.GetGenericArguments().Length == 1);
+                foreach (var dependency in typeof(MainActivity).Assembly.GetCustomAttributesData().Where(a => a.AttributeType == typeof(DependencyAttribute)))
+                {
+                    register.MakeGenericMethod((Type)dependency.ConstructorArguments[0].Value).Invoke(null, null);
+                }
+                foreach (var service in _headServices ?? new Dictionary<Type, object> { [typeof(ILocalStorage)] = new LocalStorage() })
+                {
+                    Services[service.Key] = service.Value;
+                }
+                // What the install's settings say when the app starts.
+                GlobalValues.App = AppType.SmartRock;
+                AppProperties.Instance().Environment = "Production";
+                AppProperties.Instance().IsTermAndConditionAccepted = termsAccepted;
+                AppProperties.Instance().SensorType = (int)sensorType;
+                AppProperties.Instance().IsLoggedOut = false;
+                AppProperties.Instance().IsLoginShow = false;
+                Account.Current.CopyFrom(new Account(AccountType.Anonymous));
+                // What the home screen's icon sends.
+                Run(() => Android.App.Application.Context.StartActivity(new Intent(Intent.ActionMain)
+                    .AddCategory(Intent.CategoryLauncher).AddFlags(ActivityFlags.NewTask)));
+            });
         }
 
         /// <summary>

@@ -124,7 +124,7 @@ namespace Tests.Start
                 var shown = app.Run(() =>
                 {
                     var push = navigation.NavigateAsync(key, args());
-                    if (push.IsFaulted) return push.Exception.GetBaseException().ToString();
+                    if (push.IsFaulted) return push.Exception.InnerException.GetBaseException().ToString();
                     var top = ((NavigationPage)navigation.GetCurrentPage()).CurrentPage;
                     opened[key] = top;
                     return top.GetType() == type ? null : key + " shows " + top.GetType().Name;

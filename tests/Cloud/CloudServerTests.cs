@@ -1,0 +1,155 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Threading;
+using System.Threading.Tasks;
+using Core.Authentication.CloudAuthenticationServices;
+using Core.Authentication.Model;
+using Core.Authentication.Services;
+using Core.DAL.APICloudServices;
+using Core.DAL.DBModel;
+using Core.DAL.DBServices;
+using Core.UI.SyncTasks;
+using Core.Utility;
+using Core.Utility.Exceptions;
+using Core.Utility.Properties;
+using Core.Utility.Services;
+using SharedCode.Utility.Services;
+using Xunit;
+
+namespace Tests.Cloud
+{
+    /// <summary>
+    /// The cloud server stand-in (stubs/CloudServer, built beside the tests) as a process of its own
+    /// on a free port, with its seed users and a state file of its own.
+    /// </summary>
+    public sealed class CloudServerProcess : IDisposable
+    {
+        readonly Process _process;
+        readonly string _folder = Path.Combine(Path.GetTempPath(), "apptests-cloud-" + Guid.NewGuid().ToString("N"));
+
+        public string Url { get; }
+
+        public CloudServerProcess()
+        {
+            // tests/bin/CONFIG/TFM/ → stubs/CloudServer/bin/CONFIG/TFM/CloudServer.dll
+            var output = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+            var root = output.Parent.Parent.Parent.Parent.FullName;
+            var dll = Path.Combine(root, "stubs", "CloudServer", "bin", output.Parent.Name, output.Name, "CloudServer.dll");
+            Assert.True(File.Exists(dll), "build stubs/CloudServer first: " + dll + " is missing");
+
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            var port = ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Url = "http://127.0.0.1:" + port + "/";
+
+            Directory.CreateDirectory(_folder);
+            var start = new ProcessStartInfo("dotnet") { RedirectStandardOutput = true, RedirectStandardError = true };
+            foreach (var arg in new[] { dll, "--urls", Url.TrimEnd('/'), "--data", Path.Combine(_folder, "state.json") })
+            {
+                start.ArgumentList.Add(arg);
+            }
+            _process = Process.Start(start);
+            _process.OutputDataReceived += (s, e) => { };
+            _process.ErrorDataReceived += (s, e) => { };
+            _process.BeginOutputReadLine();
+            _process.BeginErrorReadLine();
+
+            for (var waited = 0; ; waited += 100)
+            {
+                try
+                {
+                    using (new TcpClient("127.0.0.1", port))
+                    {
+                        break;
+                    }
+                }
+                catch (SocketException) when (waited < 30000 && !_process.HasExited)
+                {
+                    Thread.Sleep(100);
+                }
+            }
+        }
+
+        public void Dispose()
+        {
+            if (!_process.HasExited)
+            {
+                _process.Kill(true);
+                _process.WaitForExit();
+            }
+            _process.Dispose();
+            Directory.Delete(_folder, true);
+        }
+    }
+
+    /// <summary>
+    /// The log-in and sync jobs through the app's own classes (its login task, its cloud manager,
+    /// its HTTP handler and its DAL) against the server stand-in, reached as the app reaches any
+    /// server of its "Dynamic" environment.
+    /// </summary>
+    public class CloudServerTests : IClassFixture<CloudServerProcess>
+    {
+        public CloudServerTests(CloudServerProcess server)
+        {
+            TestSetup.Services();
+            AppProperties.Instance().Environment = "Dynamic";
+            AppProperties.Instance().DynamicApiBaseUrl = server.Url;
+            GlobalValues.IsMockup = false;
+            GlobalValues.App = AppType.SmartRock;
+            Encryptor.FuncMD5Encrypt = new EncryptionDelegator().MD5Encrypt;
+            ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(new HttpMessageHandlerFactory());
+            ServiceLocator.RegisterService<ICloudAuthenticationServiceManager>(CloudServiceManager.Current);
+            CloudServiceManager.Current.LogoutEverythingAsync();
+            CloudServiceManager.Current.UpdateHttpClientServices();
+        }
+
+        static async Task<Account> LogIn(string userName, string password)
+        {
+            return await LoginTaskManager.Login(new Account(AccountType.Extended) { UserName = userName, Password = password }, false) as Account;
+        }
+
+        [Fact]
+        public async Task RightPasswordLogsInToTheCompanyAndAWrongOneIsRefused()
+        {
+            await Assert.ThrowsAsync<InvalidTokenException>(() => LogIn("alice", "wrong"));
+            Assert.True(Account.Current.IsAnonymous);
+
+            var account = await LogIn("alice@example.com", "alice-pass");
+
+            Assert.Same(Account.Current, account);
+            Assert.True(account.SmartRockLoggedIn);
+            Assert.Equal("Alice", account.FirstName);
+            Assert.Equal("Demo Construction", account.CompanyName);
+            Assert.Equal("owner", account.Role);
+            Assert.True(account.EditGranted);
+        }
+
+        [Fact]
+        public async Task ProjectPushedFromOneStoreIsPulledIntoAFreshStoreOfTheSameUser()
+        {
+            // Two stores, as on two phones: the app keeps one per environment file.
+            var first = new DALServiceManager("T");
+            var second = new DALServiceManager("D");
+            await LogIn("bob", "bob-pass");
+            var project = new Project { Name = "Pier " + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            Assert.True(first.Add(project));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(first));
+
+            CloudServiceManager.Current.LogoutEverythingAsync();
+            Assert.Null(second.GetProjectByUUID(project.UUID));
+            await LogIn("bob", "bob-pass");
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(second));
+
+            var pulled = second.GetProjectByUUID(project.UUID);
+            Assert.NotNull(pulled);
+            Assert.Equal(project.Name, pulled.Name);
+            Assert.Equal(Account.Current.CompanyUUID, pulled.CompanyUUID);
+            Assert.Equal(project.EditedAt, pulled.EditedAt);
+        }
+    }
+}
