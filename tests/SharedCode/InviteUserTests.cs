@@ -3,6 +3,7 @@ using System.Net;
 using System.Threading.Tasks;
 using Core.DAL.DBModel;
 using SharedCode.UI.Scene.InviteUser;
+using SharedCode.UI.Scene.RoleDefinitions;
 using Xunit;
 
 namespace Tests.SharedCode
@@ -16,6 +17,7 @@ namespace Tests.SharedCode
         const string InvitePath = "/backend/api/platform/invite-user/";
         readonly FakeCloud _cloud = new FakeCloud();
         readonly Project _project = new Project { Name = "Harbour" };
+        InviteUserPage _page;
         InviteUserPresenter _presenter;
 
         public InviteUserTests()
@@ -29,7 +31,7 @@ namespace Tests.SharedCode
         /// </summary>
         async Task Open()
         {
-            var page = new InviteUserPage(new InviteUserRouter { DataStore = new InviteUserInteractor { Project = _project, NavigatedFrom = "ManageUsers" } });
+            var page = _page = new InviteUserPage(new InviteUserRouter { DataStore = new InviteUserInteractor { Project = _project, NavigatedFrom = "ManageUsers" } });
             _presenter = page.Presenter;
             page.SendAppearing();
             await SceneFixture.Until(() => _cloud.Requests.Any(r => r.Path.EndsWith("/get-roles/")));
@@ -81,6 +83,25 @@ namespace Tests.SharedCode
 
             _presenter.FormFields.RoleSelected = "admin";
 
+            Assert.True(CanSend);
+        }
+
+        /// <summary>
+        /// The role is picked in the role list, which covers the form: back on the form, it can be sent.
+        /// </summary>
+        [Fact]
+        public async Task ARolePickedInTheRoleListEnablesSending()
+        {
+            await Open();
+            await LeaveEmailField("ann@site.test", "\"0\"");
+
+            _presenter.Interactor.PickRole();
+            _page.SendDisappearing();
+            var roles = Assert.IsType<RoleDefinitionsPage>(_page.Navigation.NavigationStack.Last());
+            roles.Presenter.RoleSelectedCommand.Execute(new RoleDefinitionsFields { RoleName = "member" });
+            _page.SendAppearing();
+
+            Assert.Equal("member", _presenter.FormFields.RoleSelected);
             Assert.True(CanSend);
         }
 

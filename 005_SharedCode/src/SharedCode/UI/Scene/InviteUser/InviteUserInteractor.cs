@@ -288,12 +288,17 @@ namespace SharedCode.UI.Scene.InviteUser
 
         #region IDetailInteractor
 
+        /// <summary>
+        /// The role and project pickers change the form while this page is hidden and unwatched,
+        /// so the button is checked again when watching resumes.
+        /// </summary>
         public void WatchFormUpdate()
         {
             if (Presenter?.FormFields != null)
             {
                 Presenter.FormFields.PropertyChanged -= CheckAbleToSave;
                 Presenter.FormFields.PropertyChanged += CheckAbleToSave;
+                Presenter.SetButtomButtonEnable(ValidateFields());
             }
         }
 
