@@ -16,7 +16,7 @@ namespace Launcher
 {
     static class Commands
     {
-        const string Help = "commands: tap N | type N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | boot | sleep | resume | quit";
+        const string Help = "commands: tap N | hold N | type N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | boot | sleep | resume | quit";
 
         static Handler main;
 
@@ -60,6 +60,8 @@ namespace Launcher
             {
                 case "tap":
                     return Act(ref line, t => t.Tap, "tap", (t, _) => t.Tap());
+                case "hold":
+                    return Act(ref line, t => t.Hold, "hold", (t, _) => t.Hold());
                 case "type":
                     return Act(ref line, t => t.Type, "type into", (t, text) => t.Type(text));
                 case "pick":

@@ -26,6 +26,7 @@ namespace Launcher
         public Action Tap;
         public Action<string> Type;
         public Action<string> Pick;
+        public Action Hold;
     }
 
     static class Screen
@@ -323,7 +324,7 @@ namespace Launcher
             StandIn(element);
         }
 
-        // Views of the control stand-ins, known by their host hooks (SfListView.TapItem,
+        // Views of the control stand-ins, known by their host hooks (SfListView.TapItem/HoldItem,
         // SfPullToRefresh.Pull, SfChart.TapLegendItem, Map.Click, SfPopupLayout.TapOutside), and
         // layouts with BindableLayout items; other views show their children.
         void StandIn(Element element)
@@ -347,7 +348,15 @@ namespace Launcher
             foreach (var child in Children(element))
             {
                 if (tapItem != null && child is View itemView && child.GetType().GetProperty("ItemData") != null)
+                {
                     Item(itemView, "[item] ", TapAction(itemView) ?? (() => tapItem.Invoke(element, new[] { itemView.BindingContext })));
+                    // A long press on the same row.
+                    if (Hook(element, "HoldItem") is MethodInfo holdItem && Targets.Count > 0)
+                    {
+                        var context = itemView.BindingContext;
+                        Targets[Targets.Count - 1].Hold = () => holdItem.Invoke(element, new[] { context });
+                    }
+                }
                 else if (bindableItems && child is View bound && bound.IsVisible)
                     Item(bound, "[item] ", Enabled(bound.IsEnabled, TapAction(bound)));
                 else
