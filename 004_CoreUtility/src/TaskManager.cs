@@ -38,8 +38,8 @@ namespace Core.Utility
 
         /// <summary>
         /// Runs local work (Bluetooth, database, calculations) on a background thread. A time limit
-        /// of 0 or less means no limit. A failure gives null, an IException failure gives the
-        /// exception.
+        /// of 0 or less means no limit; a time limit reached gives false. A failure gives null, an
+        /// IException failure gives the exception.
         /// </summary>
         public static Task<object> StartBackgroundTask(Func<CancellationToken?, Task<object>> task, string loadingText = null, long timeOutLimitSecond = 0)
         {
@@ -77,7 +77,10 @@ namespace Core.Utility
                     if (await Task.WhenAny(work, limit) != work)
                     {
                         ObserveLateFailure(work);
-                        return OnFailure(new TimeoutException("The task did not finish in " + timeOutLimitSecond + " s."), isNetworkTask);
+                        var timedOut = OnFailure(new TimeoutException("The task did not finish in " + timeOutLimitSecond + " s."), isNetworkTask);
+                        // The timed local tasks (Bluetooth downloads and scans) answer whether
+                        // they succeeded, so a time limit reached answers false.
+                        return isNetworkTask ? timedOut : false;
                     }
                 }
 

@@ -67,7 +67,7 @@ namespace Tests.CoreDAL
         static DALTests()
         {
             // DBResourceManager makes its Realm configurations once per process, in the data
-            // folder of that moment.
+            // folder of that moment (here, unless another test class has opened a store before).
             Directory.CreateDirectory(RealmFolder);
             System.Environment.SetEnvironmentVariable("APP_DATA_DIR", RealmFolder);
             RuntimeHelpers.RunClassConstructor(typeof(DBResourceManager).TypeHandle);
@@ -107,8 +107,9 @@ namespace Tests.CoreDAL
             var (project, section, sensors) = AddProjectWithSensors("AA:00:00:00:00:01");
 
             // A restart opens the file afresh: the stand-in keeps one store per path and process,
-            // so the file is opened again under a new path.
-            Assert.StartsWith(RealmFolder, _dal.realm.Config.DatabasePath);
+            // so the file is opened again under a new path. The file is in the data folder of the
+            // first test class that opened a store, which need not be this one's.
+            Assert.True(File.Exists(_dal.realm.Config.DatabasePath));
             var copy = Path.Combine(TestSetup.DataFolder, "restarted.realm");
             File.Copy(_dal.realm.Config.DatabasePath, copy);
             var reopened = Realm.GetInstance(new RealmConfiguration(copy));
