@@ -93,9 +93,9 @@ namespace CloudServer
         #region sync/request
 
         /// <summary>
-        /// SyncRequest → SyncRequestResult. A project the app names is compared whatever its
-        /// company (naming a UUID is how shared projects are fetched); the caller's other projects,
-        /// thresholds and mixes come as PULL.
+        /// SyncRequest → SyncRequestResult. A project the app names is compared when it is in the
+        /// caller's scope, else sent as a read-only copy (naming a UUID is how shared projects are
+        /// fetched); the caller's other projects, thresholds and mixes come as PULL.
         /// </summary>
         public static JObject Request(Call c, JObject body)
         {
@@ -115,7 +115,7 @@ namespace CloudServer
                     }
                     continue;
                 }
-                projects.Add(WithUsers(Project(asked, held.Data), held));
+                projects.Add(held.Scope == c.Scope ? WithUsers(Project(asked, held.Data), held) : ReadOnlyCopy(c, held));
             }
             foreach (var held in Store.S.Projects.Where(p => !named.Contains(p.UUID) && !p.IsDeleted && c.Sees(p)))
             {
@@ -141,6 +141,18 @@ namespace CloudServer
             {
                 answer["platform_users"] = new JArray(Store.S.Memberships.Where(m => Store.MemberSees(m, held)).Select(m => m.UserUUID));
             }
+            return answer;
+        }
+
+        /// <summary>
+        /// A project named from outside its scope (a shared one) comes whole as PULL, read-only and
+        /// in the caller's company (none for a device or a user without one), so nothing is pushed to it.
+        /// </summary>
+        static JObject ReadOnlyCopy(Call c, Record held)
+        {
+            var answer = Pull(held.Data);
+            answer["company_uuid"] = c.Company?.UUID;
+            answer["is_readonly"] = true;
             return answer;
         }
 

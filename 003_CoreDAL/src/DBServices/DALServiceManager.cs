@@ -545,8 +545,8 @@ namespace Core.DAL.DBServices
         }
 
         /// <summary>
-        /// Update(project, false) opens the write, so the flag and timestamp are stored together on
-        /// commit.
+        /// Update(project, false) opens the write, so the flag and timestamps are stored together on
+        /// commit; the EditedAt stamp lets the sync see the change.
         /// </summary>
         public bool Archive(Project project)
         {
@@ -554,6 +554,7 @@ namespace Core.DAL.DBServices
 
             project.IsArchived = true;
             project.ArchivedAt = DateTimeTool.GetUTCDateTimeStampInSecond();
+            project.EditedAt = project.ArchivedAt;
 
             return CommitTransaction();
         }
@@ -567,6 +568,7 @@ namespace Core.DAL.DBServices
             Update(project, false);
 
             project.IsArchived = false;
+            project.EditedAt = DateTimeTool.GetUTCDateTimeStampInSecond();
 
             return CommitTransaction();
         }

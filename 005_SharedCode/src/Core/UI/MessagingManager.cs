@@ -110,6 +110,7 @@ namespace Core.UI
                     return;
 
                 case MessageType.ForegroundService:
+                case MessageType.MigrationData:
                     await ShowLoadingAsync(message);
                     return;
 

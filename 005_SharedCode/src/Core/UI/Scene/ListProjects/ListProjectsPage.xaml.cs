@@ -36,6 +36,16 @@ namespace Core.UI.Scene.ListProjects
             InitializeComponent();
             SetUp();
             BindingContext = ContextPresenter;
+
+            // As the projects list did before it: anonymous accounts get the demo data, then the
+            // V1 to V2 database migration runs when its flag is set.
+            if (Authentication.Model.Account.Current.IsAnonymous)
+            {
+                SyncTasks.ImportTaskManager.ImportDemoData();
+                SyncTasks.ImportTaskManager.FixImportedDemoData();
+            }
+
+            SyncTasks.DBMigrationTaskManager.MigrateDBV1ToV2(this);
             NavigationPage.SetHasNavigationBar(this, false);
 
             if (Device.RuntimePlatform == Device.iOS)
