@@ -151,5 +151,46 @@ namespace Tests.Cloud
             Assert.Equal(Account.Current.CompanyUUID, pulled.CompanyUUID);
             Assert.Equal(project.EditedAt, pulled.EditedAt);
         }
+
+        [Fact]
+        public async Task ArchiveSyncedFromOnePhoneStaysArchivedThereAndReachesAnother()
+        {
+            var first = new DALServiceManager("T");
+            var second = new DALServiceManager("D");
+            await LogIn("alice", "alice-pass");
+            var project = new Project { Name = "Tower " + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            Assert.True(first.Add(project));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(first));
+
+            // Edit times are in seconds: the archive comes a second after the synced creation.
+            await Task.Delay(1100);
+            Assert.True(first.Archive(project));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(first));
+            Assert.True(first.GetProjectByUUID(project.UUID).IsArchived);
+
+            CloudServiceManager.Current.LogoutEverythingAsync();
+            await LogIn("bob", "bob-pass");
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(second));
+            Assert.True(second.GetProjectByUUID(project.UUID).IsArchived);
+        }
+
+        [Fact]
+        public async Task SharedProjectImportedByAGuestIsListedReadOnlyAndStaysSoAfterASync()
+        {
+            await LogIn("alice", "alice-pass");
+            var owner = new DALServiceManager("T");
+            var project = new Project { Name = "Bridge " + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            Assert.True(owner.Add(project));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(owner));
+
+            CloudServiceManager.Current.LogoutEverythingAsync();
+            Assert.True(Account.Current.IsAnonymous);
+            Assert.True(await CloudServiceManager.Current.SyncWithProjectUUIDAsync(project.UUID));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync());
+
+            var listed = new DALServiceManager().GetActiveProjects().Single(p => p.UUID == project.UUID);
+            Assert.True(listed.IsReadOnly);
+            Assert.True(string.IsNullOrEmpty(listed.CompanyUUID));
+        }
     }
 }
