@@ -1,10 +1,11 @@
 // The host's input: one command a line from stdin (typed, or a piped file), read on a background
 // thread and run on the main loop; the next line is read once the screen has settled, and at the
 // end of the input the launcher quits. Commands do what a finger does to the last printed screen
-// (tap, type, pick, back, answer) and what the system delivers (a link, a push notification,
-// BOOT_COMPLETED, going to the background and coming back).
+// (tap, type, pick, back, answer) and what the system delivers (a link, a push notification and a
+// tap on the last one posted, BOOT_COMPLETED, going to the background and coming back).
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Text;
 using System.Threading;
 using Android.App;
@@ -16,7 +17,7 @@ namespace Launcher
 {
     static class Commands
     {
-        const string Help = "commands: tap N | hold N | type N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | boot | sleep | resume | quit";
+        const string Help = "commands: tap N | hold N | type N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | notification | boot | sleep | resume | quit";
 
         static Handler main;
 
@@ -84,6 +85,18 @@ namespace Launcher
                     if (data == null) break;
                     // The push service hands the message over on a thread of its own.
                     new Thread(() => ((FirebasePushNotificationImplementation)CrossFirebasePushNotification.Current).ReceiveNotification(data)) { Name = "push" }.Start();
+                    return true;
+                case "notification":
+                    // A tap on the last posted notification: it goes (auto-cancel) and its intent is sent.
+                    var manager = (NotificationManager)Application.Context.GetSystemService(Context.NotificationService);
+                    var last = manager.GetActiveNotifications().LastOrDefault();
+                    if (last == null)
+                    {
+                        Console.WriteLine("no notification is posted");
+                        return false;
+                    }
+                    if (last.Notification.Flags.HasFlag(NotificationFlags.AutoCancel)) manager.Cancel(last.Id);
+                    last.Notification.ContentIntent?.Send();
                     return true;
                 case "boot":
                     Application.Context.SendBroadcast(new Intent(Intent.ActionBootCompleted));

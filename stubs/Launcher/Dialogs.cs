@@ -1,7 +1,8 @@
 // The dialogs on show, as the screen lists them and `answer` and `back` reach them: Forms' own
 // alerts, action sheets and prompts (the MessagingCenter messages that Forms 5's Android platform
-// turns into dialogs), the Acr.UserDialogs stand-in's open dialogs, and the Android dialogs that
-// ActivityThread keeps. The one shown last is on top.
+// turns into dialogs), the Acr.UserDialogs stand-in's open dialogs, the Android dialogs that
+// ActivityThread keeps, and the camera or photo picker's request (answered with an image file's
+// path). The one shown last is on top.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -31,6 +32,7 @@ namespace Launcher
 
         static readonly PropertyInfo cancelable = typeof(Dialog).GetProperty("Cancelable", BindingFlags.Instance | BindingFlags.NonPublic);
         static readonly object subscriber = new object();
+        static readonly object photo = new object();
         static readonly List<Shown> forms = new List<Shown>();
         static readonly Dictionary<object, long> order = new Dictionary<object, long>(ReferenceEqualityComparer.Instance);
         static long next;
@@ -100,11 +102,25 @@ namespace Launcher
                 all.Add(new Shown { Key = dialog, Text = dialog.ToString(), Toast = dialog.Kind == "toast", Answer = dialog.Answer });
             foreach (var dialog in ActivityThread.ShowingDialogs)
                 all.Add(Android(dialog));
+            if (Xamarin.Essentials.MediaPicker.Request != null)
+                all.Add(new Shown
+                {
+                    Key = photo,
+                    Text = "[" + Xamarin.Essentials.MediaPicker.Request + "]  -- answer with an image file's path, or \"cancel\"",
+                    Answer = s => s.Equals("cancel", StringComparison.OrdinalIgnoreCase) ? Cancelled() : Xamarin.Essentials.MediaPicker.Answer(s),
+                    Back = Xamarin.Essentials.MediaPicker.Cancel,
+                });
             foreach (var shown in all)
                 if (!order.ContainsKey(shown.Key)) order[shown.Key] = next++;
             foreach (var gone in order.Keys.Where(k => all.All(s => s.Key != k)).ToList())
                 order.Remove(gone);
             return all.OrderBy(s => order[s.Key]).ToList();
+        }
+
+        static bool Cancelled()
+        {
+            Xamarin.Essentials.MediaPicker.Cancel();
+            return true;
         }
 
         static Shown Top => Open().LastOrDefault(s => !s.Toast);

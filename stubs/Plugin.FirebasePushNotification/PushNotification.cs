@@ -104,7 +104,24 @@ namespace Plugin.FirebasePushNotification
 
         public IPushNotificationHandler NotificationHandler { get; set; }
 
-        public event EventHandler<FirebasePushNotificationTokenEventArgs> OnTokenRefresh;
+        EventHandler<FirebasePushNotificationTokenEventArgs> onTokenRefresh;
+
+        /// <summary>
+        /// A handler that subscribes once the token is known is given it afterwards, as the push
+        /// service reports the current token to its listener after registration.
+        /// </summary>
+        public event EventHandler<FirebasePushNotificationTokenEventArgs> OnTokenRefresh
+        {
+            add
+            {
+                onTokenRefresh += value;
+                if (!string.IsNullOrEmpty(Token))
+                {
+                    Report(value);
+                }
+            }
+            remove => onTokenRefresh -= value;
+        }
 
         public event EventHandler<FirebasePushNotificationDataEventArgs> OnNotificationReceived;
 
@@ -114,8 +131,7 @@ namespace Plugin.FirebasePushNotification
 
         /// <summary>
         /// Loads the device token kept in the data folder. On the first registration a new token is
-        /// made and kept, and OnTokenRefresh is raised afterwards (on the caller's main loop when it
-        /// has one), as the push service reports a new token some time after registering.
+        /// made and kept, and the handlers subscribed by then are given it afterwards.
         /// </summary>
         public void RegisterForPushNotifications()
         {
@@ -128,16 +144,22 @@ namespace Plugin.FirebasePushNotification
 
             Token = Convert.ToBase64String(RandomNumberGenerator.GetBytes(32)).TrimEnd('=').Replace('+', '-').Replace('/', '_');
             DataFiles.Set(FileName, KeyToken, Token);
+            Report(onTokenRefresh);
+        }
 
+        // Raises handlers with the current token some time later (on the caller's main loop when
+        // it has one), as the push service reports a token.
+        void Report(EventHandler<FirebasePushNotificationTokenEventArgs> handlers)
+        {
             var args = new FirebasePushNotificationTokenEventArgs(Token);
             var context = SynchronizationContext.Current;
             if (context != null)
             {
-                context.Post(_ => OnTokenRefresh?.Invoke(this, args), null);
+                context.Post(_ => handlers?.Invoke(this, args), null);
             }
             else
             {
-                Task.Run(() => OnTokenRefresh?.Invoke(this, args));
+                Task.Run(() => handlers?.Invoke(this, args));
             }
         }
 

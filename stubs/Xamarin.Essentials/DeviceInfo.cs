@@ -1,6 +1,7 @@
 // Stand-in for the Xamarin.Essentials package: DeviceInfo, DevicePlatform and DeviceIdiom. The host
-// plays the app's Android phone, so the platform is Android and the idiom Phone; model and version
-// are read from this machine.
+// plays the app's Android phone, so the platform is Android and the idiom Phone; the model is the one
+// set in the data folder's device.json ({"model": "..."}), else this machine's; the version is this
+// machine's.
 using System;
 using System.IO;
 
@@ -9,12 +10,19 @@ namespace Xamarin.Essentials
     public static class DeviceInfo
     {
         /// <summary>
-        /// The machine's product name when the firmware gives one, else its host name.
+        /// The model set in device.json, else the machine's product name when the firmware gives
+        /// one, else its host name.
         /// </summary>
         public static string Model
         {
             get
             {
+                var phone = DataFiles.Get("device.json", "model");
+                if (!string.IsNullOrEmpty(phone))
+                {
+                    return phone;
+                }
+
                 const string productName = "/sys/devices/virtual/dmi/id/product_name";
                 try
                 {

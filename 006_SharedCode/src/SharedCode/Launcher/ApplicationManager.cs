@@ -251,6 +251,16 @@ namespace SharedCode.Launcher
             // Shared code calls these delegates, so they have to be assigned before any image or
             // hashing call.
             Encryptor.FuncMD5Encrypt = new EncryptionDelegator().MD5Encrypt;
+
+            // Photos come from the camera app or the photo picker; null when the user cancels.
+            Core.Utility.Custom.ImagePicker.ImagePicker.FuncTakePhoto = () => OpenPhotoAsync(Xamarin.Essentials.MediaPicker.CapturePhotoAsync());
+            Core.Utility.Custom.ImagePicker.ImagePicker.FuncPickPhoto = () => OpenPhotoAsync(Xamarin.Essentials.MediaPicker.PickPhotoAsync());
+        }
+
+        private static async System.Threading.Tasks.Task<System.IO.Stream> OpenPhotoAsync(System.Threading.Tasks.Task<Xamarin.Essentials.FileResult> photo)
+        {
+            var file = await photo;
+            return file == null ? null : await file.OpenReadAsync();
         }
 
         private static void ServicesSetup()

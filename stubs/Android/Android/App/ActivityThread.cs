@@ -205,7 +205,7 @@ namespace Android.App
             return true;
         }
 
-        static Type ResolveActivity(Intent intent)
+        internal static Type ResolveActivity(Intent intent)
         {
             if (intent.Component != null) return ComponentType(intent.Component, typeof(Activity));
             foreach (var type in AppTypes(typeof(Activity)))

@@ -47,13 +47,15 @@ namespace Android.Content.PM
         // The headless device has a Bluetooth LE radio (its devices are simulated).
         public bool HasSystemFeature(string name) => name == FeatureBluetoothLe;
 
-        // The version of the app is the version of the assembly that started the process.
+        // The version of the app is the version of its head: the assembly of its MAIN/LAUNCHER
+        // activity (else the assembly that started the process).
         public PackageInfo GetPackageInfo(string packageName, int flags)
         {
             if (packageName != HostPackageName)
                 throw new NameNotFoundException(packageName);
-            var version = App.GetName().Version ?? new Version(1, 0);
-            var informational = App.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
+            var head = Android.App.ActivityThread.ResolveActivity(new Intent(Intent.ActionMain).AddCategory(Intent.CategoryLauncher))?.Assembly ?? App;
+            var version = head.GetName().Version ?? new Version(1, 0);
+            var informational = head.GetCustomAttribute<AssemblyInformationalVersionAttribute>()?.InformationalVersion;
             return new PackageInfo
             {
                 PackageName = packageName,
