@@ -6,6 +6,7 @@ using System.Net;
 using System.Net.Sockets;
 using System.Threading;
 using System.Threading.Tasks;
+using Android.OS;
 using Core.Authentication.CloudAuthenticationServices;
 using Core.Authentication.Model;
 using Core.Authentication.Services;
@@ -13,10 +14,12 @@ using Core.DAL.APICloudServices;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.SyncTasks;
+using Core.UI.Utility;
 using Core.Utility;
 using Core.Utility.Exceptions;
 using Core.Utility.Properties;
 using Core.Utility.Services;
+using Plugin.FirebasePushNotification;
 using SharedCode.Utility.Services;
 using Xunit;
 
@@ -92,7 +95,7 @@ namespace Tests.Cloud
     /// its HTTP handler and its DAL) against the server stand-in, reached as the app reaches any
     /// server of its "Dynamic" environment.
     /// </summary>
-    public class CloudServerTests : IClassFixture<CloudServerProcess>
+    public class CloudServerTests : IClassFixture<CloudServerProcess>, IClassFixture<Tests.SharedCode.SceneFixture>
     {
         public CloudServerTests(CloudServerProcess server)
         {
@@ -150,6 +153,43 @@ namespace Tests.Cloud
             Assert.Equal(project.Name, pulled.Name);
             Assert.Equal(Account.Current.CompanyUUID, pulled.CompanyUUID);
             Assert.Equal(project.EditedAt, pulled.EditedAt);
+        }
+
+        [Fact]
+        public async Task PushTokenKnownBeforeTheAppSubscribesIsSavedForTheDeviceSync()
+        {
+            // On the app's main thread: the push service registers at the process start
+            // (ApplicationManager), and later the splash subscribes, as on every start.
+            Looper main = null;
+            using (var ready = new ManualResetEventSlim())
+            {
+                new Thread(() =>
+                {
+                    Looper.Prepare();
+                    main = Looper.MyLooper();
+                    ready.Set();
+                    Looper.Loop();
+                }) { IsBackground = true }.Start();
+                ready.Wait();
+            }
+            var handler = new Handler(main);
+            handler.Post(() => CrossFirebasePushNotification.Current.RegisterForPushNotifications());
+            handler.Post(() =>
+            {
+                DeviceProperties.Instance().DeviceToken = null;
+                ServiceLocator.RegisterService<IPushNotification>(new PushNotification());
+                ServiceLocator.RegisterService<IDevicePermission>(new DevicePermission());
+                PushNotificationCenter.Inited = false;
+                PushNotificationCenter.SubscribeAllAsync();
+            });
+
+            for (var waited = 0; PushNotificationCenter.GetDeviceToken() == null && waited < 10000; waited += 50)
+            {
+                await Task.Delay(50);
+            }
+            main.Quit();
+            Assert.NotNull(CrossFirebasePushNotification.Current.Token);
+            Assert.Equal(CrossFirebasePushNotification.Current.Token, PushNotificationCenter.GetDeviceToken());
         }
     }
 }
