@@ -34,6 +34,7 @@ namespace Core.UI.ViewModels
                 if (IsSmartHubEnabled == value) return;
                 AppProperties.Instance().IsSmartHubEnabled = value;
                 OnPropertyChanged("IsSmartHubEnabled");
+                OnPropertyChanged(nameof(CancelEnabled));
                 if (value)
                 {
                     MessagingCenter.Send(this, "message", new Message

@@ -62,6 +62,9 @@ namespace Core.UI.Scene.ListUnifiedMixes
         public void LoadData()
         {
             _mixes = _dbwork.GetActiveMixes()?.ToList() ?? new List<ConcreteMix>();
+            // The producers' mixes approved for the company, as SyncApprovedProducerMix stored them.
+            var approved = _dbwork.GetApprovedProducerMix(Account.Current.CompanyUUID)?.MixUUIDS ?? Enumerable.Empty<string>();
+            _mixes.AddRange(approved.Where(uuid => _mixes.All(mix => mix.UUID != uuid)).Select(_dbwork.GetMixByUUID).Where(mix => mix != null));
             Search();
         }
 

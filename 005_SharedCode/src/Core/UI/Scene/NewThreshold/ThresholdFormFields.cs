@@ -177,13 +177,13 @@ namespace Core.UI.Scene.NewThreshold
             }
 
             if (IsTemperatureThresholdSelected
-                && (!SameNumber(MinimumTemperature, Temperature(threshold.TempLimitLower, metric))
-                    || !SameNumber(MaximumTemperature, Temperature(threshold.TempLimitUpper, metric))))
+                && (!SameNumber(MinimumTemperature, Temperature(threshold.TempLimitLower, metric), 0)
+                    || !SameNumber(MaximumTemperature, Temperature(threshold.TempLimitUpper, metric), 0)))
             {
                 return false;
             }
 
-            if (IsGradientThresholdSelected && !SameNumber(GradientThreshold, Temperature(threshold.TempLimitUpper, metric)))
+            if (IsGradientThresholdSelected && !SameNumber(GradientThreshold, Temperature(threshold.TempLimitUpper, metric), 2))
             {
                 return false;
             }
@@ -191,8 +191,8 @@ namespace Core.UI.Scene.NewThreshold
             if (IsStrengthThresholdSelected)
             {
                 double? strength = metric ? threshold.StrengthLimit : Equation.ConvertMpaToPsi(threshold.StrengthLimit.Value);
-                if (!SameNumber(SpecifiedStrength, strength)
-                    || !SameNumber(TargetStrengthPercent, threshold.TargetStrengthPercent)
+                if (!SameNumber(SpecifiedStrength, strength, 0)
+                    || !SameNumber(TargetStrengthPercent, threshold.TargetStrengthPercent, 2)
                     || expectedHours != (threshold.ExpectedHours ?? 0))
                 {
                     return false;
@@ -212,10 +212,10 @@ namespace Core.UI.Scene.NewThreshold
         }
 
         /// <summary>
-        /// The text and the number are the same when the text reads as that number to two
-        /// decimals; two missing values are the same too.
+        /// The text and the number are the same when the text reads as that number to the
+        /// decimals the form shows it with; two missing values are the same too.
         /// </summary>
-        private static bool SameNumber(string text, double? value)
+        private static bool SameNumber(string text, double? value, int decimals)
         {
             if (string.IsNullOrWhiteSpace(text))
             {
@@ -225,7 +225,7 @@ namespace Core.UI.Scene.NewThreshold
             {
                 return false;
             }
-            return System.Math.Round(number, 2) == System.Math.Round(value.Value, 2);
+            return System.Math.Round(number, decimals, System.MidpointRounding.AwayFromZero) == System.Math.Round(value.Value, decimals, System.MidpointRounding.AwayFromZero);
         }
     }
 }

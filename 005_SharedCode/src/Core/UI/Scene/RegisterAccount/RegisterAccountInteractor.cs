@@ -145,7 +145,14 @@ namespace Core.UI.Scene.RegisterAccount
 
             fields.IsConfirmPasswordError = fields.IsNewUserFieldsVisible && form.Password1 != form.Password2;
             fields.ConfirmPasswordErrorText = fields.IsConfirmPasswordError ? StringService.GetLocalizedString("change_password_match_error") : null;
+            return InvalidValue(form, fields);
+        }
 
+        /// <summary>
+        /// The value of the first field marked invalid, or null.
+        /// </summary>
+        private static string InvalidValue(RegisterAccountForm form, RegisterAccountFields fields)
+        {
             if (fields.IsEmailError) return form.Email ?? string.Empty;
             if (fields.IsCountryError) return form.Country ?? string.Empty;
             if (fields.IsCompanyError) return form.Company ?? string.Empty;
@@ -200,10 +207,10 @@ namespace Core.UI.Scene.RegisterAccount
 
             try
             {
-                var result = await RegisterCompanyTaskManager.RegisterCompany(company);
-                if (result == null)
+                var result = await RegisterCompanyTaskManager.RegisterCompany(company) as string;
+                if (result != GTConstant.companyCreated && result != GTConstant.companyCreatedConfirmEmail)
                 {
-                    Presenter.DisplayFailure(StringService.GetLocalizedString("register_account_fail"));
+                    ShowRefusal(result, form, fields);
                     return;
                 }
                 VerifyEmail = company.Email;
@@ -221,6 +228,38 @@ namespace Core.UI.Scene.RegisterAccount
             }
         }
 
+        /// <summary>
+        /// Marks the field that a refused sign-up names (GTConstant's company codes); any other
+        /// reply is a plain failure.
+        /// </summary>
+        private void ShowRefusal(string result, RegisterAccountForm form, RegisterAccountFields fields)
+        {
+            switch (result)
+            {
+                case GTConstant.companyEmailAlreadyExists:
+                    fields.IsEmailError = true;
+                    fields.EmailErrorText = StringService.GetLocalizedString("register_account_email_in_use");
+                    break;
+                case GTConstant.companyUsernameAlreadyExists:
+                    fields.IsUsernameError = true;
+                    fields.UsernameErrorText = StringService.GetLocalizedString("register_account_username_in_use");
+                    break;
+                case GTConstant.companyAlreadyExists:
+                case GTConstant.companyDoesNotExists:
+                    fields.IsCompanyError = true;
+                    fields.CompanyErrorText = StringService.GetLocalizedString(result == GTConstant.companyAlreadyExists ? "register_account_company_in_use" : "register_account_company_not_found");
+                    break;
+                case GTConstant.companyUserPasswordNotMatched:
+                    fields.IsConfirmPasswordError = true;
+                    fields.ConfirmPasswordErrorText = StringService.GetLocalizedString("change_password_match_error");
+                    break;
+                default:
+                    Presenter.DisplayFailure(StringService.GetLocalizedString("register_account_fail"));
+                    return;
+            }
+            (Presenter as RegisterAccountPresenter)?.ScrollToInvalidField(InvalidValue(form, fields));
+        }
+
         public void OpenTermsAndCondition()
         {
             Router?.RouteToTermAndConditionWeb();
@@ -235,7 +274,7 @@ namespace Core.UI.Scene.RegisterAccount
             try
             {
                 var result = await RegisterCompanyTaskManager.ResendInvite(new RegisterCompany { Email = email.Trim() });
-                if (result != null)
+                if (result as string == GTConstant.companyCreatedConfirmEmail)
                 {
                     Presenter?.DisplaySuccess(StringService.GetLocalizedString("register_account_invite_success"));
                     return;

@@ -36,6 +36,12 @@ namespace SharedCode.UI.Scene.EditUsersProfile
         /// </summary>
         public Account Account { get; set; }
 
+        /// <summary>
+        /// The user is a pending invitation: it has no profile yet and is updated as an
+        /// invitation (as its Resend does).
+        /// </summary>
+        public bool PendingInvite { get; set; }
+
         private EditUsersProfileFormFields form => Presenter?.FormFields;
 
         #region Load
@@ -67,8 +73,9 @@ namespace SharedCode.UI.Scene.EditUsersProfile
                 Logger.Debug(ex);
             }
 
-            var user = users?.ActiveUsersList.Concat(users.InActiveUsersList)
+            var user = users?.ActiveUsersList.Concat(users.InActiveUsersList).Concat(users.PendingUsersList)
                 .FirstOrDefault(u => (Account?.UUID != null && u.UUID == Account.UUID)
+                                     || (PendingInvite && u.PendingInvite && string.Equals(u.Email, Account?.UserName, StringComparison.OrdinalIgnoreCase))
                                      || (!string.IsNullOrEmpty(u.UserName) && string.Equals(u.UserName, Account?.UserName, StringComparison.OrdinalIgnoreCase)));
             if (user == null || form == null)
             {
@@ -117,7 +124,7 @@ namespace SharedCode.UI.Scene.EditUsersProfile
         {
             return IsUserEditable()
                 && !string.IsNullOrEmpty(form?.RoleSelected)
-                && ((form.FirstName?.Trim().Length ?? 0) > 0 || (form.LastName?.Trim().Length ?? 0) > 0);
+                && (PendingInvite || (form.FirstName?.Trim().Length ?? 0) > 0 || (form.LastName?.Trim().Length ?? 0) > 0);
         }
 
         #endregion
@@ -147,7 +154,7 @@ namespace SharedCode.UI.Scene.EditUsersProfile
                 IsWebAccess = form.IsWebAccess,
                 IsAddToNewProjects = !form.AllCompanyProjects && form.IsAddToNewProjects,
                 Projects = form.AllCompanyProjects ? CompanyProjectUUIDs() : new List<string>(form.ProjectUUIDList),
-                pendingInvite = false
+                pendingInvite = PendingInvite
             };
         }
 
@@ -172,8 +179,8 @@ namespace SharedCode.UI.Scene.EditUsersProfile
                     FirstName = form.FirstName,
                     LastName = form.LastName
                 };
-                bool namesSaved = await UpdateUserProfileTaskManager.SyncProfileInfo(names, true);
-                var settingsResult = await ManageUsersTaskManager.UpdateInvite(await BuildRequest(form.IsActive));
+                bool namesSaved = PendingInvite || await UpdateUserProfileTaskManager.SyncProfileInfo(names, true);
+                var settingsResult = await ManageUsersTaskManager.UpdateInvite(await BuildRequest(PendingInvite || form.IsActive));
 
                 if (namesSaved && settingsResult != null)
                 {
@@ -290,6 +297,8 @@ namespace SharedCode.UI.Scene.EditUsersProfile
                 // Removing first keeps one subscription even when watched twice.
                 Presenter.FormFields.PropertyChanged -= CheckAbleToSave;
                 Presenter.FormFields.PropertyChanged += CheckAbleToSave;
+                // The role list changes the form while this page is hidden and unwatched.
+                Presenter.SetButtomButtonEnable(ValidateFields());
             }
         }
 

@@ -7,6 +7,7 @@ using Core.Authentication.Model;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Scene.ListSRMixesFilter;
+using Core.UI.SyncTasks;
 using Core.Utility;
 using Core.Utility.Custom;
 using Core.Utility.Services;
@@ -72,7 +73,8 @@ namespace SharedCode.UI.Scene.ListProducerMixes
             var groups = new List<ProducerMixGroup>();
             var options = new List<FilterOptionsHelper>();
 
-            foreach (var producer in _dbwork.GetActiveProducers().OrderBy(p => p.Name))
+            // The store answers null, not an empty list, when it holds no producer.
+            foreach (var producer in (_dbwork.GetActiveProducers() ?? Enumerable.Empty<Producer>()).OrderBy(p => p.Name))
             {
                 var group = new ProducerMixGroup(producer.Name ?? "");
                 foreach (var plant in producer.Plants.Where(p => !p.IsDeleted))
@@ -117,13 +119,15 @@ namespace SharedCode.UI.Scene.ListProducerMixes
         }
 
         /// <summary>
-        /// Fetches the producers of approved mixes with their plants and mixes, then reloads.
+        /// Fetches the producers with their plants and mixes and the mixes the company may use,
+        /// then reloads.
         /// </summary>
         public async Task RefreshDataAsync()
         {
             try
             {
-                await RequestProducersTaskManager.GetProducersFromApprovedMixes(_dbwork);
+                await SyncCloudTaskManager.SyncProducers(true);
+                await SyncApprovedProducerMixTaskManager.SyncApprovedProducerMix(Account.Current.CompanyUUID);
             }
             catch (Exception ex)
             {

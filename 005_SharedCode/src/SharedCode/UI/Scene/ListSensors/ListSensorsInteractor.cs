@@ -1005,6 +1005,14 @@ namespace SharedCode.UI.Scene.ListSensors
 
         public void RefreshDateUpdate()
         {
+            if (Presenter?.AllItems == null)
+            {
+                return;
+            }
+            foreach (var item in Presenter.AllItems)
+            {
+                item.SetDisplayedValues();
+            }
         }
 
         public async Task RefreshDataAsync()
@@ -1139,6 +1147,8 @@ namespace SharedCode.UI.Scene.ListSensors
             {
                 //Assign the latest data from DB
                 LoadSensors();
+                // Rows already shown keep their values until they are set again.
+                RefreshDateUpdate();
             });
         }
 

@@ -241,7 +241,8 @@ namespace SharedCode.UI.Scene.ManageUsers
 
             EditUsersProfileDataStore nextDataStore = new EditUsersProfileInteractor
             {
-                Account = account
+                Account = account,
+                PendingInvite = user.PendingInvite
             };
             Router?.RouteToEditUsersProfile(nextDataStore);
         }
