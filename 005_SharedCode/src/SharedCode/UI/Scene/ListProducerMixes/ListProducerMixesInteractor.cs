@@ -4,6 +4,7 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.Authentication.Model;
+using Core.DAL.APICloudServices;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Scene.ListSRMixesFilter;
@@ -126,7 +127,9 @@ namespace SharedCode.UI.Scene.ListProducerMixes
         {
             try
             {
+                // The producers' sync skips mixes; a second pass brings the plants' mixes.
                 await SyncCloudTaskManager.SyncProducers(true);
+                await SyncCloudTaskManager.SyncProducers(true, null, CloudServiceManager.SyncProducerScope.MixesOnly);
                 await SyncApprovedProducerMixTaskManager.SyncApprovedProducerMix(Account.Current.CompanyUUID);
             }
             catch (Exception ex)

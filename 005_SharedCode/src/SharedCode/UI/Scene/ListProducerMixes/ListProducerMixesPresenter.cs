@@ -34,6 +34,8 @@ namespace SharedCode.UI.Scene.ListProducerMixes
 
             Interactor.UpdateTitle();
             Interactor.LoadData();
+            // Nothing else stores the producers, and an empty list hides its pull to refresh.
+            RefreshCommand.Execute(null);
         }
 
         public List<ProducerMixGroup> ProducerMixes
