@@ -167,6 +167,8 @@ namespace Core.UI.Scene.NewThreshold
                     }
 
                     Form.ExpectedTime = Threshold.ExpectedHours != null ? Threshold.ExpectedHours.Value : 0;
+                    // The stored time is in hours, so the form shows it in hours.
+                    Form.SelectedIntervalType = Form.IntervalType[1];
                     CalculateExpectedStrength();
                 }
                 Presenter?.DisplayThresholdInForm(Form);
