@@ -34,7 +34,8 @@ namespace Core.UI.ViewModels
                 if (IsSmartHubEnabled == value) return;
                 AppProperties.Instance().IsSmartHubEnabled = value;
                 OnPropertyChanged("IsSmartHubEnabled");
-                OnPropertyChanged(nameof(CancelEnabled));
+                // A toolbar item takes its enabled state from its command.
+                OnPropertyChanged(nameof(CancelCommand));
                 if (value)
                 {
                     MessagingCenter.Send(this, "message", new Message
@@ -58,7 +59,7 @@ namespace Core.UI.ViewModels
         public Command CancelCommand => new Command((obj) =>
         {
             BackButtonPressed(obj);
-        });
+        }, (obj) => CancelEnabled);
 
         /// <summary>
         /// Cancel is allowed only while the hub is off.
