@@ -17,7 +17,9 @@ using Core.Utility;
 using Core.Utility.Exceptions;
 using Core.Utility.Properties;
 using Core.Utility.Services;
+using SharedCode.UI.Scene.ListProducerMixes;
 using SharedCode.Utility.Services;
+using Tests.SharedCode;
 using Xunit;
 
 namespace Tests.Cloud
@@ -92,7 +94,7 @@ namespace Tests.Cloud
     /// its HTTP handler and its DAL) against the server stand-in, reached as the app reaches any
     /// server of its "Dynamic" environment.
     /// </summary>
-    public class CloudServerTests : IClassFixture<CloudServerProcess>
+    public class CloudServerTests : IClassFixture<CloudServerProcess>, IClassFixture<SceneFixture>
     {
         public CloudServerTests(CloudServerProcess server)
         {
@@ -150,6 +152,24 @@ namespace Tests.Cloud
             Assert.Equal(project.Name, pulled.Name);
             Assert.Equal(Account.Current.CompanyUUID, pulled.CompanyUUID);
             Assert.Equal(project.EditedAt, pulled.EditedAt);
+        }
+
+        /// <summary>
+        /// The producers' mixes open on a store without producers, then fetch the producers with
+        /// their mixes and the company's approved ones: only an unapproved mix is left to request.
+        /// </summary>
+        [Fact]
+        public async Task ProducersMixesShowWhichOnesTheCompanyMayAlreadyUse()
+        {
+            await LogIn("alice", "alice-pass");
+
+            var presenter = new ListProducerMixesPresenter(new ListProducerMixesRouter { DataStore = new ListProducerMixesInteractor() });
+            await SceneFixture.Until(() => presenter.IsListVisible);
+
+            var group = Assert.Single(presenter.ProducerMixes);
+            Assert.Equal("Demo Ready-Mix", group.Producer);
+            Assert.Equal(new[] { ("25 MPa slab", false), ("32 MPa structural", true) },
+                group.Select(mix => (mix.Title, mix.IsApproved)).OrderBy(mix => mix.Title));
         }
     }
 }

@@ -1,3 +1,5 @@
+using System.Net;
+using System.Threading.Tasks;
 using Core.UI.Scene.RegisterAccount;
 using SharedCode.UI.Scene.RegisterAccount;
 using Xunit;
@@ -120,6 +122,21 @@ namespace Tests.SharedCode
             _form.IsTermAndConditionAccepted = false;
             SceneFixture.DialogsDuring(Register);
             Assert.False(_fields.IsUsernameError || _fields.IsConfirmPasswordError);
+        }
+
+        /// <summary>
+        /// The cloud refuses an e-mail in use: its field says so and no e-mail is said to be sent.
+        /// </summary>
+        [Fact]
+        public async Task AnEmailInUseIsMarkedAndNoConfirmationFollows()
+        {
+            _cloud.Answers["/backend/api/identity/signup/user/non-member/"] = (HttpStatusCode.OK, "\"9\"");
+
+            Register();
+
+            await SceneFixture.Until(() => _fields.IsEmailError);
+            Assert.Equal("This e-mail address is already in use.", _fields.EmailErrorText);
+            Assert.Null(_fields.VerifyEmail);
         }
 
         [Fact]
