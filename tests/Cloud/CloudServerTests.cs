@@ -20,7 +20,9 @@ using Core.Utility.Exceptions;
 using Core.Utility.Properties;
 using Core.Utility.Services;
 using Plugin.FirebasePushNotification;
+using SharedCode.UI.Scene.ListProducerMixes;
 using SharedCode.Utility.Services;
+using Tests.SharedCode;
 using Xunit;
 
 namespace Tests.Cloud
@@ -95,7 +97,7 @@ namespace Tests.Cloud
     /// its HTTP handler and its DAL) against the server stand-in, reached as the app reaches any
     /// server of its "Dynamic" environment.
     /// </summary>
-    public class CloudServerTests : IClassFixture<CloudServerProcess>, IClassFixture<Tests.SharedCode.SceneFixture>
+    public class CloudServerTests : IClassFixture<CloudServerProcess>, IClassFixture<SceneFixture>
     {
         public CloudServerTests(CloudServerProcess server)
         {
@@ -231,6 +233,24 @@ namespace Tests.Cloud
             main.Quit();
             Assert.NotNull(CrossFirebasePushNotification.Current.Token);
             Assert.Equal(CrossFirebasePushNotification.Current.Token, PushNotificationCenter.GetDeviceToken());
+        }
+
+        /// <summary>
+        /// The producers' mixes open on a store without producers, then fetch the producers with
+        /// their mixes and the company's approved ones: only an unapproved mix is left to request.
+        /// </summary>
+        [Fact]
+        public async Task ProducersMixesShowWhichOnesTheCompanyMayAlreadyUse()
+        {
+            await LogIn("alice", "alice-pass");
+
+            var presenter = new ListProducerMixesPresenter(new ListProducerMixesRouter { DataStore = new ListProducerMixesInteractor() });
+            await SceneFixture.Until(() => presenter.IsListVisible);
+
+            var group = Assert.Single(presenter.ProducerMixes);
+            Assert.Equal("Demo Ready-Mix", group.Producer);
+            Assert.Equal(new[] { ("25 MPa slab", false), ("32 MPa structural", true) },
+                group.Select(mix => (mix.Title, mix.IsApproved)).OrderBy(mix => mix.Title));
         }
     }
 }

@@ -4,9 +4,11 @@ using System.ComponentModel;
 using System.Linq;
 using System.Threading.Tasks;
 using Core.Authentication.Model;
+using Core.DAL.APICloudServices;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Scene.ListSRMixesFilter;
+using Core.UI.SyncTasks;
 using Core.Utility;
 using Core.Utility.Custom;
 using Core.Utility.Services;
@@ -72,7 +74,8 @@ namespace SharedCode.UI.Scene.ListProducerMixes
             var groups = new List<ProducerMixGroup>();
             var options = new List<FilterOptionsHelper>();
 
-            foreach (var producer in _dbwork.GetActiveProducers().OrderBy(p => p.Name))
+            // The store answers null, not an empty list, when it holds no producer.
+            foreach (var producer in (_dbwork.GetActiveProducers() ?? Enumerable.Empty<Producer>()).OrderBy(p => p.Name))
             {
                 var group = new ProducerMixGroup(producer.Name ?? "");
                 foreach (var plant in producer.Plants.Where(p => !p.IsDeleted))
@@ -117,13 +120,17 @@ namespace SharedCode.UI.Scene.ListProducerMixes
         }
 
         /// <summary>
-        /// Fetches the producers of approved mixes with their plants and mixes, then reloads.
+        /// Fetches the producers with their plants and mixes and the mixes the company may use,
+        /// then reloads.
         /// </summary>
         public async Task RefreshDataAsync()
         {
             try
             {
-                await RequestProducersTaskManager.GetProducersFromApprovedMixes(_dbwork);
+                // The producers' sync skips mixes; a second pass brings the plants' mixes.
+                await SyncCloudTaskManager.SyncProducers(true);
+                await SyncCloudTaskManager.SyncProducers(true, null, CloudServiceManager.SyncProducerScope.MixesOnly);
+                await SyncApprovedProducerMixTaskManager.SyncApprovedProducerMix(Account.Current.CompanyUUID);
             }
             catch (Exception ex)
             {
