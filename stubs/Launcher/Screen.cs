@@ -336,6 +336,16 @@ namespace Launcher
             if (Hook(element, "TapLegendItem") is MethodInfo tapLegend)
             {
                 Target("[chart]");
+                // Each series: its point count and its first, last, lowest and highest value.
+                foreach (var series in (element.GetType().GetProperty("Series")?.GetValue(element) as IEnumerable)?.Cast<object>().ToList() ?? new List<object>())
+                {
+                    var values = ((series.GetType().GetMethod("GetPoints")?.Invoke(series, null) as IEnumerable)?.Cast<object>() ?? Enumerable.Empty<object>())
+                        .Select(p => (double)p.GetType().GetField("Item2").GetValue(p)).ToList();
+                    string Number(double v) => v.ToString("0.##", System.Globalization.CultureInfo.InvariantCulture);
+                    Line("     " + (series.GetType().GetProperty("Label")?.GetValue(series) ?? series.GetType().Name) + ": " + values.Count + " points"
+                        + (values.Count > 0 ? $", first {Number(values[0])}, last {Number(values[^1])}, min {Number(values.Min())}, max {Number(values.Max())}" : "")
+                        + (series.GetType().GetProperty("IsVisible")?.GetValue(series) is false ? " (hidden)" : ""));
+                }
                 foreach (var legendItem in (element.GetType().GetProperty("LegendItems")?.GetValue(element) as IEnumerable)?.Cast<object>().ToList() ?? new List<object>())
                     Target("[legend] " + legendItem.GetType().GetProperty("Label")?.GetValue(legendItem), () => tapLegend.Invoke(element, new[] { legendItem }));
             }

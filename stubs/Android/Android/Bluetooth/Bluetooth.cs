@@ -333,7 +333,10 @@ namespace Android.Bluetooth
             lock (gate) list = notifying.ToList();
             foreach (var characteristic in list)
             {
-                characteristic.SetValue(device.Live(characteristic.Uuid));
+                // A device with nothing to send sends nothing.
+                var value = device.Live(characteristic.Uuid);
+                if (value == null) continue;
+                characteristic.SetValue(value);
                 callback?.OnCharacteristicChanged(this, characteristic);
             }
         }

@@ -18,7 +18,7 @@ using Java.Util;
 
 namespace Android.Bluetooth
 {
-    internal sealed class SimulatedDevice
+    internal sealed partial class SimulatedDevice
     {
         internal static readonly UUID DeviceInformationService = Uuid16(0x180A);
         internal static readonly UUID DeviceDataService = UUID.FromString("7d4e97c0-943f-11e3-9166-0002a5d5c51b");
@@ -81,6 +81,7 @@ namespace Android.Bluetooth
                 humidity = Hex(e, "humidity"),
             };
             d.rssi = Number(e, "rssi") ?? d.rssi;
+            if (e.TryGetProperty("booster", out var booster)) d.booster = booster.GetBoolean();
             if (e.TryGetProperty("inRange", out var inRange)) d.InRange = inRange.GetBoolean();
             if (e.TryGetProperty("serviceUuids", out var uuids))
                 d.serviceUuids = uuids.EnumerateArray().Select(u => UUID.FromString(u.GetString().ToLowerInvariant())).ToList();
@@ -135,11 +136,13 @@ namespace Android.Bluetooth
                 pending = 0;
                 logPosition = null;
                 buffer = new byte[0];
+                if (booster) BoosterConnected();
             }
         }
 
         internal List<BluetoothGattService> CreateServices()
         {
+            if (booster) return BoosterServices();
             var list = new List<BluetoothGattService>();
             if (strings.Count > 0)
                 list.Add(Service(DeviceInformationService, strings.Keys.Select(u => (u, GattProperty.Read)).ToArray()));
@@ -171,7 +174,8 @@ namespace Android.Bluetooth
             lock (gate)
             {
                 value = null;
-                if (strings.TryGetValue(uuid, out var text)) value = Encoding.UTF8.GetBytes(text);
+                if (booster) value = BoosterRead(uuid);
+                else if (strings.TryGetValue(uuid, out var text)) value = Encoding.UTF8.GetBytes(text);
                 else if (Equals(uuid, Status)) value = new[] { status };
                 else if (Equals(uuid, LoggerCounter)) value = U16(records.Sum(r => r.Length));
                 else if (Equals(uuid, BatteryLevel) && battery != null) value = U16(battery.Value);
@@ -182,13 +186,14 @@ namespace Android.Bluetooth
         }
 
         // The value a notifying characteristic sends.
-        internal byte[] Live(UUID uuid) => Equals(uuid, Temperature1) ? temperature : Equals(uuid, Humidity) ? humidity : null;
+        internal byte[] Live(UUID uuid) => booster ? BoosterLive(uuid) : Equals(uuid, Temperature1) ? temperature : Equals(uuid, Humidity) ? humidity : null;
 
         internal GattStatus Write(UUID uuid, byte[] value)
         {
             lock (gate)
             {
                 if (value == null || value.Length == 0) return GattStatus.InvalidAttributeLength;
+                if (booster) return BoosterWrite(uuid, value);
                 if (Equals(uuid, Command)) return Run(value[0]);
                 if (!Equals(uuid, DataBuffer)) return GattStatus.WriteNotPermitted;
 
