@@ -237,7 +237,10 @@ namespace SharedCode.UI.Scene.NewSensor
         {
             if (string.IsNullOrEmpty(userName) || Form.ProjectUsers.Contains(userName))
                 return;
+            // A new list clears the picker's selection, so the chosen name is set again.
+            var selected = Form.SelectedProjectUser;
             Form.ProjectUsers = Form.ProjectUsers.Concat(new[] { userName }).ToList();
+            Form.SelectedProjectUser = selected;
         }
 
         /// <summary>
@@ -648,8 +651,9 @@ namespace SharedCode.UI.Scene.NewSensor
             if (device != null)
             {
                 sensor.ModelNumber = device.ModelNumber;
-                sensor.FirmwareVersion = device.FirmwareVersion;
-                sensor.HardwareVersion = device.HardwareVersion;
+                // Stored without dots, as the download stores them (the report puts the dot back).
+                sensor.FirmwareVersion = device.FirmwareVersion?.Replace(".", "");
+                sensor.HardwareVersion = device.HardwareVersion?.Replace(".", "");
                 sensor.SetDeviceType(device.DeviceType);
             }
             sensor.SensorType = (int)(Display.IsSR3 ? SensorType.SR3 : SensorType.SmartRock2);
