@@ -49,7 +49,7 @@ namespace Core.UI.Utility
             mime.Append("Content-Type: multipart/mixed; boundary=\"").Append(boundary).Append("\"\r\n\r\n");
 
             mime.Append("--").Append(boundary).Append("\r\n");
-            mime.Append("Content-Type: text/html; charset=utf-8\r\n");
+            mime.Append("Content-Type: text/plain; charset=utf-8\r\n");
             mime.Append("Content-Transfer-Encoding: base64\r\n\r\n");
             mime.Append(Base64Lines(Encoding.UTF8.GetBytes(body ?? string.Empty)));
 
