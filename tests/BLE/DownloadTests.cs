@@ -15,6 +15,7 @@ using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.SyncTasks;
 using Core.Utility;
+using Core.Utility.Extentions;
 using Core.Utility.Services;
 using Xunit;
 
@@ -162,6 +163,45 @@ namespace Tests.BLE
 
             Assert.Equal(new[] { 23.44f, 8.06f }, stored.TemperaturesData.ToArray());
             Assert.Equal(new[] { 56.5f, 72.13f }, stored.HumiditiesData.ToArray());
+        }
+
+        [Fact]
+        public async Task BoosterSetUpRelaysTheSensorsItHearsAndTheirLog()
+        {
+            WriteDevice(@"{ ""name"": ""SR3-0B0005"", ""address"": ""C4:4F:33:0B:00:05"", ""rssi"": -62,
+                ""manufacturerData"": ""FFFF C44F330B0005"", ""modelNumber"": ""900130"", ""firmwareVersion"": ""5.1"",
+                ""hardwareVersion"": ""2.0"", ""status"": 1, ""interval"": 15, ""timerTick"": 4,
+                ""records"": [""FF7F FF7F"", ""3075 D084"", ""A08C 606D""] },
+                { ""name"": ""SmartBooster-0B0006"", ""address"": ""D0:4F:33:0B:00:06"", ""rssi"": -50,
+                ""manufacturerData"": ""FFFF D04F330B0006"", ""booster"": true }");
+
+            // As the sensor list pairs it: connect to the booster, set it up, listen to what it hears.
+            var booster = await ScanForAsync("D0:4F:33:0B:00:06");
+            Assert.IsType<BoosterDevice>(booster);
+            Assert.True(await ((BLEManager)GTBLEManager.Instance()).ConnectToDeviceAsync(booster));
+            var relay = new BoosterDevice();
+            var heard = new TaskCompletionSource<string>(TaskCreationOptions.RunContinuationsAsynchronously);
+            relay.DeviceDiscovered += (sender, e) => heard.TrySetResult(e.ToCharacters());
+            try
+            {
+                Assert.True(await relay.SetUp(booster.Device));
+                Assert.True(await Task.WhenAny(heard.Task, Task.Delay(5000)) == heard.Task);
+                var sighting = heard.Task.Result.Split(',');
+                Assert.Equal("C4:4F:33:0B:00:05", sighting[0].ReverseConvertToMacAddress());
+                Assert.Equal(DeviceState.Scanning, relay.BoosterState);
+
+                // The sensor's log, downloaded through the booster.
+                Assert.True(await relay.ConnectSensor("C4:4F:33:0B:00:05".ConvertToRawMacAddress(), CancellationToken.None));
+                Assert.True(await relay.DownloadSensorData(0, CancellationToken.None, null));
+                Assert.Equal("900130", relay.ModelNumber);
+                Assert.Equal(new[] { 24.99f, 23.28f, 31.81f }, relay.Data.ToArray());
+                Assert.True(await relay.DisconnectSensor(CancellationToken.None));
+            }
+            finally
+            {
+                relay.Disconnect();
+                GTBLEManager.Instance().CancelConnectSensor();
+            }
         }
 
         [Fact]
