@@ -762,7 +762,9 @@ namespace Core.BLE.Models
             }
         }
 
-        public Enum.DeviceState BoosterState { get => Device?.DeviceState ?? DeviceState.BoosterDisconnected; }
+        // Without a device the booster counts as Disconnected, the state the sensor list waits
+        // for before it connects to a booster it hears.
+        public Enum.DeviceState BoosterState { get => Device?.DeviceState ?? DeviceState.Disconnected; }
 
         public async Task<bool> DisconnectSensor(CancellationToken token = default)
         {
