@@ -18,7 +18,13 @@ namespace Launcher
     {
         const string Help = "commands: tap N | hold N | type N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | boot | sleep | resume | quit";
 
+        // A person's taps come a second or more apart, and the app ignores a guarded tap within a
+        // second of the one before (MultipleTapReceiver); a piped file's lines are spaced so too.
+        const int FingerSpacingMs = 1100;
+        static readonly string[] fingerVerbs = { "tap", "hold", "type", "pick", "answer", "back" };
+
         static Handler main;
+        static long lastFingerAt = -FingerSpacingMs;
 
         public static void Start()
         {
@@ -35,6 +41,12 @@ namespace Launcher
                 line = line.Trim();
                 if (line.Length == 0 || line.StartsWith("#")) continue;
                 if (Console.IsInputRedirected) Console.WriteLine("> " + line);
+                if (Array.IndexOf(fingerVerbs, line.Split(' ')[0].ToLowerInvariant()) >= 0)
+                {
+                    var wait = lastFingerAt + FingerSpacingMs - System.Environment.TickCount64;
+                    if (wait > 0) Thread.Sleep((int)wait);
+                    lastFingerAt = System.Environment.TickCount64;
+                }
                 Step(line);
             }
             main.Post(() => Looper.MainLooper.Quit());

@@ -36,6 +36,9 @@ namespace Xamarin.Forms
                 Device.SetIdiom(TargetIdiom.Phone);
                 DependencyService.Register<ISystemResourcesProvider, ResourcesProvider>();
                 DependencyService.Register<IDeserializer, Deserializer>();
+                // The platform's own renderers first; the exported ones of the app may replace them.
+                Registrar.Registered.Register(typeof(DatePicker), typeof(DatePickerRenderer));
+                Registrar.Registered.Register(typeof(TimePicker), typeof(TimePickerRenderer));
                 Registrar.RegisterAll(new[] { typeof(ExportRendererAttribute) });
                 IsInitialized = true;
             }

@@ -1,8 +1,10 @@
 // Stand-in for the renderer and effect base classes of Xamarin.Forms on Android: a renderer is a
 // native view group for a Forms element, keeps its native control, follows the element's property
-// changes and hosts the element's platform effects.
+// changes and hosts the element's platform effects. The date and time pickers' renderers open
+// their picker dialogs.
 using System;
 using System.ComponentModel;
+using System.Linq;
 using Xamarin.Forms.Internals;
 using AContext = global::Android.Content.Context;
 using AView = global::Android.Views.View;
@@ -260,10 +262,147 @@ namespace Xamarin.Forms.Platform.Android
         }
     }
 
-    // A page appears when its view is attached to the window and disappears when detached.
+    // A date or time picker: a focus request opens its picker dialog, which the host shows as a
+    // prompt and the user answers with the value (or cancels); the answer sets the value and the
+    // dialog's closing unfocuses the picker, as Android's picker dialogs do.
+    public abstract class PickerDialogRenderer<TElement> : ViewRenderer<TElement, AView> where TElement : View
+    {
+        protected PickerDialogRenderer(AContext context) : base(context) { }
+
+        protected abstract string Title { get; }
+
+        protected abstract string Format { get; }
+
+        protected abstract string Value { get; }
+
+        // Sets the answered value; false when the answer is not one.
+        protected abstract bool SetValue(string answer);
+
+        protected override void OnElementChanged(ElementChangedEventArgs<TElement> e)
+        {
+            base.OnElementChanged(e);
+            if (e.OldElement != null) e.OldElement.FocusChangeRequested -= OnFocusChangeRequested;
+            if (e.NewElement != null) e.NewElement.FocusChangeRequested += OnFocusChangeRequested;
+        }
+
+        async void OnFocusChangeRequested(object sender, VisualElement.FocusRequestArgs e)
+        {
+            e.Result = true;
+            if (!e.Focus) return;
+            var element = Element;
+            var controller = (IVisualElementController)element;
+            controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
+            Element parent = element;
+            while (parent != null && !(parent is Page)) parent = parent.Parent;
+            string answer;
+            do
+            {
+                var prompt = new PromptArguments(Title, null, "OK", "Cancel", Format, -1, Keyboard.Default, Value);
+                MessagingCenter.Send((Page)parent ?? Application.Current.MainPage, Page.PromptSignalName, prompt);
+                answer = await prompt.Result.Task;
+            }
+            while (answer != null && !SetValue(answer.Trim()));
+            controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
+        }
+    }
+
+    public class DatePickerRenderer : PickerDialogRenderer<DatePicker>
+    {
+        public DatePickerRenderer(AContext context) : base(context) { }
+
+        protected override string Title => "Date";
+
+        protected override string Format => "yyyy-MM-dd";
+
+        protected override string Value => Element.Date.ToString("yyyy-MM-dd");
+
+        protected override bool SetValue(string answer)
+        {
+            if (!DateTime.TryParse(answer, out var date)) return false;
+            Element.Date = date.Date;
+            return true;
+        }
+    }
+
+    public class TimePickerRenderer : PickerDialogRenderer<TimePicker>
+    {
+        public TimePickerRenderer(AContext context) : base(context) { }
+
+        protected override string Title => "Time";
+
+        protected override string Format => "HH:mm";
+
+        protected override string Value => Element.Time.ToString(@"hh\:mm");
+
+        protected override bool SetValue(string answer)
+        {
+            if (!TimeSpan.TryParse(answer, out var time) || time < TimeSpan.Zero || time.Days > 0) return false;
+            Element.Time = time;
+            return true;
+        }
+    }
+
+    // A page appears when its view is attached to the window and disappears when detached. The
+    // views of a content page that have an exported renderer get it, as children of the page's view.
     public class PageRenderer : VisualElementRenderer<Page>
     {
         public PageRenderer(AContext context) : base(context) { }
+
+        protected override void OnElementChanged(ElementChangedEventArgs<Page> e)
+        {
+            base.OnElementChanged(e);
+            if (e.OldElement is ContentPage oldPage)
+            {
+                oldPage.DescendantAdded -= OnDescendantAdded;
+                oldPage.DescendantRemoved -= OnDescendantRemoved;
+            }
+            if (e.NewElement is ContentPage page)
+            {
+                page.DescendantAdded += OnDescendantAdded;
+                page.DescendantRemoved += OnDescendantRemoved;
+                AddRenderers(page);
+            }
+        }
+
+        // A table's cells are no logical children: their views are walked, again whenever the
+        // table's sections or cells change.
+        void AddRenderers(Element element)
+        {
+            var children = ((IElementController)element).LogicalChildren.AsEnumerable();
+            if (element is TableView table)
+            {
+                ((ITableViewController)table).ModelChanged -= OnTableModelChanged;
+                ((ITableViewController)table).ModelChanged += OnTableModelChanged;
+                if (table.Root != null)
+                    children = children.Concat(table.Root.SelectMany(section => section).OfType<ViewCell>().Select(cell => cell.View).Where(view => view != null));
+            }
+            foreach (var child in children.ToList())
+            {
+                AddRenderer(child);
+                AddRenderers(child);
+            }
+        }
+
+        void AddRenderer(Element element)
+        {
+            if (element is VisualElement view && !(view is Page) && Registrar.Registered.GetHandlerTypeForObject(view) != null
+                && Platform.GetRenderer(view)?.View.Parent != this)
+                AddView(Platform.GetOrCreateRenderer(view, Context).View);
+        }
+
+        void OnTableModelChanged(object sender, EventArgs e) => AddRenderers((Element)sender);
+
+        void OnDescendantAdded(object sender, ElementEventArgs e)
+        {
+            AddRenderer(e.Element);
+            if (e.Element is TableView) AddRenderers(e.Element);
+        }
+
+        void OnDescendantRemoved(object sender, ElementEventArgs e)
+        {
+            if (e.Element is VisualElement view && Platform.GetRenderer(view)?.View is AView child && child.Parent == this)
+                RemoveView(child);
+        }
 
         protected override void OnAttachedToWindow()
         {

@@ -5,6 +5,7 @@ using Plugin.CurrentActivity;
 using WindowManagerFlags = Android.Views.WindowManagerFlags;
 using Android.Util;
 
+[assembly: ExportRenderer(typeof(SharedCode.UI.Scene.SplashScreen.SplashScreenPage), typeof(Core.Utility.Droid.SplashPageRenderer))]
 namespace Core.Utility.Droid
 {
     /// <summary>

@@ -1,5 +1,7 @@
 using System;
 
+[assembly: Xamarin.Forms.ResolutionGroupName("SharedCode")]
+[assembly: Xamarin.Forms.ExportEffect(typeof(SharedCode.Utility.Effects.BorderlessButtonEffect), nameof(SharedCode.Utility.Effects.BorderlessButtonEffect))]
 namespace SharedCode.Utility.Effects
 {
     using Xamarin.Forms;

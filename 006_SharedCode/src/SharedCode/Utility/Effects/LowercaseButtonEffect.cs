@@ -4,6 +4,7 @@ using AndroidX.AppCompat.Widget;
 using AndroidX.Core.Content;
 using Core.Utility;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(SharedCode.Utility.Effects.LowercaseButtonEffect), nameof(SharedCode.Utility.Effects.LowercaseButtonEffect))]
 namespace SharedCode.Utility.Effects
 {
     using Xamarin.Forms;

@@ -1,5 +1,6 @@
 using System;
 
+[assembly: Xamarin.Forms.ExportEffect(typeof(SharedCode.Utility.Effects.TextUppercaseViewEffect), nameof(SharedCode.Utility.Effects.TextUppercaseViewEffect))]
 namespace SharedCode.Utility.Effects
 {
     using Xamarin.Forms;

@@ -114,6 +114,7 @@ namespace SharedCode.UI.Scene.NewSensor
             Form.PropertyChanged += CheckAbleToSave;
             Display.PropertyChanged -= CheckAbleToSave;
             Display.PropertyChanged += CheckAbleToSave;
+            CheckAbleToSave(null, null);
         }
 
         public void UnWatchFormUpdate()

@@ -250,14 +250,15 @@ namespace SharedCode.UI.Scene.ScanBLESensors
 
         /// <summary>
         /// The active sensor with this MAC address, in the section's project when adding to a
-        /// section, anywhere otherwise.
+        /// section, in the user's active projects otherwise.
         /// </summary>
         private Sensor FindTaggedSensor(string macAddress)
         {
-            var sensors = section == null
-                ? _dbwork.GetAllActiveSensorsByMac(macAddress)
-                : _dbwork.GetAllActiveSensorsByMac(macAddress, section.Project);
-            return sensors?.FirstOrDefault();
+            var projects = section == null
+                ? _dbwork.GetActiveProjects() ?? Enumerable.Empty<Project>()
+                : new[] { section.Project };
+            return projects.SelectMany(project => _dbwork.GetAllActiveSensorsByMac(macAddress, project) ?? Enumerable.Empty<Sensor>())
+                .FirstOrDefault();
         }
 
         /// <summary>

@@ -91,10 +91,11 @@ namespace SharedCode.UI.Scene.ScanQRCode
         }
 
         /// <summary>
-        /// Receives the text of a code the camera read; the camera calls it without checking
-        /// CanExecute, so a code read while a sensor is being added is dropped here.
+        /// Receives the text of a code the camera read, on the camera's thread, and handles it on
+        /// the main thread; the camera calls it without checking CanExecute, so a code read while a
+        /// sensor is being added is dropped here.
         /// </summary>
-        public Command ScannedQRCodeCommand => _scannedQRCodeCommand ?? (_scannedQRCodeCommand = new Command(async parameter =>
+        public Command ScannedQRCodeCommand => _scannedQRCodeCommand ?? (_scannedQRCodeCommand = new Command(parameter => Device.BeginInvokeOnMainThread(async () =>
         {
             if (!_isScannedQRCommandEnabled || Interactor == null)
                 return;
@@ -110,7 +111,7 @@ namespace SharedCode.UI.Scene.ScanQRCode
             BarCode = text;
             SetScannedQRCommandEnable(false);
             await Interactor.AddSensorAsync(macAddress);
-        }, parameter => _isScannedQRCommandEnabled));
+        }), parameter => _isScannedQRCommandEnabled));
 
         /// <summary>
         /// Sensor and booster codes carry the device's MAC address, with or without separators

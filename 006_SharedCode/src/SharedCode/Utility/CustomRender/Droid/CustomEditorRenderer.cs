@@ -1,6 +1,7 @@
 using Android.Graphics;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Core.Utility.Custom.CustomEditor), typeof(SharedCode.Utility.CustomRender.Droid.CustomEditorRenderer))]
 namespace SharedCode.Utility.CustomRender.Droid
 {
     public class CustomEditorRenderer : EditorRenderer

@@ -14,6 +14,7 @@ using Xamarin.Forms;
 using Core.Utility.Views;
 using Core.Utility;
 
+[assembly: ExportRenderer(typeof(QRCodeView), typeof(SharedCode.Utility.CustomRender.Droid.QRCodeScanner))]
 namespace SharedCode.Utility.CustomRender.Droid
 {
     /// <summary>

@@ -4,6 +4,7 @@ using Core.Utility.Custom;
 using Xamarin.Forms.Platform.Android;
 using Button = Android.Widget.Button;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedButton), typeof(SharedCode.Utility.Services.Droid.ExtendedButtonRenderer))]
 namespace SharedCode.Utility.Services.Droid
 {
     public class ExtendedButtonRenderer: ButtonRenderer

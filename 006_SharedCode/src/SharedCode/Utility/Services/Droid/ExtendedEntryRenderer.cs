@@ -5,6 +5,7 @@ using Android.Widget;
 using Core.Utility.Custom;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(ExtendedEntry), typeof(SharedCode.Utility.Services.Droid.ExtendedEntryRenderer))]
 namespace SharedCode.Utility.Services.Droid
 {
     public class ExtendedEntryRenderer : EntryRenderer

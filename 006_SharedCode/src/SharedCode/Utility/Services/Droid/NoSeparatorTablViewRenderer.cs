@@ -1,6 +1,7 @@
 using Android.Content;
 using Xamarin.Forms.Platform.Android;
 
+[assembly: Xamarin.Forms.ExportRenderer(typeof(Xamarin.Forms.TableView), typeof(SharedCode.Utility.Services.Droid.NoSeparatorTablViewRenderer))]
 namespace SharedCode.Utility.Services.Droid
 {
     public class NoSeparatorTablViewRenderer : TableViewRenderer 
