@@ -37,6 +37,10 @@ namespace Tests.SharedCode
                 // folder of that moment: the DAL tests' folder, whichever test class comes first.
                 RuntimeHelpers.RunClassConstructor(typeof(Tests.CoreDAL.DALTests).TypeHandle);
 
+                // The launcher loads the head's assembly before Forms.Init registers its exported
+                // renderers and effects.
+                RuntimeHelpers.RunClassConstructor(typeof(global::SharedCode.Launcher.MainActivity).TypeHandle);
+
                 // Without a main looper the main thread is the context of Init: none, so work sent
                 // to the main thread runs at once.
                 var context = SynchronizationContext.Current;
