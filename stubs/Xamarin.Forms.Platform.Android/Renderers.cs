@@ -376,7 +376,7 @@ namespace Xamarin.Forms.Platform.Android
                 if (table.Root != null)
                     children = children.Concat(table.Root.SelectMany(section => section).OfType<ViewCell>().Select(cell => cell.View).Where(view => view != null));
             }
-            foreach (var child in children.ToList())
+            foreach (var child in children.Where(child => !(child is Page)).ToList())
             {
                 AddRenderer(child);
                 AddRenderers(child);
