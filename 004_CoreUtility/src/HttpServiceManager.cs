@@ -38,6 +38,12 @@ namespace Core.Utility
             // with JSON content.
             var request = new HttpRequestMessage() { RequestUri = new Uri(requestUri), Method = body == null ? HttpMethod.Get : HttpMethod.Post };
 
+            // On this machine (Local / Dynamic) a request for another host goes to the server with
+            // the same path and query.
+            var server = new Uri(PropertyGenerator.GetServerURL());
+            if (PropertyGenerator.IsThisMachine() && request.RequestUri.Authority != server.Authority)
+                request.RequestUri = new Uri(server, request.RequestUri.PathAndQuery);
+
             if (body != null)
             {
                 var data = JsonConvert.SerializeObject(body);

@@ -528,6 +528,7 @@ app.MapGet(Api + "/" + AnyApp + "/v2/share_mix/{uuid}/", (HttpRequest req, strin
 
 #endregion
 
+OutsideServices.Map(app);
 app.Run();
 
 namespace CloudServer

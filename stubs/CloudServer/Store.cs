@@ -127,6 +127,8 @@ namespace CloudServer
         public List<JObject> PasswordResets { get; set; } = new List<JObject>();
         public List<JObject> Devices { get; set; } = new List<JObject>();
         public List<JObject> Feedback { get; set; } = new List<JObject>();
+        /// <summary>Places the map search finds: {place_id, name, address, lat, lng}.</summary>
+        public List<JObject> Places { get; set; } = new List<JObject>();
     }
 
     public static class Store

@@ -151,5 +151,37 @@ namespace Tests.Cloud
             Assert.Equal(Account.Current.CompanyUUID, pulled.CompanyUUID);
             Assert.Equal(project.EditedAt, pulled.EditedAt);
         }
+
+        [Fact]
+        public async Task SensorPhotoUploadedToTheStorageStandInIsReadFromItsLink()
+        {
+            // Needs azurite's blob service on this machine (.ci/run starts it).
+            var dal = new DALServiceManager("Production");
+            var bytes = Guid.NewGuid().ToByteArray();
+            var project = new Project { Name = "Photos" };
+            var section = new Section { Name = "Deck" };
+            var sensor = new Sensor { Name = "Photo", Image = new LocalImage { ImageBytes = bytes } };
+            Assert.True(dal.Add(project) && dal.AddSectionToProject(section, project) && dal.AddSensorToSection(sensor, section));
+
+            await AzureImageUpladingTaskManager.UploadImage(sensor.Image);
+
+            var link = dal.GetSensorByUUID(sensor.UUID).ImageLink;
+            Assert.StartsWith(sensor.UUID, link);
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                Assert.Equal(bytes, await client.GetByteArrayAsync(PropertyGenerator.GetAzureImageURI(link)));
+            }
+        }
+
+        [Fact]
+        public async Task AIPouringIndexIsWhereTheReadingsStartToRiseAfterAFlatStart()
+        {
+            // 12 h of 15-minute readings: 20 degrees until reading 15, then 0.5 degrees more each.
+            var data = Enumerable.Range(0, 49).Select(i => i <= 15 ? 20f : 20f + 0.5f * (i - 15)).ToList();
+
+            // Every second reading goes out; the service answers 7 (the last flat one sent).
+            Assert.Equal(14, await AIDetectPourtingTimeTaskManager.GetPouringIndex(data, 2));
+            Assert.Equal(0, await AIDetectPourtingTimeTaskManager.GetPouringIndex(data.Select(v => 20f).ToList(), 2));
+        }
     }
 }

@@ -34,6 +34,14 @@ namespace Core.Utility.Properties
             }
         }
 
+        /// <summary>
+        /// True when the environment setting points the app at this machine (Local or Dynamic).
+        /// </summary>
+        public static bool IsThisMachine()
+        {
+            return AppProperties.Instance().Environment == "Local" || AppProperties.Instance().Environment == "Dynamic";
+        }
+
         public static string GetServerPort()
         {
             return GetServerURL();
@@ -132,11 +140,16 @@ namespace Core.Utility.Properties
         /// </summary>
         public static string GetAzureImageURI(string imageKey)
         {
-            return string.Format("{0}{1}/{2}", "https://<account-name>.blob.core.windows.net/", GetImagesContainerReferenceName(), imageKey);
+            return string.Format("{0}{1}/{2}", IsThisMachine() ? "http://" + new Uri(GetServerURL()).Host + ":10000/devstoreaccount1/" : "https://<account-name>.blob.core.windows.net/", GetImagesContainerReferenceName(), imageKey);
         }
 
+        /// <summary>
+        /// Local and Dynamic use the storage emulator's development account on the server's host.
+        /// </summary>
         public static string GetAzureAcountURI()
         {
+            if (IsThisMachine())
+                return "UseDevelopmentStorage=true;DevelopmentStorageProxyUri=http://" + new Uri(GetServerURL()).Host;
             return "DefaultEndpointsProtocol=https;AccountName=<account-name>;AccountKey=<account-key>";
         }
     }

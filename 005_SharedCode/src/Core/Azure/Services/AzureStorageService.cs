@@ -1,16 +1,17 @@
 using System;
 using System.IO;
 using System.Threading.Tasks;
+using Azure.Storage.Blobs;
+using Azure.Storage.Blobs.Models;
 using Core.Utility;
 using Core.Utility.Properties;
 
 namespace Core.Azure.Services
 {
     /// <summary>
-    /// Stores the blobs in the containers named by PropertyGenerator ("test-images" for photos,
-    /// "backup-xamarin" for backups). The storage account is an outside service that this build
-    /// does not reach, so the account is kept as a "blob" folder in the app's data folder, one
-    /// sub-folder per container and one file per blob key.
+    /// Stores the blobs in the storage account of PropertyGenerator.GetAzureAcountURI, in the
+    /// containers it names ("test-images" for photos, readable by their link, and "backup-xamarin"
+    /// for backups). A container is created on its first upload.
     /// </summary>
     public class AzureStorageService : IAzureStorage
     {
@@ -22,10 +23,8 @@ namespace Core.Azure.Services
             }
             try
             {
-                using (var blob = File.Create(GetBlobPath(PropertyGenerator.GetBackupFileContainerReferenceName(), key)))
-                {
-                    await stream.CopyToAsync(blob);
-                }
+                var container = await GetContainer(PropertyGenerator.GetBackupFileContainerReferenceName(), PublicAccessType.None);
+                await container.GetBlobClient(key).UploadAsync(stream, true);
                 return true;
             }
             catch (Exception e)
@@ -43,10 +42,8 @@ namespace Core.Azure.Services
             }
             try
             {
-                using (var blob = File.Create(GetBlobPath(PropertyGenerator.GetImagesContainerReferenceName(), key)))
-                {
-                    await blob.WriteAsync(bytes, 0, bytes.Length);
-                }
+                var container = await GetContainer(PropertyGenerator.GetImagesContainerReferenceName(), PublicAccessType.Blob);
+                await container.GetBlobClient(key).UploadAsync(new BinaryData(bytes), true);
                 return true;
             }
             catch (Exception e)
@@ -56,15 +53,11 @@ namespace Core.Azure.Services
             }
         }
 
-        /// <summary>
-        /// Path of the blob, creating its container folder. Only the file name part of the key is
-        /// used, so a key cannot leave the container.
-        /// </summary>
-        private static string GetBlobPath(string container, string key)
+        private static async Task<BlobContainerClient> GetContainer(string name, PublicAccessType access)
         {
-            string folder = Path.Combine(Xamarin.Essentials.FileSystem.AppDataDirectory, "blob", container);
-            Directory.CreateDirectory(folder);
-            return Path.Combine(folder, Path.GetFileName(key));
+            var container = new BlobContainerClient(PropertyGenerator.GetAzureAcountURI(), name);
+            await container.CreateIfNotExistsAsync(access);
+            return container;
         }
     }
 }
