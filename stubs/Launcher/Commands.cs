@@ -16,7 +16,7 @@ namespace Launcher
 {
     static class Commands
     {
-        const string Help = "commands: tap N | hold N | type N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | boot | sleep | resume | quit";
+        const string Help = "commands: tap N | hold N | type N TEXT | keys N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | boot | sleep | resume | quit";
 
         static Handler main;
 
@@ -64,6 +64,11 @@ namespace Launcher
                     return Act(ref line, t => t.Hold, "hold", (t, _) => t.Hold());
                 case "type":
                     return Act(ref line, t => t.Type, "type into", (t, text) => t.Type(text));
+                case "keys":
+                    // Typing without the keyboard's Done: the box keeps the focus (suggestions as you type).
+                    Renderer.KeepFocus = true;
+                    try { return Act(ref line, t => t.Type, "type into", (t, text) => t.Type(text)); }
+                    finally { Renderer.KeepFocus = false; }
                 case "pick":
                     return Act(ref line, t => t.Pick, "pick from", (t, item) => t.Pick(item));
                 case "back":

@@ -575,11 +575,15 @@ namespace Launcher
         };
 
         // Typing into a text box: it takes the focus, gets the text, and the keyboard's Done ends it.
+        // Set by the `keys` command: typing leaves the focus in the box and presses no Done.
+        public static bool KeepFocus;
+
         static void Type(InputView input, string value, Action completed)
         {
             var controller = (IVisualElementController)input;
             controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, true);
             input.Text = input.MaxLength >= 0 && value.Length > input.MaxLength ? value.Substring(0, input.MaxLength) : value;
+            if (KeepFocus) return;
             completed();
             controller.SetValueFromRenderer(VisualElement.IsFocusedPropertyKey, false);
         }
