@@ -17,12 +17,12 @@ namespace Launcher
 {
     static class Commands
     {
-        const string Help = "commands: tap N | hold N | type N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | notification | boot | sleep | resume | quit";
+        const string Help = "commands: tap N | hold N | type N TEXT | keys N TEXT | pick N ITEM | back | answer TEXT | open URI | push KEY=VALUE... | notification | boot | sleep | resume | quit";
 
         // A person's taps come a second or more apart, and the app ignores a guarded tap within a
         // second of the one before (MultipleTapReceiver); a piped file's lines are spaced so too.
         const int FingerSpacingMs = 1100;
-        static readonly string[] fingerVerbs = { "tap", "hold", "type", "pick", "answer", "back" };
+        static readonly string[] fingerVerbs = { "tap", "hold", "type", "keys", "pick", "answer", "back" };
 
         static Handler main;
         static long lastFingerAt = -FingerSpacingMs;
@@ -77,6 +77,11 @@ namespace Launcher
                     return Act(ref line, t => t.Hold, "hold", (t, _) => t.Hold());
                 case "type":
                     return Act(ref line, t => t.Type, "type into", (t, text) => t.Type(text));
+                case "keys":
+                    // Typing without the keyboard's Done: the box keeps the focus (suggestions as you type).
+                    Renderer.KeepFocus = true;
+                    try { return Act(ref line, t => t.Type, "type into", (t, text) => t.Type(text)); }
+                    finally { Renderer.KeepFocus = false; }
                 case "pick":
                     return Act(ref line, t => t.Pick, "pick from", (t, item) => t.Pick(item));
                 case "back":
