@@ -16,12 +16,13 @@ namespace Core.Utility
         Evravel = EvraVel,
         /// <summary>
         /// The sync code's names for the SmartRock and SmartConcrete builds: it picks the
-        /// smartrock (SR) and smartconcrete (SC) sync and transfer paths by them.
+        /// smartrock (SR) and smartconcrete (SC) sync and transfer paths by them. SmartSenor and
+        /// SmartSensor (the sync models' and walkthrough's names) are SmartRock, BlueApp is EvraVel.
         /// </summary>
         SmartResponse = SmartRock,
         SmartCast = SmartConcrete,
         BluRock = 5,
-        SmartSenor = 6,
+        SmartSenor = SmartRock,
         SmartConcreteQA = 7,
         PrecisionCollect = 8,
         QC = 9,
@@ -42,8 +43,8 @@ namespace Core.Utility
         IoTConnect = 24,
         LannelorScan = 25,
         LoveSponge_iOS = 26,
-        SmartSensor = 27,
-        BlueApp = 28,
+        SmartSensor = SmartRock,
+        BlueApp = EvraVel,
         CementSensor = 29,
 
         /// <summary>

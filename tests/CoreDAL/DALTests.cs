@@ -212,5 +212,21 @@ namespace Tests.CoreDAL
             Assert.Equal(project.EditedAt, (long)sent["edited_at_timestamp"]);
             Assert.Equal(1700000000, (long)sentSection["sensors"].Single(s => (string)s["uuid"] == sensors[0].UUID)["data_updated_at_timestamp"]);
         }
+
+        [Fact]
+        public async Task SyncRequestCarriesTheStoredMixes()
+        {
+            var mix = new ConcreteMix { Name = "C30" };
+            Assert.True(_dal.Add(mix));
+
+            var server = new SyncServer();
+            ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(server);
+            var cloud = new CloudServiceManager(AccountType.Anonymous);
+            cloud.UpdateHttpClientServices();
+            Assert.True(await cloud.SyncProjectsAsync(_dal));
+
+            var request = Assert.Single(server.Requests, r => r.Path.EndsWith("/sync/request/"));
+            Assert.Contains(JObject.Parse(request.Body)["mixes"], m => (string)m["uuid"] == mix.UUID);
+        }
     }
 }

@@ -3,6 +3,7 @@ using System.Linq;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Scene.ListProjects;
+using Core.UI.Views;
 using Xamarin.Forms;
 using Xunit;
 
@@ -72,6 +73,23 @@ namespace Tests.SharedCode
 
             Assert.Empty(Listed());
             Assert.False(_presenter.IsListVisible);
+        }
+
+        [Fact]
+        public void CheckboxOfAProjectOnTheTransferPageTicksIt()
+        {
+            // A guest may not transfer: the page says so in an alert that nobody answers here, so
+            // the alerts of an earlier app start (App.OnStart subscribes them) stay off.
+            Core.UI.MessagingManager.Instance().UnsubscribeSendMessageEvent();
+            var page = new MigrationPage();
+            var list = page.FindByName<ListView>("listActivemigrationprojects");
+            var rows = ((ITemplatedItemsView<Cell>)list).TemplatedItems;
+            var row = (ViewCell)Enumerable.Range(0, rows.Count).Select(i => rows[i]).Single(cell => ((Core.UI.Models.MigrationProjectCell)cell.BindingContext).DBEntity.UUID == _projects[2].UUID);
+            var checkbox = row.View.LogicalChildren.OfType<Image>().Last();
+
+            checkbox.GestureRecognizers.OfType<TapGestureRecognizer>().Single().SendTapped(checkbox);
+
+            Assert.True(((Core.UI.Models.MigrationProjectCell)row.BindingContext).IsChecked);
         }
     }
 }

@@ -207,5 +207,34 @@ namespace Tests.SharedCode
             Assert.False(form.IsStrengthThresholdSelected);
             Assert.False(CanSave);
         }
+
+        [Fact]
+        public async Task MixFormWarnsOfAnEmptyDatumAndAsksBeforeLeavingWithChanges()
+        {
+            // What the head registers and App.OnStart subscribes.
+            ServiceLocator.RegisterService<Core.Utility.Services.IKeyboardHelper>(new global::SharedCode.Utility.Services.KeyboardHelper());
+            Core.UI.MessagingManager.Instance().SubscribeSendMessageEvent();
+            try
+            {
+                var form = new Core.UI.ViewModels.NewMixViewModel(null, new ContentPage());
+                form.SelectMethodType = MethodType.TTF;
+                Task save = null;
+                var warned = SceneFixture.DialogsDuring(() => save = form.SaveAsync());
+                await save;
+                Assert.Contains(StringService.GetLocalizedString("new_mix_warning_message_datum_empety"), warned);
+
+                form.Entity.Name = "C30";
+                var asked = Acr.UserDialogs.UserDialogs.Open.ToList();
+                form.BackButtonPressed(null);
+                var confirm = Assert.Single(Acr.UserDialogs.UserDialogs.Open.Except(asked));
+                confirm.Close();
+                Assert.Equal("confirm", confirm.Kind);
+                Assert.Equal(StringService.GetLocalizedString("all_msg_unsaved"), confirm.Message);
+            }
+            finally
+            {
+                Core.UI.MessagingManager.Instance().UnsubscribeSendMessageEvent();
+            }
+        }
     }
 }

@@ -1,3 +1,5 @@
+using System;
+using System.Globalization;
 using Xamarin.Forms;
 
 namespace Core.Utility.ResourceDictionaries
@@ -28,7 +30,10 @@ namespace Core.Utility.ResourceDictionaries
     {
         /// <summary>
         /// Title (and subtitle) bar in the theme colours, with the page content below it. The
-        /// texts bind to the Title and Subtitle of the templated page's binding context.
+        /// texts bind to the Title and Subtitle of the templated page's binding context; beside
+        /// them its left image (LeftImageSource, shown when it has a SideMenuTapCommand), its
+        /// right image (RightImageSource while IsRightActionImageVisible) and its text action
+        /// (ActionTitle while IsRightActionMenuVisible), both running RightActionCommand.
         /// </summary>
         internal static View Create(bool showSubTitle)
         {
@@ -40,10 +45,9 @@ namespace Core.Utility.ResourceDictionaries
             };
             title.SetBinding(Label.TextProperty, new TemplateBinding("BindingContext.Title"));
 
-            var bar = new StackLayout
+            var texts = new StackLayout
             {
-                Padding = new Thickness(15, 10),
-                BackgroundColor = ThemeManager.Current.LannelorBackgroundColor,
+                HorizontalOptions = LayoutOptions.FillAndExpand,
                 Children = { title },
             };
 
@@ -55,8 +59,30 @@ namespace Core.Utility.ResourceDictionaries
                     TextColor = ThemeManager.Current.NavToolBarTextColor,
                 };
                 subTitle.SetBinding(Label.TextProperty, new TemplateBinding("BindingContext.Subtitle"));
-                bar.Children.Add(subTitle);
+                texts.Children.Add(subTitle);
             }
+
+            var left = Action(new Image { WidthRequest = 24 }, "SideMenuTapCommand");
+            left.SetBinding(Image.SourceProperty, new TemplateBinding("BindingContext.LeftImageSource"));
+            left.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("BindingContext.SideMenuTapCommand", converter: HasValue.Instance) { FallbackValue = false });
+
+            var actionTitle = Action(new Label { TextColor = ThemeManager.Current.NavToolBarTextColor, VerticalOptions = LayoutOptions.Center }, "RightActionCommand");
+            actionTitle.SetBinding(Label.TextProperty, new TemplateBinding("BindingContext.ActionTitle"));
+            actionTitle.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("BindingContext.ActionTitle", converter: HasValue.Instance));
+            var textAction = new ContentView { Content = actionTitle };
+            textAction.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("BindingContext.IsRightActionMenuVisible") { FallbackValue = false });
+
+            var right = Action(new Image { WidthRequest = 24 }, "RightActionCommand");
+            right.SetBinding(Image.SourceProperty, new TemplateBinding("BindingContext.RightImageSource"));
+            right.SetBinding(VisualElement.IsVisibleProperty, new TemplateBinding("BindingContext.IsRightActionImageVisible") { FallbackValue = false });
+
+            var bar = new StackLayout
+            {
+                Orientation = StackOrientation.Horizontal,
+                Padding = new Thickness(15, 10),
+                BackgroundColor = ThemeManager.Current.LannelorBackgroundColor,
+                Children = { left, texts, textAction, right },
+            };
 
             return new StackLayout
             {
@@ -67,6 +93,31 @@ namespace Core.Utility.ResourceDictionaries
                     new ContentPresenter { VerticalOptions = LayoutOptions.FillAndExpand },
                 },
             };
+        }
+
+        /// <summary>
+        /// A tap on the view runs the binding context's command of that name.
+        /// </summary>
+        static T Action<T>(T view, string command) where T : View
+        {
+            var tap = new TapGestureRecognizer();
+            tap.SetBinding(TapGestureRecognizer.CommandProperty, new TemplateBinding("BindingContext." + command));
+            view.GestureRecognizers.Add(tap);
+            return view;
+        }
+
+        /// <summary>
+        /// True for a value that is set (a text that is not empty).
+        /// </summary>
+        class HasValue : IValueConverter
+        {
+            public static readonly HasValue Instance = new HasValue();
+
+            public object Convert(object value, Type targetType, object parameter, CultureInfo culture)
+                => value is string text ? text.Length > 0 : value != null;
+
+            public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
+                => throw new NotSupportedException();
         }
     }
 }

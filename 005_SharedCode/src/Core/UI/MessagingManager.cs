@@ -87,8 +87,6 @@ namespace Core.UI
             {
                 case MessageType.EventTrace:
                 case MessageType.Analytics:
-                case MessageType.Event1:
-                case MessageType.Event2:
                     DiagnosticTool.TrackEvent(message.Text ?? message.Title ?? message.Type.ToString(), message.Properties);
                     return;
 
@@ -150,8 +148,9 @@ namespace Core.UI
                     return;
             }
 
-            // Menus carry their items; the other kinds ask for a yes/no when an action waits for
-            // the answer, and are plain alerts otherwise.
+            // Menus carry their items; the other kinds (Event1/Event2 too: the mix form's warnings
+            // and its unsaved-changes question) ask for a yes/no when an action waits for the
+            // answer, and are plain alerts otherwise.
             if (message.MenuItems != null && message.MenuItems.Count > 0)
             {
                 await ShowMenuAsync(message.Title, message.MenuItems, message.CancelText);

@@ -333,7 +333,7 @@ namespace Core.UI.ViewModels
             }
         }
 
-        private void LoadSideMenuItems()
+        internal void LoadSideMenuItems()
         {
             // The list is cleared and rebuilt from scratch, so repeated calls never produce
             // duplicate entries. The order of the Add calls below is the order shown in the menu.

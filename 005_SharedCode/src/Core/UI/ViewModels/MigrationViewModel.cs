@@ -26,7 +26,7 @@ namespace Core.UI.ViewModels
     /// kept by UUID in MigrationProjectsUUID, so it does not depend on cell instances, which are
     /// rebuilt on every database change.
     /// </summary>
-    public sealed class MigrationViewModel : ListViewModelBase<Project, MigrationProjectCell>
+    public sealed class MigrationViewModel : ListViewModelBase<Project, MigrationProjectCell>, IGridCellWithLeftRightImagesAndTwoTitlesItemHost
     {
         #region Variables
 

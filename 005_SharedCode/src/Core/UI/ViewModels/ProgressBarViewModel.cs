@@ -24,7 +24,7 @@ namespace Core.UI.ViewModels
             // The animation runs 0 to 1 in 1000 ms, and the finished callback returns true, so it
             // repeats until aborted.
             ScanningBar.Animate("StartScan", arg => ScanningBar.Progress = arg,
-                    16, 1000, Easing.CubicInOut, null, () => true);
+                    0, 1000, Easing.CubicInOut, null, () => true);
 
         }
 

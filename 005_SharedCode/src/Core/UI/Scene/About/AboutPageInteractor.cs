@@ -35,7 +35,7 @@ namespace Core.UI.Scene.About
             Presenter.Fields = new AboutPageFields
             {
                 LogoImageSource = ImageSource.FromFile("about_logo.png"),
-                DescriptionText = PropertyGenerator.GetAppName(),
+                DescriptionText = AppName.GetAppName(),
                 AppVersionTitle = StringService.GetLocalizedString("about_app_version"),
                 AppVersionDescription = ServiceLocator.GetService<IAppInfo>()?.AppVersion,
                 CopyRightText = string.Format(StringService.GetLocalizedString("about_copyright"), DateTime.Now.Year)

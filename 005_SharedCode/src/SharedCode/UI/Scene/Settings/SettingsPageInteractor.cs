@@ -86,6 +86,8 @@ namespace SharedCode.UI.Scene.Settings
                     break;
                 case nameof(SettingsPageFields.IsGradientEnabled):
                     AppProperties.Instance().IsGradientEnabled = fields.IsGradientEnabled;
+                    // The side menu lists Gradient analysis by this flag.
+                    Core.UI.Views.MainPage.mainPage?.masterPage?.vm?.LoadSideMenuItems();
                     break;
             }
         }
