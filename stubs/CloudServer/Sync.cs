@@ -123,7 +123,7 @@ namespace CloudServer
             }
 
             var mixes = body["mixes"] == null ? new JArray()
-                : Flat(body["mixes"], Store.S.Mixes.Where(m => m.Scope == c.Scope), Store.MixById);
+                : Flat(body["mixes"], Store.S.Mixes.Where(m => m.Scope == c.Scope), Store.MixById, c);
             return new JObject
             {
                 ["projects_diff"] = projects,
@@ -244,8 +244,11 @@ namespace CloudServer
             return answer;
         }
 
-        /// <summary>Thresholds and mixes: one level, by edit time.</summary>
-        static JArray Flat(JToken askedList, IEnumerable<Record> visible, Func<string, JObject> find)
+        /// <summary>
+        /// Thresholds and mixes: one level, by edit time. Given the caller, a record named from
+        /// another company (a shared mix) comes whole as PULL in the caller's company, so nothing is pushed to it.
+        /// </summary>
+        static JArray Flat(JToken askedList, IEnumerable<Record> visible, Func<string, JObject> find, Call c = null)
         {
             var answer = new JArray();
             var named = new HashSet<string>();
@@ -254,6 +257,13 @@ namespace CloudServer
                 var uuid = (string)asked["uuid"];
                 named.Add(uuid);
                 var held = find(uuid);
+                if (c != null && held != null && ((string)held["company_uuid"] ?? "") != (c.Company?.UUID ?? ""))
+                {
+                    var copy = Pull(held);
+                    copy["company_uuid"] = c.Company?.UUID ?? "";
+                    answer.Add(copy);
+                    continue;
+                }
                 int status = held == null ? PUSH : Compare(Time(asked, Edited), Time(held, Edited));
                 if (status == PULL)
                 {

@@ -199,6 +199,22 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public async Task SharedMixImportedByAGuestIsListedAndStaysSoAfterASync()
+        {
+            await LogIn("alice", "alice-pass");
+            var owner = new DALServiceManager("T");
+            var mix = new ConcreteMix { Name = "Slab " + Guid.NewGuid().ToString("N").Substring(0, 6) };
+            Assert.True(owner.Add(mix));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(owner));
+
+            CloudServiceManager.Current.LogoutEverythingAsync();
+            Assert.True(await CloudServiceManager.Current.SyncWithMixUUIDAsync(mix.UUID));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync());
+
+            Assert.Contains(new DALServiceManager().GetActiveMixesResult().ToList(), m => m.UUID == mix.UUID);
+        }
+
+        [Fact]
         public async Task PushTokenKnownBeforeTheAppSubscribesIsSavedForTheDeviceSync()
         {
             // On the app's main thread: the push service registers at the process start
