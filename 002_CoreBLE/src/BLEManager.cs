@@ -164,6 +164,13 @@ namespace Core.BLE
                     device.Disconnect();
                 }
 
+                // A sensor found by its MAC address (a QR code) may come before any scan set up
+                // the adapter, as ScanAsync does.
+                if (!BLEService.IsBluetoothInitialized)
+                {
+                    BLEService.InitializeBluetooth();
+                }
+
                 var bleDevice = BLEService.GetDeviceFromIdentity(device.UUID ?? device.MacAddress);
                 if (bleDevice == null)
                 {
