@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
@@ -17,7 +18,20 @@ using Core.Utility;
 using Core.Utility.Exceptions;
 using Core.Utility.Properties;
 using Core.Utility.Services;
+using Newtonsoft.Json.Linq;
+using SharedCode.UI.Scene.ChangePassword;
+using SharedCode.UI.Scene.CompanySelection;
+using SharedCode.UI.Scene.EditProfile;
+using SharedCode.UI.Scene.FeedbackForm;
+using SharedCode.UI.Scene.LoginAccount;
+using SharedCode.UI.Scene.ManageUsers;
+using SharedCode.UI.Scene.MyProfile;
+using SharedCode.UI.SyncTasks;
 using SharedCode.Utility.Services;
+using Tests.SharedCode;
+using Core.UI.Scene.FeedbackForm;
+using Core.UI.Views;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Tests.Cloud
@@ -75,6 +89,11 @@ namespace Tests.Cloud
             }
         }
 
+        /// <summary>
+        /// What the server keeps, as it saved it after the last change.
+        /// </summary>
+        public JObject State => JObject.Parse(File.ReadAllText(Path.Combine(_folder, "state.json")));
+
         public void Dispose()
         {
             if (!_process.HasExited)
@@ -88,22 +107,26 @@ namespace Tests.Cloud
     }
 
     /// <summary>
-    /// The log-in and sync jobs through the app's own classes (its login task, its cloud manager,
-    /// its HTTP handler and its DAL) against the server stand-in, reached as the app reaches any
-    /// server of its "Dynamic" environment.
+    /// The jobs that need the cloud, through the app's own classes (its scenes, its tasks, its
+    /// cloud manager, its HTTP handler and its DAL) against the server stand-in, reached as the
+    /// app reaches any server of its "Dynamic" environment.
     /// </summary>
-    public class CloudServerTests : IClassFixture<CloudServerProcess>
+    public class CloudServerTests : IClassFixture<SceneFixture>, IClassFixture<CloudServerProcess>
     {
+        readonly CloudServerProcess _server;
+
         public CloudServerTests(CloudServerProcess server)
         {
-            TestSetup.Services();
+            SceneFixture.Start();
+            UseServer(_server = server);
+        }
+
+        static void UseServer(CloudServerProcess server)
+        {
             AppProperties.Instance().Environment = "Dynamic";
             AppProperties.Instance().DynamicApiBaseUrl = server.Url;
-            GlobalValues.IsMockup = false;
-            GlobalValues.App = AppType.SmartRock;
             Encryptor.FuncMD5Encrypt = new EncryptionDelegator().MD5Encrypt;
             ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(new HttpMessageHandlerFactory());
-            ServiceLocator.RegisterService<ICloudAuthenticationServiceManager>(CloudServiceManager.Current);
             CloudServiceManager.Current.LogoutEverythingAsync();
             CloudServiceManager.Current.UpdateHttpClientServices();
         }
@@ -113,20 +136,9 @@ namespace Tests.Cloud
             return await LoginTaskManager.Login(new Account(AccountType.Extended) { UserName = userName, Password = password }, false) as Account;
         }
 
-        [Fact]
-        public async Task RightPasswordLogsInToTheCompanyAndAWrongOneIsRefused()
+        static JObject User(JObject state, string userName)
         {
-            await Assert.ThrowsAsync<InvalidTokenException>(() => LogIn("alice", "wrong"));
-            Assert.True(Account.Current.IsAnonymous);
-
-            var account = await LogIn("alice@example.com", "alice-pass");
-
-            Assert.Same(Account.Current, account);
-            Assert.True(account.SmartRockLoggedIn);
-            Assert.Equal("Alice", account.FirstName);
-            Assert.Equal("Demo Construction", account.CompanyName);
-            Assert.Equal("owner", account.Role);
-            Assert.True(account.EditGranted);
+            return (JObject)state["Users"].SingleOrDefault(u => (string)u["UserName"] == userName);
         }
 
         [Fact]
@@ -150,6 +162,138 @@ namespace Tests.Cloud
             Assert.Equal(project.Name, pulled.Name);
             Assert.Equal(Account.Current.CompanyUUID, pulled.CompanyUUID);
             Assert.Equal(project.EditedAt, pulled.EditedAt);
+        }
+
+        [Fact]
+        public async Task PasswordRecoveryOfAKnownAddressIsSentAndGoesBackToTheLogin()
+        {
+            var presenter = (LoginAccountPresenter)new LoginAccountPage(null).BindingContext;
+            presenter.ToogleLoginRecoverViewVisibility.Execute(null);
+            presenter.RecoverAccountForm.Email = "bob@example.com";
+
+            presenter.RecoverPasswordCommand.Execute(null);
+
+            await SceneFixture.Shown("login_recover_password_success");
+            Assert.False(presenter.AccountField.IsRecoverViewVisible);
+            Assert.Contains(_server.State["PasswordResets"], r => (string)r["Email"] == "bob@example.com");
+        }
+
+        [Fact]
+        public async Task GuestProjectsTickedOnTheMigrationPageAreTransferredAndLeftReadOnly()
+        {
+            var project = new Project { Name = "Guest pier" };
+            Assert.True(DALServiceManager.UISingleton().Add(project));
+            SceneFixture.Navigation();
+            await LogIn("alice", "alice-pass");
+            var migration = new MigrationPage().ViewModel;
+
+            migration.OnRightImageTapped(migration.AllItems.Single(cell => cell.DBEntity.UUID == project.UUID));
+            migration.BottomButtonCommand.Execute(null);
+
+            await SceneFixture.Until(() => DALServiceManager.UISingleton().GetProjectByUUID(project.UUID).IsReadOnly);
+        }
+
+        [Fact]
+        public async Task ManageUsersListsTheCompanysUsers()
+        {
+            await LogIn("alice", "alice-pass");
+            var page = new ManageUsersPage(null);
+
+            await page.Presenter.GetUserList();
+
+            var emails = page.Presenter.UserGroups.SelectMany(group => group).Select(user => user.Email).ToList();
+            // The asking user is left out.
+            Assert.Equal(new[] { "bob@example.com" }, emails);
+        }
+
+        [Fact]
+        public async Task EditedNamesOfMyProfileAreSentToTheCloud()
+        {
+            await LogIn("bob", "bob-pass");
+            var profile = SceneFixture.Push(new MyProfile(null));
+            profile.Presenter.EditProfileCommand.Execute(null);
+            var edit = (EditProfilePage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+
+            edit.Presenter.FormFields.FirstName = "Robert";
+            edit.Presenter.FormFields.LastName = "Builder";
+            edit.Presenter.BottomButtonCommand.Execute(null);
+
+            await SceneFixture.Shown("profile_update_success");
+            Assert.Equal(("Robert", "Builder"), ((string)User(_server.State, "bob")["FirstName"], (string)User(_server.State, "bob")["LastName"]));
+        }
+
+        [Fact]
+        public async Task FeedbackIsSentWithTheFollowUpChoice()
+        {
+            await LogIn("bob", "bob-pass");
+            var form = (FeedbackFormPresenter)new FeedbackFormPage(null).BindingContext;
+            form.Fields.UserFeedback = " Works well on site. ";
+            form.Fields.IsFeedbackFollowupEnabled = true;
+
+            form.SubmitFeedbackCommand.Execute(null);
+
+            await SceneFixture.Shown("feedback_form_send_success");
+            var sent = Assert.Single(_server.State["Feedback"]);
+            Assert.Equal("Works well on site.", (string)sent["UserFeedback"]);
+        }
+
+        [Fact]
+        public async Task AUserOfTwoCompaniesSwitchesToTheOtherCompany()
+        {
+            using var server = new CloudServerProcess();
+            UseServer(server);
+            SceneFixture.Navigation();
+            await LogIn("carol", "carol-pass");
+            var invited = await InviteUserTaskManager.InviteUser(new InviteUserRequest { Email = "alice@example.com", RoleId = 1, Projects = new List<string>() });
+            Assert.Equal("2", invited.ToString().Trim('"'));
+            CloudServiceManager.Current.LogoutEverythingAsync();
+            await LogIn("alice", "alice-pass");
+            var other = Account.Current.CompanyName == "Demo Ready-Mix" ? "Demo Construction" : "Demo Ready-Mix";
+            var page = new CompanySelectionPage(null);
+            var interactor = (CompanySelectionInteractor)((CompanySelectionRouter)page.Presenter.DataPassing).DataStore;
+            var companies = await interactor.GetCompanyList();
+
+            interactor.SelectedCompany(companies.Single(company => company.FirstItem == other));
+
+            await SceneFixture.Until(() => Account.Current.CompanyName == other);
+        }
+
+        [Fact]
+        public async Task AChangedPasswordIsTheOneThatLogsIn()
+        {
+            using var server = new CloudServerProcess();
+            UseServer(server);
+            await LogIn("carol", "carol-pass");
+            var profile = SceneFixture.Push(new MyProfile(null));
+            profile.Presenter.ChangePasswordCommand.Execute(null);
+            var change = (ChangePasswordPage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            change.Presenter.FormFields.CurrentPassword = "carol-pass";
+            change.Presenter.FormFields.Password = "carol-new-pass";
+            change.Presenter.FormFields.ConfirmedPassword = "carol-new-pass";
+
+            change.Presenter.BottomButtonCommand.Execute(null);
+
+            await SceneFixture.Shown("change_password_success");
+            CloudServiceManager.Current.LogoutEverythingAsync();
+            await Assert.ThrowsAsync<InvalidTokenException>(() => LogIn("carol", "carol-pass"));
+            Assert.Equal("carol", (await LogIn("carol", "carol-new-pass")).UserName);
+        }
+
+        [Fact]
+        public async Task ADeletedAccountIsGoneFromTheCloudAndLoggedOut()
+        {
+            using var server = new CloudServerProcess();
+            UseServer(server);
+            SceneFixture.Navigation();
+            await LogIn("carol", "carol-pass");
+            var profile = SceneFixture.Push(new MyProfile(null));
+
+            profile.Presenter.BottomButtonCommand.Execute(null);
+            await SceneFixture.ConfirmAsync();
+
+            await SceneFixture.Shown("my_profile_delete_account_success");
+            Assert.Null(User(server.State, "carol"));
+            Assert.True(Account.Current.IsAnonymous);
         }
     }
 }

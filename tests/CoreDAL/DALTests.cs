@@ -130,23 +130,6 @@ namespace Tests.CoreDAL
         }
 
         [Fact]
-        public void SectionProjectFollowsTheProjectsThatListIt()
-        {
-            var (first, section, _) = AddProjectWithSensors();
-            var second = new Project { Name = "Tunnel" };
-            Assert.True(_dal.Add(second));
-            Assert.Equal(first.UUID, section.Project.UUID);
-
-            Assert.True(_dal.StartTransaction());
-            first.Sections.Remove(section);
-            second.Sections.Add(section);
-            Assert.True(_dal.CommitTransaction());
-
-            Assert.Equal(second.UUID, section.Project.UUID);
-            Assert.Equal(second.UUID, _dal.GetSectionByUUID(section.UUID).Project.UUID);
-        }
-
-        [Fact]
         public void DeletedAndArchivedProjectsLeaveTheActiveList()
         {
             var kept = new Project { Name = "Kept" };

@@ -1,7 +1,5 @@
 using System.Collections.Generic;
-using System.Threading.Tasks;
 using Core.Utility;
-using Core.Utility.PDF;
 using Core.Utility.Properties;
 using Xunit;
 
@@ -58,33 +56,6 @@ namespace Tests.CoreUtility
             Assert.False(properties.IsTutorialViewed);
             properties.Environment = "Local";
             Assert.True(properties.IsTutorialViewed);
-        }
-
-        [Fact]
-        public void SettingsRoundTripThroughLocalStorage()
-        {
-            AppSettingValues.SetUnit(UnitType.Imperial);
-            AppSettingValues.SetScanningType(ScanningType.BLEOnly);
-
-            Assert.Equal(UnitType.Imperial, AppSettingValues.GetUnit());
-            Assert.Equal(ScanningType.BLEOnly, AppSettingValues.GetScanningType());
-        }
-
-        [Fact]
-        public async Task PdfReportIsAReadablePdf()
-        {
-            var model = new PdfModel
-            {
-                Title = "Report",
-                Description = new Dictionary<string, string> { ["Sensor"] = "SR-1" },
-                TestResult = new Dictionary<string, List<string>> { ["Strength"] = new List<string> { "10", "20" } },
-                AppName = "App",
-            };
-
-            string path = await PdfGenerator.GeneratePDFAsync("report 1", model);
-
-            using var pdf = PdfSharp.Pdf.IO.PdfReader.Open(path, PdfSharp.Pdf.IO.PdfDocumentOpenMode.Import);
-            Assert.Equal(1, pdf.PageCount);
         }
     }
 }

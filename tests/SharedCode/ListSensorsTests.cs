@@ -1,14 +1,29 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
 using System.Linq;
+using System.Threading.Tasks;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
+using Core.UI.SyncTasks;
+using Core.Utility;
 using Core.Utility.Properties;
+using Core.Utility.Services;
+using SharedCode.UI.Scene.DisplayGradientGraph;
+using SharedCode.UI.Scene.ListSCMixes;
 using SharedCode.UI.Scene.ListSensors;
+using SharedCode.UI.Scene.ListThresholds;
+using SharedCode.UI.Scene.NewGradient;
+using SharedCode.UI.Models;
+using SharedCode.UI.Scene.ViewSensorData;
+using Xamarin.Forms;
 using Xunit;
 
 namespace Tests.SharedCode
 {
     /// <summary>
-    /// The sort options of a section's sensor list.
+    /// A section's sensor list: its sort options, its menus (mix, threshold, delete, report), the
+    /// sensor data page and the gradients made from its sensors.
     /// </summary>
     public class ListSensorsTests : IClassFixture<SceneFixture>
     {
@@ -92,6 +107,155 @@ namespace Tests.SharedCode
 
             Assert.Empty(presenter.AllItems);
             Assert.Equal((int)SortSensor.LAST_UPDATED, AppProperties.Instance().SortPreferences);
+        }
+
+        /// <summary>
+        /// Ten hourly readings of 20 °C ending now, and a calibrated Nurse-Saul mix.
+        /// </summary>
+        Sensor WithData(ListSensorsPresenter presenter, int index)
+        {
+            var sensor = presenter.AllItems[index].DBEntity;
+            var mix = new ConcreteMix { Name = "C30", MethodType = MethodType.TTF, Datum = -10, A = -16.5, B = 12.1 };
+            Assert.True(_dal.Add(mix));
+            _dal.Update(sensor, false);
+            sensor.SetTemperatures(Enumerable.Repeat(20f, 10).ToList());
+            sensor.LogInterval = 60;
+            sensor.StartTimeAt = DateTimeOffset.UtcNow.ToUnixTimeSeconds() - 9 * 3600;
+            sensor.Mix = mix;
+            Assert.True(_dal.CommitTransaction());
+            return sensor;
+        }
+
+        /// <summary>
+        /// Runs the item of the list's menu for all its rows, as a long press and the three dots
+        /// open it.
+        /// </summary>
+        static void PickForAll(ListSensorsPresenter presenter, string key)
+        {
+            SceneFixture.Push(((ListSensorsRouter)presenter.Router).SceneView);
+            SceneFixture.PickMenuItem(() => presenter.Interactor.ClickOnMore(new ObservableCollection<DisplayedSensor>(presenter.AllItems)), StringService.GetLocalizedString(key));
+        }
+
+        [Fact]
+        public async Task AMixPickedFromTheMenuIsStoredOnTheSelectedSensors()
+        {
+            var presenter = Open(("a", 1, 1), ("b", 2, 2));
+            var mix = new ConcreteMix { Name = "C35" };
+            Assert.True(_dal.Add(mix));
+
+            PickForAll(presenter, "assign_mix_text");
+            await SceneFixture.NextTap();
+            var picker = (ListSCMixesPage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            ((ListSCMixesPresenter)picker.BindingContext).Interactor.ClickOnItem(mix);
+
+            Assert.All(presenter.AllItems, item => Assert.Equal(mix.UUID, _dal.GetSensorByUUID(item.DBEntity.UUID).Mix?.UUID));
+        }
+
+        [Fact]
+        public async Task AThresholdPickedFromTheMenuIsStoredOnTheSelectedSensors()
+        {
+            var presenter = Open(("a", 1, 1), ("b", 2, 2));
+            var threshold = new ParameterThreshold { Name = "Stripping" };
+            Assert.True(_dal.Add(threshold));
+
+            PickForAll(presenter, "assign_threshold_text");
+            await SceneFixture.NextTap();
+            var picker = (ListThresholdsPage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            ((ListThresholdsPresenter)picker.BindingContext).Interactor.ClickOnItem(threshold);
+
+            Assert.All(presenter.AllItems, item => Assert.Equal(threshold.UUID, _dal.GetSensorByUUID(item.DBEntity.UUID).Threshold?.UUID));
+        }
+
+        [Fact]
+        public async Task DeletingTheSelectedSensorsMarksThemDeletedAfterTheConfirm()
+        {
+            var presenter = Open(("a", 1, 1), ("b", 2, 2));
+            var sensors = presenter.AllItems.Select(item => item.DBEntity).ToList();
+
+            PickForAll(presenter, "all_delete");
+            await SceneFixture.ConfirmAsync();
+
+            await SceneFixture.Until(() => sensors.All(sensor => _dal.GetSensorByUUID(sensor.UUID).IsDeleted));
+        }
+
+        [Fact]
+        public async Task SensorDataShowsStrengthAndMaturityOnceThePouringTimeIsSet()
+        {
+            var sensor = WithData(Open(("a", 1, 1)), 0);
+            var interactor = new ViewSensorDataInteractor { Sensor = sensor, OpenFor = OpenType.View };
+            var presenter = (ViewSensorDataPresenter)new ViewSensorDataPage(new ViewSensorDataRouter { DataStore = interactor }).BindingContext;
+            interactor.LoadData();
+
+            interactor.SetSelectedPouringTime(sensor.LocalStartTime);
+
+            // 30 °C over the datum for the 8 hours after the first reading past the pour (the
+            // interval the pour falls on counts from the next reading): 240 °C·h, and a strength
+            // of -16.5 + 12.1 log10(240) MPa.
+            await SceneFixture.Until(() => presenter.Detail.Strength?.Length > 1);
+            Assert.StartsWith("240", presenter.Detail.Maturity);
+            Assert.StartsWith("12.3", presenter.Detail.Strength);
+            Assert.Equal(sensor.PouringTimeAt, _dal.GetSensorByUUID(sensor.UUID).PouringTimeAt);
+        }
+
+        [Fact]
+        public async Task TheSensorReportWritesAPdfAndACsvOfItsData()
+        {
+            var sensor = WithData(Open(("Pier7", 1, 1)), 0);
+            _dal.Update(sensor, false);
+            sensor.PouringTimeAt = sensor.StartTimeAt;
+            Assert.True(_dal.CommitTransaction());
+            ServiceLocator.RegisterService<IDevicePermission>(new DevicePermission());
+
+            await SendReportTaskManager.SendSensorReportAsync(sensor);
+
+            var files = Directory.GetFiles(TestSetup.DataFolder, "Pier7.*", SearchOption.AllDirectories);
+            var csv = File.ReadAllLines(Assert.Single(files, f => f.EndsWith(".csv")));
+            Assert.Contains("Project name,Harbour", csv);
+            Assert.Contains("Mix name,C30", csv);
+            Assert.Contains("Maturity (°C·h),240", csv);
+            Assert.EndsWith(",20.00,240,12.3,After pouring", csv.Last(line => line.StartsWith("10,")));
+            using var pdf = UglyToad.PdfPig.PdfDocument.Open(Assert.Single(files, f => f.EndsWith(".pdf")));
+            var text = string.Join(" ", pdf.GetPages().Select(page => page.Text));
+            Assert.Contains("Harbour", text);
+            Assert.Contains("C30", text);
+        }
+
+        [Fact]
+        public async Task ANewGradientOfTheSelectedSensorsIsStoredAndItsGraphOpens()
+        {
+            var presenter = Open(("a", 1, 1), ("b", 2, 2));
+            var sensors = presenter.AllItems.Select(item => item.DBEntity).ToList();
+            var form = new GradientFormFields { GradientSensors = new ObservableCollection<Sensor>(sensors) };
+            var page = SceneFixture.Push(new NewGradientPage(new NewGradientRouter { DataStore = new NewGradientInteractor { GradientFormFields = form, NavigatedFrom = "Sensors" } }));
+            var gradientForm = (NewGradientPresenter)page.BindingContext;
+
+            gradientForm.FormFields.Name = "Core to surface";
+            await SceneFixture.NextTap();
+            gradientForm.BottomButtonCommand.Execute(null);
+
+            var stored = Assert.Single(_dal.GetActiveGradientsResult().ToList(), g => g.Name == "Core to surface");
+            Assert.Equal(sensors.Select(s => s.UUID).OrderBy(u => u), stored.GradientSensors.Select(s => s.UUID).OrderBy(u => u));
+            Assert.IsType<DisplayGradientGraphPage>(Application.Current.MainPage.Navigation.NavigationStack.Last());
+        }
+
+        [Fact]
+        public async Task TheGradientGraphDrawsEachSensorAndItsMenuDeletesTheGradient()
+        {
+            var presenter = Open(("a", 1, 1), ("b", 2, 2));
+            var sensors = new[] { WithData(presenter, 0), WithData(presenter, 1) }.ToList();
+            var gradient = new Gradient { Name = "Core to surface" };
+            sensors.ForEach(gradient.GradientSensors.Add);
+            Assert.True(_dal.Add(gradient));
+            var interactor = new DisplayGradientGraphInteractor { Gradient = gradient, SensorList = sensors };
+            var page = SceneFixture.Push(new DisplayGradientGraphPage(new DisplayGradientGraphRouter { DataStore = interactor }));
+            var graph = (DisplayGradientGraphPresenter)page.BindingContext;
+
+            await SceneFixture.Until(() => graph.GraphItems.ListGradientSeries.Count == 2);
+
+            SceneFixture.PickMenuItem(() => graph.RightActionCommand.Execute(null), StringService.GetLocalizedString("all_delete"));
+            await SceneFixture.ConfirmAsync();
+
+            await SceneFixture.Until(() => _dal.GetActiveGradientsResult().All(g => g.UUID != gradient.UUID));
         }
     }
 }

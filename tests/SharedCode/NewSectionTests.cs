@@ -1,3 +1,5 @@
+using System.Linq;
+using System.Threading.Tasks;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Views;
@@ -6,7 +8,7 @@ using Xunit;
 namespace Tests.SharedCode
 {
     /// <summary>
-    /// The section form (route "NewSection"): when its save button is enabled.
+    /// The section form (route "NewSection"): when its save button is enabled, and what it saves.
     /// </summary>
     public class NewSectionTests : IClassFixture<SceneFixture>
     {
@@ -70,6 +72,23 @@ namespace Tests.SharedCode
             page.ViewModel.Name = "Deck";
 
             Assert.False(CanSave(page));
+        }
+
+        [Fact]
+        public async Task SavingANewSectionStoresItInTheProjectAndOpensItsSensors()
+        {
+            var navigation = SceneFixture.Navigation();
+            await navigation.NavigateAsync("NewSection", _project);
+            var page = new NewSectionPage(_project);
+            page.ViewModel.Name = "Deck";
+            page.ViewModel.Comment = "east";
+
+            page.ViewModel.BottomButtonCommand.Execute(null);
+
+            await SceneFixture.Until(() => navigation.CurrentKey == "Sensors");
+            var section = Assert.Single(_dal.GetProjectByUUID(_project.UUID).Sections.Where(s => !s.IsDeleted));
+            Assert.Equal(("Deck", "east"), (section.Name, section.Comment));
+            Assert.Equal(section.UUID, ((Section)navigation.CurrentObject[0]).UUID);
         }
     }
 }

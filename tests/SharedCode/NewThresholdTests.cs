@@ -4,6 +4,8 @@ using System.Threading.Tasks;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Scene.NewThreshold;
+using Core.UI.Scene.ListSRMixes;
+using SharedCode.UI.Scene.ListSRMixes;
 using Core.Utility;
 using SharedCode.UI.Scene.NewThreshold;
 using Xamarin.Forms;
@@ -13,12 +15,14 @@ namespace Tests.SharedCode
 {
     /// <summary>
     /// The threshold form: when it may be saved, the limits a save checks (with the message each
-    /// broken limit shows) and how the chosen limits exclude each other.
+    /// broken limit shows) and how the chosen limits exclude each other; and the mix form beside
+    /// it (route "NewMaturityCalibration").
     /// </summary>
     public class NewThresholdTests : IClassFixture<SceneFixture>, IDisposable
     {
-        // The save button ignores a second tap within a second (MultipleTapReceiver).
-        static DateTime _lastSave = DateTime.MinValue;
+        // The save button ignores a tap within a second of the last tap (MultipleTapReceiver), of
+        // this class or of the tests before it.
+        static DateTime _lastSave = DateTime.UtcNow;
         readonly MessageLog _log = new MessageLog();
         NewThresholdPresenter _presenter;
 
@@ -206,6 +210,28 @@ namespace Tests.SharedCode
             Assert.False(form.IsEditable);
             Assert.False(form.IsStrengthThresholdSelected);
             Assert.False(CanSave);
+        }
+
+        [Fact]
+        public async Task ANewMixFromTheMixListIsStoredWithItsCalibration()
+        {
+            var navigation = SceneFixture.Navigation();
+            var mixes = new ListSRMixesInteractor();
+            new ListSRMixesPage(new ListSRMixesRouter { DataStore = mixes });
+            SceneFixture.PickMenuItem(mixes.Add, StringService.GetLocalizedString("mixes_create_own"));
+            await SceneFixture.Until(() => navigation.CurrentKey == "NewMaturityCalibration");
+            var form = new Core.UI.Views.NewMixPage((ConcreteMix)navigation.CurrentObject?.FirstOrDefault()).ViewModel;
+            form.Name = "C30 winter";
+            form.SelectMethodType = MethodType.TTF;
+            form.Datum = "-10";
+            form.A = "-16.5";
+            form.B = "12.1";
+
+            form.BottomButtonCommand.Execute(null);
+
+            var mix = Assert.Single(DALServiceManager.UISingleton().GetActiveMixes(), m => m.Name == "C30 winter");
+            Assert.Equal((-10.0, -16.5, 12.1), (mix.Datum, mix.A, mix.B));
+            Assert.Equal(MethodType.TTF, mix.MethodType);
         }
     }
 }

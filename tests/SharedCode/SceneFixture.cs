@@ -99,6 +99,67 @@ namespace Tests.SharedCode
         }
 
         /// <summary>
+        /// The app's own recording navigation service (ViewNavigationServiceMock) on a root page:
+        /// the key and values of the last route the code took.
+        /// </summary>
+        public static ViewNavigationServiceMock Navigation()
+        {
+            var navigation = new ViewNavigationServiceMock();
+            navigation.SetRootPage();
+            ServiceLocator.RegisterService<INavigationService>(navigation);
+            return navigation;
+        }
+
+        /// <summary>
+        /// Pushes the page on the root page, as its opener does, so that its router can navigate.
+        /// </summary>
+        public static T Push<T>(T page) where T : Page
+        {
+            Application.Current.MainPage.Navigation.PushAsync(page, false);
+            return page;
+        }
+
+        /// <summary>
+        /// Opens a menu and runs its item with this title. The menu is opened off the test's
+        /// context: a head started before in the process (AppHost) still shows each menu in a
+        /// dialog that nobody answers here, which the test would wait for.
+        /// </summary>
+        public static void PickMenuItem(Action open, string title)
+        {
+            using var log = new MessageLog();
+            Task.Run(open).Wait();
+            var menu = log.Messages.Last(message => message.MenuItems != null);
+            menu.MenuItems.Single(item => item.Title == title).Command.Execute(null);
+        }
+
+        /// <summary>
+        /// Answers OK to the confirm dialog the app opens.
+        /// </summary>
+        public static async Task ConfirmAsync()
+        {
+            await Until(() => UserDialogs.Open.Any(dialog => dialog.Kind == "confirm"));
+            Assert.True(UserDialogs.Open.Last(dialog => dialog.Kind == "confirm").Answer("1"));
+        }
+
+        /// <summary>
+        /// Lets a second pass since the last tap: MultipleTapReceiver drops a tap within a second
+        /// of the one before.
+        /// </summary>
+        public static Task NextTap()
+        {
+            return Task.Delay(1000);
+        }
+
+        /// <summary>
+        /// Waits for a dialog or toast with the text of the key.
+        /// </summary>
+        public static Task Shown(string key)
+        {
+            var text = StringService.GetLocalizedString(key);
+            return Until(() => UserDialogs.Open.Any(dialog => dialog.Title == text || dialog.Message == text));
+        }
+
+        /// <summary>
         /// The toasts and alerts that an action opened (title and message), closed again.
         /// </summary>
         public static List<string> DialogsDuring(Action action)

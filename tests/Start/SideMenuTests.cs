@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Acr.UserDialogs;
 using Android.App;
@@ -7,6 +8,7 @@ using Core.UI.Views;
 using Core.UI.Views.Tutorials;
 using Core.Utility;
 using Core.Utility.Custom;
+using Core.Utility.Properties;
 using SharedCode.UI.Scene.About;
 using SharedCode.UI.Scene.CompanySelection;
 using SharedCode.UI.Scene.ListSRMixes;
@@ -22,7 +24,8 @@ namespace Tests.Start
 {
     /// <summary>
     /// The side menu of a guest on the main page: each item opens its page (or its dialog), and
-    /// the pages of Help and About open what they list.
+    /// the pages of Help and About open what they list; what Settings and About's maintenance
+    /// menu change.
     /// </summary>
     public class SideMenuTests : IClassFixture<SceneFixture>
     {
@@ -116,6 +119,36 @@ namespace Tests.Start
             app.Until(() => AppHost.Top() is AboutPage, "the about page after the legal information");
             app.Run(() => AppHost.Tap(StringService.GetLocalizedString("privacy_policy_text")));
             app.Until(() => AppHost.Top() is WebLinkPage page && ((WebLinkPage)page).viewModel.WebLink == GTConstant.PrivacyPolicyWebLink, "the privacy policy");
+        }
+
+        [Fact]
+        public void ImperialUnitsInSettingsShowTemperaturesInFahrenheit()
+        {
+            SceneFixture.Start();
+            var page = new SettingsPage();
+            page.SendAppearing();
+
+            page.Presenter.Fields.SelectedUnitIndex = 1;
+
+            Assert.Equal(UnitType.Imperial, AppSettingValues.GetUnit());
+            var sensor = new Core.DAL.DBModel.Sensor();
+            sensor.SetTemperatures(new List<float> { 20f });
+            Assert.Equal(68f, sensor.LocalTemperaturesData.Single(), 1);
+        }
+
+        [Fact]
+        public void AboutsMaintenanceMenuSwitchesTheServerEnvironment()
+        {
+            SceneFixture.Start();
+            SceneFixture.Navigation();
+            var about = (Core.UI.Scene.About.AboutPagePresenter)new AboutPage().BindingContext;
+
+            // What the menu's "Restart with environment T" item runs (the menu itself, opened by
+            // a double tap on the version, waits here on a head an earlier test started).
+            about.Interactor.RestartAppWithEnvironment("T");
+
+            Assert.Equal("T", AppProperties.Instance().Environment);
+            Assert.Equal("https://test-cloud.example/", PropertyGenerator.GetServerURL());
         }
     }
 }
