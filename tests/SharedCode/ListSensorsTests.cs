@@ -213,7 +213,9 @@ namespace Tests.SharedCode
             Assert.Contains("Project name,Harbour", csv);
             Assert.Contains("Mix name,C30", csv);
             Assert.Contains("Maturity (°C·h),240", csv);
-            Assert.EndsWith(",20.00,240,12.3,After pouring", csv.Last(line => line.StartsWith("10,")));
+            var lastRow = csv.Last(line => line.StartsWith("10,"));
+            Assert.EndsWith(",20.00,240,12.3,After pouring", lastRow);
+            Assert.Equal(lastRow.Split(',').Length, csv.Single(line => line.StartsWith("Sample no.,")).Split(',').Length);
             using var pdf = UglyToad.PdfPig.PdfDocument.Open(Assert.Single(files, f => f.EndsWith(".pdf")));
             var text = string.Join(" ", pdf.GetPages().Select(page => page.Text));
             Assert.Contains("Harbour", text);
