@@ -181,16 +181,20 @@ namespace Tests.Cloud
         [Fact]
         public async Task GuestProjectsTickedOnTheMigrationPageAreTransferredAndLeftReadOnly()
         {
+            // A guest's project, synced as the guest's.
             var project = new Project { Name = "Guest pier" };
             Assert.True(DALServiceManager.UISingleton().Add(project));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(DALServiceManager.UISingleton()));
             SceneFixture.Navigation();
-            await LogIn("alice", "alice-pass");
+            var alice = await LogIn("alice", "alice-pass");
             var migration = new MigrationPage().ViewModel;
 
             migration.OnRightImageTapped(migration.AllItems.Single(cell => cell.DBEntity.UUID == project.UUID));
             migration.BottomButtonCommand.Execute(null);
 
             await SceneFixture.Until(() => DALServiceManager.UISingleton().GetProjectByUUID(project.UUID).IsReadOnly);
+            var stored = _server.State["Projects"].Single(p => (string)p["Data"]["uuid"] == project.UUID);
+            Assert.Equal(alice.CompanyUUID, (string)stored["Data"]["company_uuid"]);
         }
 
         [Fact]
@@ -235,6 +239,7 @@ namespace Tests.Cloud
             await SceneFixture.Shown("feedback_form_send_success");
             var sent = Assert.Single(_server.State["Feedback"]);
             Assert.Equal("Works well on site.", (string)sent["UserFeedback"]);
+            Assert.True((bool)sent["IsFeedbackFollowupEnabled"]);
         }
 
         [Fact]
