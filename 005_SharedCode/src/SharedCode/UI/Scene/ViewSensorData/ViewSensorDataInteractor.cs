@@ -267,7 +267,8 @@ namespace SharedCode.UI.Scene.ViewSensorData
         {
             graph.DataPointsMain = new ObservableCollection<ChartDataModel>(displayed.ChartDataMain ?? new List<ChartDataModel>());
             graph.DataPointsSecondary = new ObservableCollection<ChartDataModel>(displayed.ChartDataSecondary ?? new List<ChartDataModel>());
-            graph.IsVisibleDataPointsSecondary = graph.DataPointsSecondary.Count > 0;
+            // The secondary (humidity) series is EvraVel's; an SR3's body line is dataSeriesBody.
+            graph.IsVisibleDataPointsSecondary = GlobalValues.App == AppType.EvraVel && graph.DataPointsSecondary.Count > 0;
             graph.YAxisMinimum = displayed.YAxisMinimum;
             graph.YAxisMaximum = displayed.YAxisMaximum;
         }
