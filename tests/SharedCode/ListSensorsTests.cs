@@ -7,6 +7,7 @@ using Core.Authentication.Model;
 using Core.BLE.Models;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
+using Core.UI.Scene.SR3Tutorials;
 using Core.UI.SyncTasks;
 using Core.Utility;
 using Core.Utility.Properties;
@@ -136,6 +137,25 @@ namespace Tests.SharedCode
             var opened = (NewSensorPage)((NavigationPage)navigation.ModalStack.Last()).CurrentPage;
             Assert.Equal("C4:4F:33:1A:2B:3C", opened.Presenter.DataStore.MacAddress);
             Assert.Equal(_section.UUID, opened.Presenter.DataStore.Section.UUID);
+        }
+
+        [Fact]
+        public async Task ANewSensorSavedFromItsPageIsStoredInTheSectionWithItsNameAndTagger()
+        {
+            var list = Open();
+            // The tagging tutorials were dismissed for good at an earlier tagging.
+            AppProperties.Instance().SR3TutorialPreferences = new[] { TutorialPages.TagSR2PageTutorial, TutorialPages.TagSR3PageTutorial }.Cast<int>().ToList();
+            var router = (ListSensorsRouter)list.Router;
+            SceneFixture.Push(router.SceneView);
+            router.RouteToNewSensor(new NewSensorInteractor { Section = _section, MacAddress = "CC:00:00:00:03:01" });
+            var page = (NewSensorPage)((NavigationPage)Application.Current.MainPage.Navigation.ModalStack.Last()).CurrentPage;
+
+            page.Presenter.FormFields.Name = " Pier 9 ";
+            page.Presenter.FormFields.SelectedProjectUser = "Kim";
+            page.Presenter.BottomButtonCommand.Execute(null);
+
+            var stored = Assert.Single(_section.Sensors, sensor => sensor.MacAddress == "CC:00:00:00:03:01");
+            Assert.Equal(("Pier 9", "Kim"), (stored.Name, stored.CreatedBy));
         }
 
         [Fact]
