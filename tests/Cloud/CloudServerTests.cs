@@ -15,6 +15,7 @@ using Core.DAL.APICloudServices;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Scene.FeedbackForm;
+using Core.UI.Scene.RegisterAccount;
 using Core.UI.SyncTasks;
 using Core.UI.Utility;
 using Core.UI.Views;
@@ -27,10 +28,12 @@ using Plugin.FirebasePushNotification;
 using SharedCode.UI.Scene.ChangePassword;
 using SharedCode.UI.Scene.CompanySelection;
 using SharedCode.UI.Scene.EditProfile;
+using SharedCode.UI.Scene.EditUsersProfile;
 using SharedCode.UI.Scene.FeedbackForm;
 using SharedCode.UI.Scene.ListProducerMixes;
 using SharedCode.UI.Scene.LoginAccount;
 using SharedCode.UI.Scene.ManageUsers;
+using SharedCode.UI.Scene.RegisterAccount;
 using SharedCode.UI.Scene.MyProfile;
 using SharedCode.UI.SyncTasks;
 using SharedCode.Utility.Services;
@@ -327,6 +330,28 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public async Task ASignUpReachesTheEmailSentPageWhoseResendSucceeds()
+        {
+            var email = "dan" + Guid.NewGuid().ToString("N").Substring(0, 6) + "@site.com";
+            var form = SceneFixture.Push(new RegisterAccountPage(null));
+            var fields = ((RegisterAccountPresenter)form.BindingContext).AccountForm;
+            fields.Email = fields.Username = email;
+            fields.Company = "Builders " + email;
+            fields.Country = "Norway";
+            fields.Password1 = fields.Password2 = "longpass1";
+            fields.IsOwner = fields.IsTermAndConditionAccepted = true;
+
+            ((RegisterAccountPresenter)form.BindingContext).BottomButtonCommand.Execute(null);
+
+            await SceneFixture.Until(() => Application.Current.MainPage.Navigation.NavigationStack.Last() is RegisterAccountPage2);
+            var sent = (RegisterAccountPresenter)Application.Current.MainPage.Navigation.NavigationStack.Last().BindingContext;
+            Assert.Equal(email, sent.Fields.VerifyEmail);
+            sent.ResendEmailCommand.Execute(null);
+            await SceneFixture.Shown("register_account_invite_success");
+            Assert.Equal(1, (int)_server.State["Registrations"].Single(r => (string)r["Email"] == email)["Resent"]);
+        }
+
+        [Fact]
         public async Task GuestProjectsTickedOnTheMigrationPageAreTransferredAndLeftReadOnly()
         {
             // A guest's project, synced as the guest's.
@@ -356,6 +381,27 @@ namespace Tests.Cloud
             var emails = page.Presenter.UserGroups.SelectMany(group => group).Select(user => user.Email).ToList();
             // The asking user is left out.
             Assert.Equal(new[] { "bob@example.com" }, emails);
+        }
+
+        [Fact]
+        public async Task ARoleChangedOnTheEditUserPageIsSavedInTheCloud()
+        {
+            using var server = new CloudServerProcess();
+            UseServer(server);
+            await LogIn("alice", "alice-pass");
+            var list = SceneFixture.Push(new ManageUsersPage(null));
+            await list.Presenter.GetUserList();
+            var bob = list.Presenter.UserGroups.SelectMany(group => group).Single();
+
+            SceneFixture.PickMenuItem(() => list.Presenter.Interactor.ClickOnMore(bob), StringService.GetLocalizedString("all_edit"));
+            var edit = (EditUsersProfilePage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            await SceneFixture.Until(() => edit.Presenter.FormFields.Email == "bob@example.com");
+            edit.Presenter.FormFields.RoleSelected = "admin";
+            edit.Presenter.BottomButtonCommand.Execute(null);
+
+            await SceneFixture.Shown("profile_update_success");
+            var bobUUID = (string)User(server.State, "bob")["UUID"];
+            Assert.Equal(2, (int)server.State["Memberships"].Single(m => (string)m["UserUUID"] == bobUUID)["SmartRockRoleId"]);
         }
 
         [Fact]
