@@ -3,7 +3,10 @@ using System.Collections.Generic;
 using System.Linq;
 using Acr.UserDialogs;
 using Android.App;
+using Android.Content;
+using Core.Authentication.Model;
 using Core.UI.Scene.ListProjects;
+using Core.UI.SyncTasks;
 using Core.UI.Views;
 using Core.UI.Views.Tutorials;
 using Core.Utility;
@@ -119,6 +122,33 @@ namespace Tests.Start
             app.Until(() => AppHost.Top() is AboutPage, "the about page after the legal information");
             app.Run(() => AppHost.Tap(StringService.GetLocalizedString("privacy_policy_text")));
             app.Until(() => AppHost.Top() is WebLinkPage page && ((WebLinkPage)page).viewModel.WebLink == GTConstant.PrivacyPolicyWebLink, "the privacy policy");
+        }
+
+        [Fact]
+        public void SmartHubSwitchedOnRunsTheHubInTheForegroundAndOffStopsIt()
+        {
+            using var app = StartOnTheMainPage();
+            // A SmartHub tablet, signed in.
+            DeviceManager.FuncGetModel = key => "SM-T227U";
+            try
+            {
+                app.Run(() => Account.Current.CopyFrom(new Account(AccountType.Extended) { UUID = "hub-1", UserName = "hub", IsAnonymous = false }));
+                var notifications = (NotificationManager)Android.App.Application.Context.GetSystemService(Context.NotificationService);
+                bool HubShown() => notifications.GetActiveNotifications().Any(n => n.Notification.Flags.HasFlag(NotificationFlags.OngoingEvent));
+                var hub = app.Run(() => new SmartHubPage().ViewModel);
+
+                // The switch asks with the location disclosure first; its Accept turns the hub on.
+                app.Run(() => hub.AcceptPopupCommand.Execute(null));
+                app.Until(() => SyncHubTaskManager.IsForegroundServiceStarted && HubShown(), "the hub service in the foreground");
+
+                app.Run(() => hub.IsSmartHubEnabled = false);
+                app.Until(() => !HubShown(), "the hub service stopped");
+            }
+            finally
+            {
+                DeviceManager.FuncGetModel = null;
+                AppProperties.Instance().IsSmartHubEnabled = false;
+            }
         }
 
         [Fact]
