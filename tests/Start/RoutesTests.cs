@@ -2,8 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Threading.Tasks;
+using Core.Authentication.Model;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
+using Core.UI.Scene.ListSections;
 using Core.UI.Scene.SR3Tutorials;
 using Core.UI.Utility;
 using Core.UI.ViewModels;
@@ -11,8 +13,10 @@ using Core.UI.Views;
 using Core.Utility;
 using Core.Utility.Properties;
 using Core.Utility.Services;
+using Plugin.FirebasePushNotification;
 using SharedCode.UI.Scene.BuySensor;
 using SharedCode.UI.Scene.CompanySelection;
+using SharedCode.UI.Scene.ListSections;
 using SharedCode.UI.Scene.ManageUsers;
 using SharedCode.UI.Scene.MyProfile;
 using SharedCode.UI.Scene.NewSensor;
@@ -26,7 +30,8 @@ namespace Tests.Start
 {
     /// <summary>
     /// Every route that ConfigureNavigationPages registers opens its page in the started app,
-    /// with the kinds of values its callers pass.
+    /// with the kinds of values its callers pass; an opened push notification takes the route it
+    /// names.
     /// </summary>
     public class RoutesTests : IClassFixture<SceneFixture>
     {
@@ -136,6 +141,29 @@ namespace Tests.Start
                 app.Run(() => navigation.GoBack());
             }
             Assert.Empty(failures);
+        }
+
+        [Fact]
+        public void APushedNotificationOpenedOpensItsProjectsSections()
+        {
+            using var app = new AppHost(termsAccepted: true, SensorType.SmartRock2);
+            app.Until(() => AppHost.Top() is Core.UI.Scene.ListProjects.ListProjectsPage, "the projects page");
+            var project = new Project { Name = "Quay", CompanyUUID = "company-1" };
+            app.Run(() =>
+            {
+                Account.Current.CopyFrom(new Account(AccountType.Extended) { UUID = "owner-1", UserName = "owner", IsAnonymous = false, CompanyUUID = "company-1" });
+                return DALServiceManager.UISingleton().Add(project);
+            });
+            var notifications = (Android.App.NotificationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.NotificationService);
+
+            // What the push service hands the app, then the user's tap on the notification shown.
+            var action = "{\"name\": \"navigation\", \"company_uuid\": \"company-1\", \"details\": {\"page\": \"Sections\", \"uuid\": \"" + project.UUID + "\"}}";
+            app.Run(() => ((FirebasePushNotificationImplementation)CrossFirebasePushNotification.Current).ReceiveNotification(new Dictionary<string, object> { ["title"] = "Quay", ["body"] = "New readings", ["action"] = action }));
+            var shown = app.Run(() => notifications.GetActiveNotifications().Last());
+            app.Run(() => shown.Notification.ContentIntent.Send());
+
+            app.Until(() => AppHost.Top() is ListSectionsPage, "the project's sections");
+            Assert.Equal(project.UUID, app.Run(() => ((ListSectionsPresenter)AppHost.Top().BindingContext).DataStore.Project.UUID));
         }
     }
 }
