@@ -151,8 +151,12 @@ namespace Tests.Start
             var project = new Project { Name = "Quay", CompanyUUID = "company-1" };
             app.Run(() =>
             {
+                // The phone holds only the company's projects: the earlier tests' guest ones are
+                // archived (the store stand-in runs a company filter on a guest's null company).
+                var dal = DALServiceManager.UISingleton();
+                dal.GetActiveProjects()?.ToList().ForEach(guests => dal.Archive(guests));
                 Account.Current.CopyFrom(new Account(AccountType.Extended) { UUID = "owner-1", UserName = "owner", IsAnonymous = false, CompanyUUID = "company-1" });
-                return DALServiceManager.UISingleton().Add(project);
+                return dal.Add(project);
             });
             var notifications = (Android.App.NotificationManager)Android.App.Application.Context.GetSystemService(Android.Content.Context.NotificationService);
 
