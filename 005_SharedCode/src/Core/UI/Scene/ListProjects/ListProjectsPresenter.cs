@@ -150,12 +150,14 @@ namespace Core.UI.Scene.ListProjects
 
         /// <summary>
         /// Setting a row opens it; the selection is cleared again so the row can be tapped twice.
+        /// Both tabs' lists bind here, so the other list's echo of the same row is ignored.
         /// </summary>
         public DisplayedProject SelectedItem
         {
             get { return _selectedItem; }
             set
             {
+                if (value == _selectedItem) return;
                 _selectedItem = value;
                 OnPropertyChanged(nameof(SelectedItem));
                 if (value != null)
