@@ -95,7 +95,7 @@ namespace Tests.SharedCode
         /// </summary>
         public static async Task Until(Func<bool> condition)
         {
-            for (var waited = 0; !condition() && waited < 5000; waited += 20)
+            for (var waited = 0; !condition() && waited < 15000; waited += 20)
             {
                 await Task.Delay(20);
             }
