@@ -28,6 +28,7 @@ using Plugin.FirebasePushNotification;
 using SharedCode.UI.Scene.ChangePassword;
 using SharedCode.UI.Scene.CompanySelection;
 using SharedCode.UI.Scene.EditProfile;
+using SharedCode.UI.Scene.EditUsersProfile;
 using SharedCode.UI.Scene.FeedbackForm;
 using SharedCode.UI.Scene.ListProducerMixes;
 using SharedCode.UI.Scene.LoginAccount;
@@ -351,6 +352,23 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public async Task GuestProjectsTickedOnTheMigrationPageMoveToTheCompany()
+        {
+            // A guest's project, synced as the guest's.
+            var project = new Project { Name = "Guest pier" };
+            Assert.True(DALServiceManager.UISingleton().Add(project));
+            Assert.True(await CloudServiceManager.Current.SyncProjectsAsync(DALServiceManager.UISingleton()));
+            SceneFixture.Navigation();
+            var alice = await LogIn("alice", "alice-pass");
+            var migration = new MigrationPage().ViewModel;
+
+            migration.OnRightImageTapped(migration.AllItems.Single(cell => cell.DBEntity.UUID == project.UUID));
+            migration.BottomButtonCommand.Execute(null);
+
+            await SceneFixture.Until(() => (string)_server.State["Projects"].Single(p => (string)p["Data"]["uuid"] == project.UUID)["Data"]["company_uuid"] == alice.CompanyUUID);
+        }
+
+        [Fact]
         public async Task ManageUsersListsTheCompanysUsers()
         {
             await LogIn("alice", "alice-pass");
@@ -361,6 +379,26 @@ namespace Tests.Cloud
             var emails = page.Presenter.UserGroups.SelectMany(group => group).Select(user => user.Email).ToList();
             // The asking user is left out.
             Assert.Equal(new[] { "bob@example.com" }, emails);
+        }
+
+        [Fact]
+        public async Task ARoleChangedOnTheEditUserPageIsSavedInTheCloud()
+        {
+            using var server = new CloudServerProcess();
+            UseServer(server);
+            await LogIn("alice", "alice-pass");
+            var list = SceneFixture.Push(new ManageUsersPage(null));
+            await list.Presenter.GetUserList();
+            var bob = list.Presenter.UserGroups.SelectMany(group => group).Single();
+
+            SceneFixture.PickMenuItem(() => list.Presenter.Interactor.ClickOnMore(bob), StringService.GetLocalizedString("all_edit"));
+            var edit = (EditUsersProfilePage)Application.Current.MainPage.Navigation.NavigationStack.Last();
+            await SceneFixture.Until(() => edit.Presenter.FormFields.Email == "bob@example.com");
+            edit.Presenter.FormFields.RoleSelected = "admin";
+            edit.Presenter.BottomButtonCommand.Execute(null);
+
+            var bobUUID = (string)User(server.State, "bob")["UUID"];
+            await SceneFixture.Until(() => (int)server.State["Memberships"].Single(m => (string)m["UserUUID"] == bobUUID)["SmartRockRoleId"] == 2);
         }
 
         [Fact]
