@@ -11,8 +11,7 @@ namespace Xamarin.Essentials
 {
     public enum EmailBodyFormat
     {
-        PlainText,
-        Html
+        PlainText
     }
 
     public class EmailAttachment
@@ -32,8 +31,6 @@ namespace Xamarin.Essentials
         public string Body { get; set; }
 
         public EmailBodyFormat BodyFormat { get; set; }
-
-        public List<string> To { get; set; } = new List<string>();
 
         public List<EmailAttachment> Attachments { get; set; } = new List<EmailAttachment>();
     }
@@ -58,10 +55,6 @@ namespace Xamarin.Essentials
         {
             var boundary = "----=_Part_" + Guid.NewGuid().ToString("N");
             var mime = new StringBuilder();
-            if (message.To != null && message.To.Count > 0)
-            {
-                mime.Append("To: ").Append(string.Join(", ", message.To)).Append("\r\n");
-            }
             mime.Append("Subject: ").Append(EncodeHeader(message.Subject ?? string.Empty)).Append("\r\n");
             mime.Append("Date: ").Append(DateTime.UtcNow.ToString("r")).Append("\r\n");
             mime.Append("MIME-Version: 1.0\r\n");
@@ -69,7 +62,7 @@ namespace Xamarin.Essentials
             mime.Append("Content-Type: multipart/mixed; boundary=\"").Append(boundary).Append("\"\r\n\r\n");
 
             mime.Append("--").Append(boundary).Append("\r\n");
-            mime.Append(message.BodyFormat == EmailBodyFormat.Html ? "Content-Type: text/html; charset=utf-8\r\n" : "Content-Type: text/plain; charset=utf-8\r\n");
+            mime.Append("Content-Type: text/plain; charset=utf-8\r\n");
             mime.Append("Content-Transfer-Encoding: base64\r\n\r\n");
             mime.Append(Base64Lines(Encoding.UTF8.GetBytes(message.Body ?? string.Empty)));
 

@@ -7,22 +7,14 @@ using System.Threading.Tasks;
 
 namespace Xamarin.Essentials
 {
-    public class MediaPickerOptions
-    {
-        public string Title { get; set; }
-    }
-
     public class FileResult
     {
         public FileResult(string fullPath)
         {
             FullPath = fullPath;
-            FileName = Path.GetFileName(fullPath);
         }
 
         public string FullPath { get; }
-
-        public string FileName { get; }
 
         public Task<Stream> OpenReadAsync() => Task.FromResult<Stream>(File.OpenRead(FullPath));
     }
@@ -31,17 +23,15 @@ namespace Xamarin.Essentials
     {
         static TaskCompletionSource<FileResult> pending;
 
-        public static bool IsCaptureSupported => true;
-
         /// <summary>
         /// Host side: what the open request asks for ("take a photo", "choose a photo"), null when
         /// none is open.
         /// </summary>
         public static string Request { get; private set; }
 
-        public static Task<FileResult> CapturePhotoAsync(MediaPickerOptions options = null) => Open("take a photo");
+        public static Task<FileResult> CapturePhotoAsync() => Open("take a photo");
 
-        public static Task<FileResult> PickPhotoAsync(MediaPickerOptions options = null) => Open("choose a photo");
+        public static Task<FileResult> PickPhotoAsync() => Open("choose a photo");
 
         static Task<FileResult> Open(string request)
         {

@@ -168,6 +168,19 @@ namespace Tests.CoreDAL
             }
         }
 
+        /// <summary>
+        /// The body of the sync request that a guest's sync of the store sends.
+        /// </summary>
+        async Task<JObject> SyncRequest()
+        {
+            var server = new SyncServer();
+            ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(server);
+            var cloud = new CloudServiceManager(AccountType.Anonymous);
+            cloud.UpdateHttpClientServices();
+            Assert.True(await cloud.SyncProjectsAsync(_dal));
+            return JObject.Parse(Assert.Single(server.Requests, r => r.Path.EndsWith("/sync/request/")).Body);
+        }
+
         [Fact]
         public async Task SyncRequestCarriesTheHashesOfTheStoredProjects()
         {
@@ -176,14 +189,7 @@ namespace Tests.CoreDAL
             sensors[0].DataUpdatedAt = 1700000000;
             Assert.True(_dal.CommitTransaction());
 
-            var server = new SyncServer();
-            ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(server);
-            var cloud = new CloudServiceManager(AccountType.Anonymous);
-            cloud.UpdateHttpClientServices();
-            Assert.True(await cloud.SyncProjectsAsync(_dal));
-
-            var request = Assert.Single(server.Requests, r => r.Path.EndsWith("/sync/request/"));
-            var sent = JObject.Parse(request.Body)["projects"].Single(p => (string)p["uuid"] == project.UUID);
+            var sent = (await SyncRequest())["projects"].Single(p => (string)p["uuid"] == project.UUID);
             var sentSection = sent["sections"].Single();
 
             // The rule: first 7 hex digits of the MD5 of the children, ordered by UUID, joined by ".".
@@ -202,14 +208,7 @@ namespace Tests.CoreDAL
             var mix = new ConcreteMix { Name = "C30" };
             Assert.True(_dal.Add(mix));
 
-            var server = new SyncServer();
-            ServiceLocator.RegisterService<IHttpMessageHandlerFactory>(server);
-            var cloud = new CloudServiceManager(AccountType.Anonymous);
-            cloud.UpdateHttpClientServices();
-            Assert.True(await cloud.SyncProjectsAsync(_dal));
-
-            var request = Assert.Single(server.Requests, r => r.Path.EndsWith("/sync/request/"));
-            Assert.Contains(JObject.Parse(request.Body)["mixes"], m => (string)m["uuid"] == mix.UUID);
+            Assert.Contains((await SyncRequest())["mixes"], m => (string)m["uuid"] == mix.UUID);
         }
     }
 }
