@@ -11,6 +11,7 @@ using System.Dynamic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Linq.Expressions;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -217,7 +218,39 @@ namespace Realms
         /// <summary>A query that reads the source again each time it runs.</summary>
         internal static IQueryable<T> Live<T>(Func<IEnumerable<T>> source)
         {
-            return Iterate(source).AsQueryable();
+            return new Query<T>(Iterate(source).AsQueryable());
+        }
+
+        /// <summary>
+        /// Runs a query in memory as Realm runs it in the database: a string property's Equals
+        /// compares as string.Equals does, so a null value matches nothing instead of throwing.
+        /// </summary>
+        private sealed class Query<T> : ExpressionVisitor, IOrderedQueryable<T>, IQueryProvider
+        {
+            private readonly IQueryable<T> _inner;
+
+            public Query(IQueryable<T> inner)
+            {
+                _inner = inner;
+            }
+
+            public Type ElementType => typeof(T);
+            public Expression Expression => _inner.Expression;
+            public IQueryProvider Provider => this;
+            public IEnumerator<T> GetEnumerator() => _inner.GetEnumerator();
+            IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
+
+            public IQueryable CreateQuery(Expression expression) => _inner.Provider.CreateQuery(Visit(expression));
+            public IQueryable<TElement> CreateQuery<TElement>(Expression expression) => new Query<TElement>(_inner.Provider.CreateQuery<TElement>(Visit(expression)));
+            public object Execute(Expression expression) => _inner.Provider.Execute(Visit(expression));
+            public TResult Execute<TResult>(Expression expression) => _inner.Provider.Execute<TResult>(Visit(expression));
+
+            protected override Expression VisitMethodCall(MethodCallExpression node)
+            {
+                var types = node.Method.GetParameters().Select(parameter => parameter.ParameterType).Prepend(typeof(string)).ToArray();
+                var equals = node.Object?.Type == typeof(string) && node.Method.Name == nameof(string.Equals) ? typeof(string).GetMethod(nameof(string.Equals), types) : null;
+                return equals == null ? base.VisitMethodCall(node) : Expression.Call(equals, node.Arguments.Prepend(node.Object).Select(Visit));
+            }
         }
 
         private static IEnumerable<T> Iterate<T>(Func<IEnumerable<T>> source)

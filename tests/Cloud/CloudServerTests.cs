@@ -393,12 +393,16 @@ namespace Tests.Cloud
 
             SceneFixture.PickMenuItem(() => list.Presenter.Interactor.ClickOnMore(bob), StringService.GetLocalizedString("all_edit"));
             var edit = (EditUsersProfilePage)Application.Current.MainPage.Navigation.NavigationStack.Last();
-            await SceneFixture.Until(() => edit.Presenter.FormFields.Email == "bob@example.com");
+            // The loaded user's form ends with the save button off.
+            await SceneFixture.Until(() => edit.Presenter.FormFields.Email == "bob@example.com" && !edit.Presenter.BottomButtonCommand.CanExecute(null));
+            // As the form shows a user whose list holds every company project.
+            edit.Presenter.FormFields.AllCompanyProjects = true;
             edit.Presenter.FormFields.RoleSelected = "admin";
             edit.Presenter.BottomButtonCommand.Execute(null);
 
+            // The role changes and new projects still reach bob.
             var bobUUID = (string)User(server.State, "bob")["UUID"];
-            await SceneFixture.Until(() => (int)server.State["Memberships"].Single(m => (string)m["UserUUID"] == bobUUID)["SmartRockRoleId"] == 2);
+            await SceneFixture.Until(() => server.State["Memberships"].Single(m => (string)m["UserUUID"] == bobUUID) is var m && (int)m["SmartRockRoleId"] == 2 && (bool)m["AddToNewProjects"]);
         }
 
         [Fact]

@@ -215,9 +215,7 @@ namespace Tests.SharedCode
         [Fact]
         public async Task MixFormWarnsOfAnEmptyDatumAndAsksBeforeLeavingWithChanges()
         {
-            // What the head registers and App.OnStart subscribes.
-            ServiceLocator.RegisterService<Core.Utility.Services.IKeyboardHelper>(new global::SharedCode.Utility.Services.KeyboardHelper());
-            Core.UI.MessagingManager.Instance().SubscribeSendMessageEvent();
+            ListenAsTheAppDoes();
             try
             {
                 var form = new Core.UI.ViewModels.NewMixViewModel(null, new ContentPage());
@@ -233,6 +231,42 @@ namespace Tests.SharedCode
                 var confirm = Assert.Single(Acr.UserDialogs.UserDialogs.Open.Except(asked));
                 confirm.Close();
                 Assert.Equal("confirm", confirm.Kind);
+                Assert.Equal(StringService.GetLocalizedString("all_msg_unsaved"), confirm.Message);
+            }
+            finally
+            {
+                Core.UI.MessagingManager.Instance().UnsubscribeSendMessageEvent();
+            }
+        }
+
+        /// <summary>
+        /// What the head registers and App.OnStart subscribes, for the mix form's Back.
+        /// </summary>
+        static void ListenAsTheAppDoes()
+        {
+            ServiceLocator.RegisterService<Core.Utility.Services.IKeyboardHelper>(new global::SharedCode.Utility.Services.KeyboardHelper());
+            Core.UI.MessagingManager.Instance().SubscribeSendMessageEvent();
+        }
+
+        [Fact]
+        public void AStoredMixLeftUntouchedAsksNothingAndKeepsItsFit()
+        {
+            ListenAsTheAppDoes();
+            SceneFixture.Navigation();
+            try
+            {
+                var mix = new ConcreteMix { UUID = Guid.NewGuid().ToString(), Name = "C30 synced", MethodType = MethodType.TTF, Datum = -10, A = -68.9846, B = 10.1234, CalibrationsString = "[[12.3456, 5.6789], [100.111, 20.2222]]" };
+                var form = new Core.UI.Views.NewMixPage(mix).ViewModel;
+
+                Assert.Empty(SceneFixture.DialogsDuring(() => form.BackButtonPressed(null)));
+                Assert.Equal((-68.9846, 10.1234), (form.Entity.A, form.Entity.B));
+
+                form.AllItems[0].MaturityText = "20";
+                Assert.NotEqual(-68.9846, form.Entity.A);
+                var asked = Acr.UserDialogs.UserDialogs.Open.ToList();
+                form.BackButtonPressed(null);
+                var confirm = Assert.Single(Acr.UserDialogs.UserDialogs.Open.Except(asked));
+                confirm.Answer(StringService.GetLocalizedString("all_cancel_uppercase"));
                 Assert.Equal(StringService.GetLocalizedString("all_msg_unsaved"), confirm.Message);
             }
             finally

@@ -44,7 +44,8 @@ namespace Core.UI
         }
 
         /// <summary>
-        /// Senders use object as sender type; repeated calls subscribe once.
+        /// Senders use object as sender type, except the sensors page and the SmartHub settings,
+        /// which send as their own type; repeated calls subscribe once.
         /// </summary>
         public void SubscribeSendMessageEvent()
         {
@@ -53,30 +54,36 @@ namespace Core.UI
                 return;
             }
             _subscribed = true;
-            MessagingCenter.Subscribe<object, Message>(this, Message.KeyMessage, (sender, message) =>
+            MessagingCenter.Subscribe<object, Message>(this, Message.KeyMessage, Receive);
+            MessagingCenter.Subscribe<ViewModels.SensorsViewModel, Message>(this, Message.KeyMessage, Receive);
+            MessagingCenter.Subscribe<ViewModels.SmartHubSettingsViewModel, Message>(this, Message.KeyMessage, Receive);
+        }
+
+        private void Receive(object sender, Message message)
+        {
+            if (message == null)
             {
-                if (message == null)
+                return;
+            }
+            Device.BeginInvokeOnMainThread(async () =>
+            {
+                try
                 {
-                    return;
+                    await ShowAsync(message);
                 }
-                Device.BeginInvokeOnMainThread(async () =>
+                catch (Exception e)
                 {
-                    try
-                    {
-                        await ShowAsync(message);
-                    }
-                    catch (Exception e)
-                    {
-                        // Not Logger.Debug: it sends an ErrorTrace message back on this channel.
-                        System.Diagnostics.Debug.WriteLine("MessagingManager: " + e);
-                    }
-                });
+                    // Not Logger.Debug: it sends an ErrorTrace message back on this channel.
+                    System.Diagnostics.Debug.WriteLine("MessagingManager: " + e);
+                }
             });
         }
 
         public void UnsubscribeSendMessageEvent()
         {
             MessagingCenter.Unsubscribe<object, Message>(this, Message.KeyMessage);
+            MessagingCenter.Unsubscribe<ViewModels.SensorsViewModel, Message>(this, Message.KeyMessage);
+            MessagingCenter.Unsubscribe<ViewModels.SmartHubSettingsViewModel, Message>(this, Message.KeyMessage);
             _subscribed = false;
         }
 

@@ -6,7 +6,8 @@ namespace Core.UI.Models
     /// <summary>
     /// One calibration point (maturity, strength) of a mix being edited. The two texts are typed
     /// in the row; each accepted edit is written to the point and announced as a "DBEntity"
-    /// change, which makes the mix page refit A and B.
+    /// change, which makes the mix page refit A and B. The binding also hands back the text it
+    /// has just shown, which changes nothing.
     /// </summary>
     public class ConcreteMixCalibrationCell : ImpEntityCellBaseRightImageCell<LocalConcreteMixCalibration>
     {
@@ -19,7 +20,7 @@ namespace Core.UI.Models
             get { return DBEntity?.MaturityString; }
             set
             {
-                if (DBEntity == null)
+                if (DBEntity == null || value == MaturityText)
                 {
                     return;
                 }
@@ -34,7 +35,7 @@ namespace Core.UI.Models
             get { return DBEntity?.StrengthString; }
             set
             {
-                if (DBEntity == null)
+                if (DBEntity == null || value == StrengthText)
                 {
                     return;
                 }

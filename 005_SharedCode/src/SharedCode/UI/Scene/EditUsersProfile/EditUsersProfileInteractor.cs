@@ -152,7 +152,8 @@ namespace SharedCode.UI.Scene.EditUsersProfile
                 RoleId = roleId,
                 IsActive = isActive,
                 IsWebAccess = form.IsWebAccess,
-                IsAddToNewProjects = !form.AllCompanyProjects && form.IsAddToNewProjects,
+                // A user of all projects is sent as the full list that new projects join.
+                IsAddToNewProjects = form.AllCompanyProjects || form.IsAddToNewProjects,
                 Projects = form.AllCompanyProjects ? CompanyProjectUUIDs() : new List<string>(form.ProjectUUIDList),
                 pendingInvite = PendingInvite
             };
