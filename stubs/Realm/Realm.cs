@@ -45,6 +45,7 @@ namespace Realms
         {
             if (_transaction != null)
                 throw new InvalidOperationException("The Realm is already in a write transaction.");
+            Store.BeginWrite(this);
             _transaction = new Transaction(this);
             return _transaction;
         }
@@ -56,6 +57,7 @@ namespace Realms
                 Store.Commit(this);
             else
                 Store.Rollback(this);
+            Store.EndWrite(this);
         }
 
         /// <summary>

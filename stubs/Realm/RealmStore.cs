@@ -31,6 +31,12 @@ namespace Realms
         private ulong _schemaVersion;
         private JObject _committed;
 
+        // The Realm whose write is open and the thread that opened it. As in Realm, one write runs
+        // at a time per file: a write of another thread waits for it to end, so it neither reads
+        // nor commits the open write's changes. Its own thread goes on, whichever Realm it uses.
+        private Realm _writer;
+        private System.Threading.Thread _writerThread;
+
         private RealmStore(string path, ulong schemaVersion)
         {
             _path = path;
@@ -100,6 +106,31 @@ namespace Realms
             lock (_sync)
             {
                 return _tables.TryGetValue(type, out var table) ? table.ToArray() : new RealmObject[0];
+            }
+        }
+
+        internal void BeginWrite(Realm realm)
+        {
+            lock (_sync)
+            {
+                if (_writerThread == System.Threading.Thread.CurrentThread)
+                    return;
+                while (_writer != null)
+                    System.Threading.Monitor.Wait(_sync);
+                _writer = realm;
+                _writerThread = System.Threading.Thread.CurrentThread;
+            }
+        }
+
+        internal void EndWrite(Realm realm)
+        {
+            lock (_sync)
+            {
+                if (_writer != realm)
+                    return;
+                _writer = null;
+                _writerThread = null;
+                System.Threading.Monitor.PulseAll(_sync);
             }
         }
 

@@ -305,6 +305,33 @@ namespace Tests.Cloud
         }
 
         [Fact]
+        public async Task SectionPhotoWhoseUploadIsRefusedStaysOnThePhoneThroughAnotherWrite()
+        {
+            var dal = new DALServiceManager("Production");
+            var project = new Project { Name = "Refused" };
+            var section = new Section { Name = "Deck", Image = new LocalImage { ImageBytes = Guid.NewGuid().ToByteArray() } };
+            Assert.True(dal.Add(project) && dal.AddSectionToProject(section, project));
+            // No storage listens on the host of this address.
+            AppProperties.Instance().DynamicApiBaseUrl = "http://127.0.0.2:1/";
+            try
+            {
+                var upload = AzureImageUpladingTaskManager.UploadImage(section.Image);
+                // While the upload holds its write, a write of another thread (a sync) commits.
+                await SceneFixture.Until(() => section.ImageLink != null);
+                Assert.True(await Task.Run(() => new DALServiceManager("Production").Add(new Project { Name = "Synced meanwhile" })));
+                await upload;
+            }
+            finally
+            {
+                AppProperties.Instance().DynamicApiBaseUrl = _server.Url;
+            }
+
+            var stored = dal.GetSectionByUUID(section.UUID);
+            Assert.Null(stored.ImageLink);
+            Assert.NotNull(stored.Image?.ImageBytes);
+        }
+
+        [Fact]
         public async Task AIPouringIndexIsWhereTheReadingsStartToRiseAfterAFlatStart()
         {
             // 12 h of 15-minute readings: 20 degrees until reading 15, then 0.5 degrees more each.

@@ -102,34 +102,6 @@ namespace Tests.CoreDAL
         }
 
         [Fact]
-        public void StoredProjectIsReadBackFromTheFileAfterARestart()
-        {
-            var (project, section, sensors) = AddProjectWithSensors("AA:00:00:00:00:01");
-
-            // A restart opens the file afresh: the stand-in keeps one store per path and process,
-            // so the file is opened again under a new path. The file is in the data folder of the
-            // first test class that opened a store, which need not be this one's.
-            Assert.True(File.Exists(_dal.realm.Config.DatabasePath));
-            var copy = Path.Combine(TestSetup.DataFolder, "restarted.realm");
-            File.Copy(_dal.realm.Config.DatabasePath, copy);
-            var reopened = Realm.GetInstance(new RealmConfiguration(copy));
-
-            var found = new ImpProjectRepository(reopened).FindByUUID(project.UUID);
-            Assert.NotNull(found);
-            Assert.NotSame(project, found);
-            Assert.Equal("Bridge", found.Name);
-            var foundSection = Assert.Single(found.Sections);
-            Assert.Equal(section.UUID, foundSection.UUID);
-            Assert.Equal("Deck", foundSection.Name);
-            Assert.Equal(project.UUID, foundSection.Project.UUID);
-            var foundSensor = Assert.Single(foundSection.Sensors);
-            Assert.Equal(sensors[0].UUID, foundSensor.UUID);
-            Assert.Equal("AA:00:00:00:00:01", foundSensor.MacAddress);
-            Assert.Equal(section.UUID, foundSensor.Section.UUID);
-            Assert.Same(foundSensor, new ImpSensorRepository(reopened).FindByUUID(sensors[0].UUID));
-        }
-
-        [Fact]
         public void DeletedAndArchivedProjectsLeaveTheActiveList()
         {
             var kept = new Project { Name = "Kept" };

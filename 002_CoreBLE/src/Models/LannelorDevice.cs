@@ -312,7 +312,7 @@ namespace Core.BLE.Models
         }
 
         private long signalLastUpdatedAt;
-        public long SignalLastUpdatedAt { get; }
+        public long SignalLastUpdatedAt { get { return signalLastUpdatedAt; } }
 
         public long GetSecondsSinceLastSignalUpdate()
         {
