@@ -12,6 +12,7 @@ using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Linq.Expressions;
+using System.Threading;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -35,7 +36,7 @@ namespace Realms
         // at a time per file: a write of another thread waits for it to end, so it neither reads
         // nor commits the open write's changes. Its own thread goes on, whichever Realm it uses.
         private Realm _writer;
-        private System.Threading.Thread _writerThread;
+        private Thread _writerThread;
 
         private RealmStore(string path, ulong schemaVersion)
         {
@@ -113,12 +114,12 @@ namespace Realms
         {
             lock (_sync)
             {
-                if (_writerThread == System.Threading.Thread.CurrentThread)
+                if (_writerThread == Thread.CurrentThread)
                     return;
                 while (_writer != null)
-                    System.Threading.Monitor.Wait(_sync);
+                    Monitor.Wait(_sync);
                 _writer = realm;
-                _writerThread = System.Threading.Thread.CurrentThread;
+                _writerThread = Thread.CurrentThread;
             }
         }
 
@@ -130,7 +131,7 @@ namespace Realms
                     return;
                 _writer = null;
                 _writerThread = null;
-                System.Threading.Monitor.PulseAll(_sync);
+                Monitor.PulseAll(_sync);
             }
         }
 
