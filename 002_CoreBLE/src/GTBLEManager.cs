@@ -116,11 +116,14 @@ namespace Core.BLE
         }
 
         /// <summary>
-        /// Runs without _resultsLocker, so it can race with a scan update in progress.
+        /// Clears DevicesResult under _resultsLocker.
         /// </summary>
         public void ClearList()
         {
-            DevicesResult.Clear();
+            lock (_resultsLocker)
+            {
+                DevicesResult.Clear();
+            }
         }
 
 
