@@ -229,6 +229,10 @@ namespace Core.BLE.Models
                         {
                             await CheckForError();
                         }
+                        else if (BoosterStatus.Equals(_boosterStatusValue["ReadyConnected"]))
+                        {
+                            await Device.WriteCharacteristicAsync(GTDeviceServices.RangeExtenderCommunicationService, GTDeviceCharacteristics.BoosterCommand, GTDeviceCommands.DisconnectConnectSensorFromBooster, _token);
+                        }
 
                         await ReadBoosterStatus();
                     }
@@ -382,6 +386,7 @@ namespace Core.BLE.Models
                     if (LogCount > 0)
                     {
                         Device.SetDeviceState(DeviceState.DownloadingData);
+                        _isReadSensorData = false;
                         await GetSensorData(previousLogCount, token);
                         return _isReadSensorData;
                     }
@@ -438,13 +443,14 @@ namespace Core.BLE.Models
         }
 
         /// <summary>
-        /// Retries the whole read until it succeeds or the token is cancelled; each try clears the
-        /// buffers so no partial data is kept.
+        /// Retries the whole read up to six times until it succeeds, the token is cancelled or the
+        /// device is marked disconnected; each try clears the buffers so no partial data is kept.
         /// </summary>
         private async Task GetSensorData(int previousLogCount, CancellationToken token = default)
         {
-            // A read that keeps failing without cancellation makes this loop run forever.
-            while (!_isReadSensorData)
+            // The loop also ends once the device is marked disconnected, or after six tries.
+            int readingTryCount = 0;
+            while (!_isReadSensorData && readingTryCount++ <= 5)
             {
                 if (token.IsCancellationRequested)
                 {
@@ -466,12 +472,17 @@ namespace Core.BLE.Models
                         }
                     }
                     await ReadSensorData(previousLogCount, token);
+                    if (Device.DeviceState == DeviceState.Disconnected)
+                    {
+                        return;
+                    }
                 }
                 catch(DeviceCharacteristicReadException e)
                 {
-                    // A characteristic read failure marks the device disconnected but does not end
-                    // the retry loop.
+                    // A characteristic read failure marks the device disconnected and ends the
+                    // retry loop.
                     Device.SetDeviceState(DeviceState.Disconnected);
+                    return;
                 }
 
             }
