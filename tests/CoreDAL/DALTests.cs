@@ -55,7 +55,7 @@ namespace Tests.CoreDAL
             return new HttpResponseMessage(HttpStatusCode.OK)
             {
                 RequestMessage = request,
-                Content = new StringContent("{\"projects_diff\":[],\"thresholds_diff\":[],\"more\":false}", Encoding.UTF8, "application/json")
+                Content = new StringContent("{\"projects_diff\":[],\"thresholds_diff\":[],\"mixes_diff\":[],\"approved_mixes\":[],\"more\":false}", Encoding.UTF8, "application/json")
             };
         }
     }

@@ -1225,6 +1225,7 @@ namespace Core.DAL.APICloudServices
                 Logger.Debug(ex);
 
                 dALServiceManager.CancelTransaction();
+                throw;
             }
             }
 
