@@ -671,6 +671,7 @@ namespace Core.DAL.DBServices
             {
                 Core.Utility.Logger.Debug(ex);
                 CancelTransaction();
+                return false;
             }
 
             return true;
@@ -1416,7 +1417,7 @@ namespace Core.DAL.DBServices
         #region CONCRETE MIX
 
         /// <summary>
-        /// Adding the mix to plant.Mixes links it to the plant. The method returns true even after
+        /// Adding the mix to plant.Mixes links it to the plant. The method returns false after
         /// a caught error.
         /// </summary>
         public bool AddMixToPlant(ConcreteMix mix, Plant plant, bool commit = true)
@@ -1440,6 +1441,7 @@ namespace Core.DAL.DBServices
             {
                 Core.Utility.Logger.Debug(ex);
                 CancelTransaction();
+                return false;
             }
 
             return true;
@@ -1647,7 +1649,7 @@ namespace Core.DAL.DBServices
 
         /// <summary>
         /// Adding the plant to producer.Plants links it to the producer. Timestamps are set only
-        /// when commit is true, and the method returns true even after a caught error.
+        /// when commit is true, and the method returns false after a caught error.
         /// </summary>
         public bool AddPlantToProducer(Plant plant, Producer producer, bool commit = true)
         {
@@ -1670,6 +1672,7 @@ namespace Core.DAL.DBServices
             {
                 Core.Utility.Logger.Debug(ex);
                 CancelTransaction();
+                return false;
             }
 
             return true;
