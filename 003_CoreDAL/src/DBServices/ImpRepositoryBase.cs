@@ -248,8 +248,8 @@ namespace Core.DAL.DBServices
             try
             {
 
-                // Removing while enumerating the live query; a failure aborts the loop and returns
-                // false with the transaction left open.
+                // Removing while enumerating the live query; a failure aborts the loop, cancels the
+                // transaction and returns false.
                 foreach (var query in dbQuery)
                 {
                     _realm.Remove(query);
@@ -262,8 +262,10 @@ namespace Core.DAL.DBServices
 
                 return true;
             }
-            catch 
+            catch(Exception e)
             {
+                Logger.Debug(e);
+                CancelTransaction();
             }
             return false;
         }
