@@ -270,10 +270,10 @@ namespace Core.Utility
 
         public static async Task<IBitmap> GetImageBitmapFromPathAsync(string path)
         {
-            var file = await (await FileSystem.Current.GetFileFromPathAsync(path)).OpenAsync(FileAccess.Read);
-            IBitmap blankImage = BitmapLoader.Current.Create(512, 512);
-            await blankImage.Save(CompressedBitmapFormat.Png, 0, file);
-            return blankImage ?? null;
+            using (var file = await (await FileSystem.Current.GetFileFromPathAsync(path)).OpenAsync(FileAccess.Read))
+            {
+                return await BitmapLoader.Current.Load(file, null, null);
+            }
         }
 
         /// <summary>
@@ -458,12 +458,15 @@ namespace Core.Utility
             try
             {
                 var imageFile = await (await GetSmartRockImageFolderAsync()).GetFileAsync(name);
-                // The stream stays open for the ImageSource to read and is not disposed here.
+                // The stream stays open for the ImageSource's first read and is not disposed here;
+                // later reads open the file again.
                 var stream = await imageFile.OpenAsync(FileAccess.Read);
                 var imageStream = stream;
                 return ImageSource.FromStream(() =>
                 {
-                    return imageStream;
+                    var current = imageStream ?? imageFile.OpenAsync(FileAccess.Read).Result;
+                    imageStream = null;
+                    return current;
                 });
             }
             catch (Exception ex)

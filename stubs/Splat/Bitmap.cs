@@ -25,6 +25,9 @@ namespace Splat
     {
         /// <summary>A blank (fully transparent) bitmap of that size.</summary>
         IBitmap Create(float width, float height);
+
+        /// <summary>Decodes a bitmap from the stream, scaled to the desired size where one is given.</summary>
+        Task<IBitmap> Load(Stream sourceStream, float? desiredWidth, float? desiredHeight);
     }
 
     public static class BitmapLoader
@@ -39,6 +42,19 @@ namespace Splat
             var bitmap = new SKBitmap((int)width, (int)height, SKColorType.Rgba8888, SKAlphaType.Premul);
             bitmap.Erase(SKColors.Transparent);
             return new SkiaBitmap(bitmap);
+        }
+
+        public Task<IBitmap> Load(Stream sourceStream, float? desiredWidth, float? desiredHeight)
+        {
+            var bitmap = SKBitmap.Decode(sourceStream);
+            if (desiredWidth.HasValue && desiredHeight.HasValue)
+            {
+                var scaled = bitmap.Resize(new SKImageInfo((int)desiredWidth.Value, (int)desiredHeight.Value), new SKSamplingOptions(SKFilterMode.Linear));
+                bitmap.Dispose();
+                bitmap = scaled;
+            }
+
+            return Task.FromResult<IBitmap>(new SkiaBitmap(bitmap));
         }
     }
 
