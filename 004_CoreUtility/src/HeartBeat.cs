@@ -29,13 +29,16 @@ namespace Core.Utility
 
         private static readonly object _lockObj = new object();
         private bool _repeat = false;
+        private int _generation = 0;
 
         public void Start()
         {
             if (_repeat) return;
             _repeat = true;
+            var generation = ++_generation;
             Device.StartTimer(TimeSpan.FromSeconds(SecondsToBeat), () =>
             {
+                if (generation != _generation) return false;
                 HeartBearted();
                 // Returning false ends the Device.StartTimer loop. Stop therefore only takes
                 // effect at the next tick, which still sends one last heartbeat.
