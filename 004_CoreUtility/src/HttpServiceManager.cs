@@ -1,11 +1,13 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using System.Net.Http;
 using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Core.Utility.Properties;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Linq;
 
 namespace Core.Utility
 {
@@ -46,8 +48,9 @@ namespace Core.Utility
 
             if (body != null)
             {
-                var data = JsonConvert.SerializeObject(body);
-                data = data.Replace("[", "\"").Replace("]", "\"");
+                var root = JObject.FromObject(body);
+                FlattenArrays(root);
+                var data = root.ToString(Formatting.None);
                 request.Content = new StringContent(data, Encoding.UTF8, "application/json");
             }
 
@@ -57,6 +60,19 @@ namespace Core.Utility
             using (var response = await client.SendAsync(request, cancellationToken))
             using (response?.Content)
                 return await response.Content.ReadAsStringAsync();
+        }
+
+        private static void FlattenArrays(JToken token)
+        {
+            if (token is JArray array)
+            {
+                var text = array.ToString(Formatting.None);
+                array.Replace(new JValue(text.Substring(1, text.Length - 2)));
+                return;
+            }
+
+            foreach (var child in token.Children().ToList())
+                FlattenArrays(child);
         }
     }
 }
