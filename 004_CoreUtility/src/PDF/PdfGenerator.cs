@@ -25,7 +25,7 @@ namespace Core.Utility.PDF
         static Color gray = Color.FromArgb(255, 77, 77, 77);
         static Color black = Color.FromArgb(255, 0, 0, 0);
         static Color white = Color.FromArgb(255, 255, 255, 255);
-        static Color green = Color.FromArgb(1, 31, 86, 49);
+        static Color green = Color.FromArgb(255, 31, 86, 49);
 
         /// <summary>
         /// Returns the saved file's path. The stream is closed before returning, so only its Name
