@@ -208,12 +208,12 @@ namespace Core.Utility.Services
         }
 
         /// <summary>
-        /// Enumerating a Stack starts at the top, so this returns the most recently pushed
-        /// navigation page. It is the root only while no modal is open.
+        /// Enumerating a Stack starts at the top, so the root navigation page set by SetRootPage
+        /// is the last element, even while modals are open.
         /// </summary>
         public Page GetRootPage()
         {
-            return _navigationPageStack.First();
+            return _navigationPageStack.Last();
         }
 
         /// <summary>
