@@ -52,10 +52,9 @@ namespace Core.UI.Models
 
         public void LocalizeStrength()
         {
-            if (AppSettingValues.GetUnit() == UnitType.Imperial)
+            if (Strength != null && AppSettingValues.GetUnit() == UnitType.Imperial)
             {
-                // There is no null check, so a null Strength throws under Imperial. Call this only
-                // on complete pairs.
+                // A null Strength is skipped, so placeholder rows pass through.
                 Strength = Equation.ConvertMpaToPsi((double)Strength);
             }
         }
@@ -63,10 +62,10 @@ namespace Core.UI.Models
         public void LocalizeMaturity()
         {
             //maturity time has no unit conversion
-            if (AppSettingValues.GetUnit() == UnitType.Imperial && Method == MethodType.TTF)
+            if (Maturity != null && AppSettingValues.GetUnit() == UnitType.Imperial && Method == MethodType.TTF)
             {
                 // Only TTF maturity depends on the temperature scale, so it is converted. Under
-                // other methods maturity is the same in both systems. A null Maturity throws here.
+                // other methods maturity is the same in both systems.
                 Maturity = Equation.ConvertMaturityCelsiusToFahrenheit((double)Maturity);
             }
         }
@@ -76,7 +75,7 @@ namespace Core.UI.Models
         /// </summary>
         public void DelocalizeStrength()
         {
-            // Unlike LocalizeStrength, a null value is skipped, so placeholder rows pass through.
+            // As in LocalizeStrength, a null value is skipped, so placeholder rows pass through.
             if (Strength != null && AppSettingValues.GetUnit() == UnitType.Imperial)
             {
                 Strength = Equation.ConvertPsiToMpa((double)Strength);
