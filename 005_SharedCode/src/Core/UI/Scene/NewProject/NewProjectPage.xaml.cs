@@ -74,7 +74,7 @@ namespace Core.UI.Scene.NewProject
             // the entry has focus. So a four-character input is the first to search, and text set
             // from code (picked result, current location) falls to the else branch and restores
             // the buttons and coordinates.
-            if (entry.Text.Length > 3 && entry.IsFocused)
+            if (entry.Text?.Length > 3 && entry.IsFocused)
             {
                 SearchResultsForAddress.IsVisible = true;
                 projectLocationButtons.IsVisible = false;
