@@ -186,7 +186,7 @@ namespace Core.UI.Scene.NewThreshold
                     // limits.
                     Form.GradientThreshold = AppSettingValues.GetUnit() != UnitType.Imperial
                         ? Threshold.TempLimitUpper.Value.ToString("F2")
-                        : Equation.ConvertCelsiusToFahrenheit(Threshold.TempLimitUpper.Value)?.ToString("F2");
+                        : (Threshold.TempLimitUpper.Value * 9 / 5).ToString("F2");
                 }
 
                 Presenter?.DisplayThresholdInForm(Form);
@@ -206,7 +206,7 @@ namespace Core.UI.Scene.NewThreshold
         {
             // A lone "-" is what a user types while starting a negative number. Parsing it would
             // throw.
-            if (!(string.IsNullOrEmpty(Form.SpecifiedStrength) || Form.SpecifiedStrength.Equals("-") || string.IsNullOrEmpty(Form.TargetStrength)))
+            if (!(string.IsNullOrEmpty(Form.SpecifiedStrength) || Form.SpecifiedStrength.Equals("-") || string.IsNullOrEmpty(Form.TargetStrength) || Form.TargetStrength.Equals("-")))
             {
                 var convertedSpecifiedStrength = double.Parse(Form.SpecifiedStrength, CultureInfo.InvariantCulture);
                 var convertedTargetStrength = double.Parse(Form.TargetStrength, CultureInfo.InvariantCulture);
@@ -236,7 +236,7 @@ namespace Core.UI.Scene.NewThreshold
 
         public void CalculateExpectedStrength()
         {
-            if (!(string.IsNullOrEmpty(Form.SpecifiedStrength) || string.IsNullOrEmpty(Form.TargetStrengthPercent)))
+            if (!(string.IsNullOrEmpty(Form.SpecifiedStrength) || Form.SpecifiedStrength.Equals("-") || string.IsNullOrEmpty(Form.TargetStrengthPercent)))
             {
                 var convertedSpecifiedStrength = double.Parse(Form.SpecifiedStrength, CultureInfo.InvariantCulture);
                 var convertedTargetStrengthPercent = double.Parse(Form.TargetStrengthPercent, CultureInfo.InvariantCulture);
@@ -434,7 +434,7 @@ namespace Core.UI.Scene.NewThreshold
 
             if (Form.IsStrengthThresholdSelected)
             {
-                if (string.IsNullOrEmpty(Form.SpecifiedStrength))
+                if (string.IsNullOrEmpty(Form.SpecifiedStrength) || Form.SpecifiedStrength.Equals("-"))
                 {
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
@@ -444,7 +444,7 @@ namespace Core.UI.Scene.NewThreshold
                     });
                     return false;
                 }
-                else if (string.IsNullOrEmpty(Form.TargetStrength))
+                else if (string.IsNullOrEmpty(Form.TargetStrength) || Form.TargetStrength.Equals("-"))
                 {
                     MessagingCenter.Send<object, Message>(this, "message", new Message()
                     {
@@ -520,7 +520,6 @@ namespace Core.UI.Scene.NewThreshold
                             return false;
                         }
                     }
-                    else
                     {
                         if (double.Parse(Form.TargetStrength, CultureInfo.InvariantCulture) > double.Parse(Form.SpecifiedStrength, CultureInfo.InvariantCulture))
                         {
@@ -633,7 +632,7 @@ namespace Core.UI.Scene.NewThreshold
                     {
                         threshold.TempLimitLower = null;
                         threshold.TempLimitUpper = AppSettingValues.GetUnit() == UnitType.Imperial
-                            ? Equation.ConvertFahrenheitToCelsius(double.Parse(Form.GradientThreshold, CultureInfo.InvariantCulture))
+                            ? double.Parse(Form.GradientThreshold, CultureInfo.InvariantCulture) * 5 / 9
                             : double.Parse(Form.GradientThreshold, CultureInfo.InvariantCulture);
 
                         threshold.StrengthLimit = null;
@@ -716,7 +715,7 @@ namespace Core.UI.Scene.NewThreshold
                         {
                             Threshold.TempLimitLower = null;
                             Threshold.TempLimitUpper = AppSettingValues.GetUnit() == UnitType.Imperial
-                                ? Equation.ConvertFahrenheitToCelsius(double.Parse(Form.GradientThreshold, CultureInfo.InvariantCulture))
+                                ? double.Parse(Form.GradientThreshold, CultureInfo.InvariantCulture) * 5 / 9
                                 : double.Parse(Form.GradientThreshold, CultureInfo.InvariantCulture);
 
 

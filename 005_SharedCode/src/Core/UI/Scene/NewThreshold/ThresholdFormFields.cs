@@ -183,7 +183,7 @@ namespace Core.UI.Scene.NewThreshold
                 return false;
             }
 
-            if (IsGradientThresholdSelected && !SameNumber(GradientThreshold, Temperature(threshold.TempLimitUpper, metric), 2))
+            if (IsGradientThresholdSelected && !SameNumber(GradientThreshold, metric ? threshold.TempLimitUpper : threshold.TempLimitUpper * 9 / 5, 2))
             {
                 return false;
             }
