@@ -74,9 +74,9 @@ namespace Core.UI.SyncTasks
 
 			_checking = true;
 
-			// Samples about one reading per 30 minutes. An interval over 30 gives a gap of 0, and
-			// the modulo in GetPouringIndex would then divide by zero.
-			var index = await GetPouringIndex(data, 30 / sensor.LogInterval, cancellationToken);
+			// Samples about one reading per 30 minutes. An interval over 30 would give a gap of 0,
+			// so the gap is kept at 1 or more and every reading is then sent.
+			var index = await GetPouringIndex(data, Math.Max(1, 30 / sensor.LogInterval), cancellationToken);
 			
 			_checking = false;
 			if (cancellationToken.IsCancellationRequested)
