@@ -121,6 +121,10 @@ namespace Core.UI.SyncTasks {
                             // sensor's link is the name that gets uploaded.
                             imageLink = sensor.UUID + editedAt + ".jpg";
                             sensor.ImageLink = imageLink;
+                            if (section != null)
+                            {
+                                section.ImageLink = imageLink;
+                            }
                             sensor.EditedAt = editedAt;
                             sensor.Image = null;
                         }
@@ -139,9 +143,17 @@ namespace Core.UI.SyncTasks {
                         var bytes = image.ImageBytes;
                         // The upload is waited on synchronously, so the Realm work stays on this
                         // task's thread.
-                        Task.Run(async () => {
-                            uploaded = await azureStorage.UploadImage(bytes, imageLink);
-                        }).Wait();
+                        try
+                        {
+                            Task.Run(async () => {
+                                uploaded = await azureStorage.UploadImage(bytes, imageLink);
+                            }).Wait();
+                        }
+                        catch
+                        {
+                            dalService.CancelTransaction();
+                            throw;
+                        }
 
                         if (uploaded)
                         {
