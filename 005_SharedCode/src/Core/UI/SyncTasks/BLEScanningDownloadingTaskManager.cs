@@ -121,6 +121,7 @@ namespace Core.UI.SyncTasks
                 {
                     _pointsDownloaded = value;
                     OnPropertyChanged(nameof(Text));
+                    OnPropertyChanged("Detail");
                 }
             }
 
@@ -280,7 +281,7 @@ namespace Core.UI.SyncTasks
 
                     // If cancelled during the scan wait, scanning stops and the run is completed
                     // at once, without waiting for the timer.
-                    _cancellationToken.Register(() =>
+                    var scanCancelRegistration = _cancellationToken.Register(() =>
                     {
                         _gtBLEManagerInstance.StopScanning();
                         _gtBLEManagerInstance.DeviceDiscovered -= Handle_DeviceDiscovered;
@@ -293,6 +294,7 @@ namespace Core.UI.SyncTasks
                     // starts 15 seconds after the scan starts.
                     Device.StartTimer(TimeSpan.FromSeconds(scanPeriod), () =>
                     {
+                        scanCancelRegistration.Dispose();
                         // Download work runs off the timer callback so the timer thread is not
                         // blocked by the awaited BLE transfers.
                         Task.Run(async () =>
