@@ -212,8 +212,8 @@ namespace Core.UI.SyncTasks
                 filter = PropertyGenerator.GetAppBLENameFilter();
             }
 
-            // The cast assumes the background task yields a bool; the catch below returns null
-            // when the Bluetooth warning was already shown, which would fail this cast.
+            // The cast assumes the background task yields a bool; the catch below returns false
+            // when the Bluetooth warning was already shown.
             return (bool)await TaskManager.StartBackgroundTask(async (token) =>
             {
                 GTBLEManager gtBLEManagerInstance = GTBLEManager.Instance() as GTBLEManager;
@@ -239,7 +239,7 @@ namespace Core.UI.SyncTasks
                     {
                         case BluetoothNotAvailableException _:
                             if (GlobalValues.BLEDisableInThisSession)
-                                return null;
+                                return false;
 
                             GlobalValues.BLEDisableInThisSession = true;
 
