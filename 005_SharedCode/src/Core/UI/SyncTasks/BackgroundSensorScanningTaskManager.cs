@@ -94,6 +94,8 @@ namespace Core.UI.SyncTasks
             // cancelled and releases the busy lock.
             cts.Token.Register(() =>
             {
+                bleManager.DeviceDiscovered -= Handle_DeviceDiscovered;
+                bleManager.BLEService.BLEServiceStateChanged -= Handle_BLEManagerStateChanged;
                 taskCompletionSource?.TrySetCanceled();
                 IsBusy = false;
             });
@@ -154,8 +156,9 @@ namespace Core.UI.SyncTasks
         {
             Log("Cancelling");
 
-            // Throws if no run has started yet, because LastRunLog is null until the first scan.
-            LastRunLog.Status = "was cancelled";
+            // LastRunLog is null until the first scan, so there is no status to set before then.
+            if (LastRunLog != null)
+                LastRunLog.Status = "was cancelled";
 
             cts.Cancel();
         }
@@ -183,6 +186,8 @@ namespace Core.UI.SyncTasks
         /// </summary>
         private async Task ProcessScanResults()
         {
+            var token = cts.Token;
+            var tcs = taskCompletionSource;
             Log($"Start processing scan results ({devices.Count()} devices)");
             LastRunLog.DevicesScannedCount = devices.Count();
 
@@ -199,7 +204,7 @@ namespace Core.UI.SyncTasks
 
                 // Returning on cancellation leaves the task to the token callback, which already
                 // set it to cancelled.
-                if (cts.IsCancellationRequested)
+                if (token.IsCancellationRequested)
                     return;
 
                 // Process the found devices
@@ -226,7 +231,7 @@ namespace Core.UI.SyncTasks
                     // gives 50 new points.
                     deviceLog.PointsDownloaded = device.DownloadCount - device.StartingLogCount;
 
-                    if (cts.IsCancellationRequested)
+                    if (token.IsCancellationRequested)
                         return;
                 }
 
@@ -240,16 +245,19 @@ namespace Core.UI.SyncTasks
 
                 IsBusy = false;
                 // SetResult throws if cancellation already completed the task; the catch then
-                // calls Cancel again.
-                taskCompletionSource.SetResult(true);
+                // leaves it as cancelled.
+                tcs.SetResult(true);
             }
             catch (Exception e)
             {
                 Log(e);
 
+                if (token.IsCancellationRequested)
+                    return;
+
                 Cancel();
                 LastRunLog.Status = "had an error: " + e.Message;
-                taskCompletionSource.TrySetException(e);
+                tcs.TrySetException(e);
             }
         }
 
