@@ -285,6 +285,8 @@ namespace Core.UI.Utility
         {
             // States not listed here leave the status text and reconnect flag as they are.
             // ConnectionPending sets the text but does not touch CanReconnect.
+            Device.BeginInvokeOnMainThread(() =>
+            {
             switch (e.deviceState)
             {
                 case DeviceState.ConnectionPending:
@@ -324,9 +326,10 @@ namespace Core.UI.Utility
                 case DeviceState.ConnectionFailed:
                 case DeviceState.ConnectionLost:
                 case DeviceState.Disconnected:
-                    OnConnectionFailed();
+                    cre();
                     break;
             }
+            });
         }
 
         /// <summary>
