@@ -64,7 +64,7 @@ namespace Core.BLE
                 {
                     foreach (var device in devicesInApp)
                     {
-                        var macAddress = device.MacAddress?.ToUpper();
+                        var macAddress = device?.MacAddress?.ToUpper();
                         if (!string.IsNullOrEmpty(macAddress) && !_includedByAppDevices.ContainsKey(macAddress))
                             _includedByAppDevices.Add(macAddress, device);
                     }

@@ -36,7 +36,7 @@ namespace Core.UI.Utility
                     dev = new SmartConcreteDevice();
                     break;
                 default:
-                    break;
+                    return null;
             }
             dev.MacAddress = sensor.MacAddress;
             dev.SensorName = sensor.Name;

@@ -1560,7 +1560,7 @@ namespace SharedCode.UI.Scene.ListSensors
             {
                 foreach (var item in Presenter?.AllItems)
                 {
-                    var sen = MacAddresswithRssi.FirstOrDefault(sensor => sensor.MacAddress == item.Device.MacAddress);
+                    var sen = MacAddresswithRssi.FirstOrDefault(sensor => sensor.MacAddress == item.Device?.MacAddress);
 
                     if (sen != null && GetSecondsSinceLastSignalUpdate(item.Device) <= 6)
                     {
