@@ -459,9 +459,9 @@ namespace Core.UI.Utility
                     }
 
                     // Maturity and strength are written only when the maturity list covers every
-                    // temperature sample. Otherwise rows fall back to temperature, humidity and
-                    // status.
-                    if (maturities != null && maturities.Count() >= temperatureArrayCount)
+                    // temperature sample and the mix is not without calibration. Otherwise rows
+                    // fall back to temperature, humidity and status.
+                    if (maturities != null && maturities.Count() >= temperatureArrayCount && !(selectSensor.Mix != null && selectSensor.Mix.IsWithoutCalibration))
                     {
                         // Values above 100 are rounded to whole numbers, and the rest to one
                         // decimal: 123.6 gives 124 and 45.67 gives 45.7.
