@@ -290,7 +290,7 @@ namespace Core.UI.Utility
                           "-";
 
             var minTemp = selectSensor.MinimumTemperature != null &&
-                          !selectSensor.MaximumTemperature.Equals("-") ?
+                          !selectSensor.MinimumTemperature.Equals("-") ?
                           selectSensor.LocalMinimumTemperatureString + tempertureUnit :
                           selectSensor.LocalTemperaturesData != null &&
                           selectSensor.LocalTemperaturesData.Count > 0 ?
