@@ -382,6 +382,7 @@ namespace Core.UI.ViewModels
             // Empty or whitespace-only text shows every project.
             if (string.IsNullOrWhiteSpace(this.SearchText))
             {
+                IsSearchEmptyList = false;
                 if (_originalProjectCellsForFilter != null)
                 {
                     SetItems(_originalProjectCellsForFilter);
@@ -395,12 +396,16 @@ namespace Core.UI.ViewModels
                         .Where(p => StringExtensions.Contains(p.Title, SearchText, StringComparison.CurrentCultureIgnoreCase))
                         .ToList();
                 SetItems(filteredList);
-                // Only the no-match case changes the empty-state flags here, so the search-empty
-                // view is shown instead of the general empty view.
+                // The no-match case shows the search-empty view instead of the general empty view;
+                // any match clears the search-empty flag.
                 if (filteredList.Count == 0)
                 {
                     IsSearchEmptyList = true;
                     IsEmptyList = false;
+                }
+                else
+                {
+                    IsSearchEmptyList = false;
                 }
             }
         }
