@@ -250,6 +250,7 @@ namespace Core.UI.ViewModels
             // Null, empty or whitespace-only text shows the whole unfiltered list.
             if (string.IsNullOrWhiteSpace(SearchText))
             {
+                IsSearchEmptyList = false;
                 if (_originalProjectCellsForFilter != null)
                     SetItems(_originalProjectCellsForFilter);
             }
@@ -260,11 +261,10 @@ namespace Core.UI.ViewModels
                 var filtered = _originalProjectCellsForFilter.Where(p => p.Title.Contains(SearchText, StringComparison.CurrentCultureIgnoreCase)).ToList();
                 SetItems(filtered);
 
-                // The search-empty flag is set here but never reset to false in this method, so it
-                // stays true after a later search finds matches.
+                // The search-empty flag follows whether this search found any matches.
+                IsSearchEmptyList = filtered.Count == 0;
                 if (filtered.Count == 0)
                 {
-                    IsSearchEmptyList = true;
                     IsEmptyList = false;
                 }
             }
