@@ -114,8 +114,8 @@ namespace Core.UI.ViewModels
         #region Method
 
         /// <summary>
-        /// Rebuilds every cell on each Realm change notification. The new cells start unchecked
-        /// even though their UUIDs stay in MigrationProjectsUUID.
+        /// Rebuilds every cell on each Realm change notification. The new cells take their checked
+        /// state from MigrationProjectsUUID.
         /// </summary>
         protected override void LoadListAndSubscribeListUpdate()
         {
@@ -134,6 +134,7 @@ namespace Core.UI.ViewModels
                 {
                     var cell = new MigrationProjectCell() { DBEntity = project };
                     cell.SetValues();
+                    cell.IsChecked = MigrationProjectsUUID.Contains(project.UUID);
                     _originalMigrationProjectCells.Add(cell);
                 });
             }
