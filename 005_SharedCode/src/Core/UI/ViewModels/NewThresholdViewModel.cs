@@ -647,7 +647,7 @@ namespace Core.UI.ViewModels
                     {
                         // Rounding lets 100.4 MPa pass while 100.5 rounds up to 101 and fails; psi
                         // has no rounding, so 14504.1 fails.
-                        if (Entity.LocalStrengthLimit < 0 || Math.Round((double)Entity.LocalStrengthLimit) > 100)
+                        if (Entity.LocalStrengthLimit == null || Entity.LocalStrengthLimit < 0 || Math.Round((double)Entity.LocalStrengthLimit) > 100)
                         {
                             msg = StringService.GetLocalizedString("new_threshold_warn_strength_invalid_mpa");
                             MessagingCenter.Send<object, Message>(this, "message", new Message
@@ -676,7 +676,7 @@ namespace Core.UI.ViewModels
                 }
                 else
                 {
-                    if (Entity.HumidityLimitLower < 0 || Math.Round((double)Entity.HumidityLimitLower) > 100)
+                    if (Entity.HumidityLimitLower == null || Entity.HumidityLimitLower < 0 || Math.Round((double)Entity.HumidityLimitLower) > 100)
                     {
                         msg = StringService.GetLocalizedString("new_threshold_warn_humidity_invalid");
                         MessagingCenter.Send<object, Message>(this, "message", new Message
