@@ -183,7 +183,7 @@ namespace Core.UI.ViewModels
             Sensor sensor = _selectedItem.DBEntity;
             // The no-data message appears only when the sensor has no stored data and no live
             // signal.
-            if (!sensor.HasData && !device.HasSignal)
+            if (!sensor.HasData && (device == null || !device.HasSignal))
             {
                 MessagingCenter.Send(this, "message", new Message
                 {
@@ -304,10 +304,11 @@ namespace Core.UI.ViewModels
                     if (pageKeyList.Count == 0 || (pageKeyList.Count > 0 && !pageKeyList.Contains((int)Page1Tutorial.ScanSr3)))
                     {
                         bool granted = await DevicePermissionManager.CheckCameraPermissions();
-                        // If camera permission is refused, the method returns and AboutToLeave
-                        // stays true.
+                        // If camera permission is refused, AboutToLeave is cleared and the
+                        // method returns.
                         if (!granted)
                         {
+                            AboutToLeave = false;
                             return;
                         }
                         ShowNewSensorTutorial();
@@ -599,7 +600,7 @@ namespace Core.UI.ViewModels
                     try
                     {
                         bool success = await GTBLEManager.Instance().ConnectToDeviceAsync(sensor, cancellationToken: cts.Token);
-                        // If the connection fails, the loading dialog is not hidden on this path.
+                        // If the connection fails, the loading dialog is hidden in the else branch.
                         if (success)
                         {
                             dialog.Title = StringService.GetLocalizedString("sensor_data_activating");
@@ -615,6 +616,10 @@ namespace Core.UI.ViewModels
                                     Type = MessageType.Information
                                 });
                             }
+                        }
+                        else
+                        {
+                            dialog.Hide();
                         }
                     }
                     catch (Exception e)
@@ -675,11 +680,15 @@ namespace Core.UI.ViewModels
                                 MessagingCenter.Send(this, "message", new Message
                                 {
                                     Title = StringService.GetLocalizedString("sensors_msg_title_reset"),
-                                    Text = StringService.GetLocalizedString("sensors_msg_reset_failed"),
+                                    Text = "The sensor has been reset.",
                                     Code = (int)DialogMessageType.SensorReset,
                                     Type = MessageType.Information
                                 });
                             }
+                        }
+                        else
+                        {
+                            dialog.Hide();
                         }
 
                     }
