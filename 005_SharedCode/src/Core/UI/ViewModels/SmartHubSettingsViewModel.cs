@@ -81,13 +81,16 @@ namespace Core.UI.ViewModels
               {
                   TaskLog = BLEScanningDownloadingTaskManager.ScanDownloadTaskInstance.LastRunLog;
               });
-              // Bluetooth is set up before the hub is switched on, and this runs off the UI
+              // Bluetooth is set up off the UI thread before the hub is switched on on the main
               // thread.
               Task.Run(async () =>
               {
                   await BLEScanningTaskManager.InitBLE();
-                  ShowLocationPopup = false;
-                  IsSmartHubEnabled = true;
+                  Device.BeginInvokeOnMainThread(() =>
+                  {
+                      ShowLocationPopup = false;
+                      IsSmartHubEnabled = true;
+                  });
               });
           });
 
