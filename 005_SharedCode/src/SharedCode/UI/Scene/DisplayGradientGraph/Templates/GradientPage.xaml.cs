@@ -33,6 +33,7 @@ namespace SharedCode.UI.Scene.DisplayGradientGraph.Templates
         /// </summary>
         public static DataTemplate GenerateToolTipTemplate(Color? tootlTipLabelColor, bool IsBodySource, List<LineSeriesCollection> lineSeriesCollection, List<ChartDataModel> differentialList = null)
         {
+            tootlTipLabelColor = tootlTipLabelColor ?? default(Color);
             // The factory runs each time the template is inflated, so every tooltip gets new
             // labels and converters built over the lists captured in this call.
             return new DataTemplate(() =>
@@ -48,8 +49,8 @@ namespace SharedCode.UI.Scene.DisplayGradientGraph.Templates
                 {
                     StackLayout temperaturePointStackLayout = new StackLayout { Orientation = StackOrientation.Horizontal, HorizontalOptions = LayoutOptions.FillAndExpand, VerticalOptions = LayoutOptions.FillAndExpand };
                     var title = new Label { FontSize = 12, FontAttributes = FontAttributes.Bold };
-                    // Unlike the date label above, which falls back to the default colour, this
-                    // dereference makes a null tooltip colour throw as soon as any series exists.
+                    // Like the date label above, a null tooltip colour has already fallen back
+                    // to the default colour, so this dereference always has a value.
                     title.TextColor = tootlTipLabelColor.Value;
                     var cableTitle = new Label { FontSize = 12, FontAttributes = FontAttributes.Bold, Text = $"{StringService.GetLocalizedString("temperature_type_cable")}:" };
                     cableTitle.TextColor = tootlTipLabelColor.Value;
