@@ -33,8 +33,8 @@ namespace SharedCode.UI.Scene.DisplayGradientGraph.Templates
                     if(data?.XValue == item.XValue)
                     {
                         // One decimal via "F1" in the current culture, e.g. 12.345 becomes "12.3".
-                        // Throws if YValue has no value.
-                        result = ((float)item.YValue.Value).ToString("F1");
+                        // Shows "-" if YValue has no value.
+                        result = item.YValue.HasValue ? ((float)item.YValue.Value).ToString("F1") : "-";
                     }
                 }
 
