@@ -452,7 +452,7 @@ namespace SharedCode.UI.Scene.NewSensor
                 },
                 new Interval
                 {
-                    Minutes = 960,
+                    Minutes = 720,
                     FriendlyName = "12 " + StringService.GetLocalizedString("new_sensor_log_interval_hours")
                 },
                 new Interval
