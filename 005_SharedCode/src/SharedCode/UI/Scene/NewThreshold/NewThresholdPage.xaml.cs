@@ -141,7 +141,13 @@ namespace SharedCode.UI.Scene.NewThreshold
 			}
 
 			// Invariant culture is used, so a comma-decimal locale does not change parsing.
-			if (double.Parse(strTargetStrengthPercentText, CultureInfo.InvariantCulture) <= 0)
+			if (!double.TryParse(strTargetStrengthPercentText, NumberStyles.Float | NumberStyles.AllowThousands,
+				CultureInfo.InvariantCulture, out double dblTargetStrengthPercentValue))
+			{
+				return;
+			}
+
+			if (dblTargetStrengthPercentValue <= 0)
 			{
 				// Zero or negative becomes 1%, matching the percent slider's minimum, before the
 				// target value is derived.
@@ -162,7 +168,11 @@ namespace SharedCode.UI.Scene.NewThreshold
 				return;
 			}
 
-			double dblTargetStrengthText = double.Parse(strTargetStrengthText, CultureInfo.InvariantCulture);
+			if (!double.TryParse(strTargetStrengthText, NumberStyles.Float | NumberStyles.AllowThousands,
+				CultureInfo.InvariantCulture, out double dblTargetStrengthText))
+			{
+				return;
+			}
 			if (dblTargetStrengthText <= 0)
 			{
 				// Continues afterwards, so the percentage is recalculated from the field set to 1.
@@ -171,8 +181,14 @@ namespace SharedCode.UI.Scene.NewThreshold
 
 			// A target above the specified strength is cleared, and no percentage is derived from
 			// it. The comparison uses the typed value, so a clamped zero is tested as zero.
+			if (!double.TryParse(Presenter.ThresholdFormFields.SpecifiedStrength, NumberStyles.Float | NumberStyles.AllowThousands,
+				CultureInfo.InvariantCulture, out double dblSpecifiedStrengthValue))
+			{
+				return;
+			}
+
 			if (dblTargetStrengthText >
-				double.Parse(Presenter.ThresholdFormFields.SpecifiedStrength, CultureInfo.InvariantCulture))
+				dblSpecifiedStrengthValue)
 			{
 				Presenter.ThresholdFormFields.TargetStrength = string.Empty;
 				return;
@@ -190,7 +206,13 @@ namespace SharedCode.UI.Scene.NewThreshold
 				return;
 			}
 
-			if (double.Parse(strEntryStrengthText, CultureInfo.InvariantCulture) <= 0)
+			if (!double.TryParse(strEntryStrengthText, NumberStyles.Float | NumberStyles.AllowThousands,
+				CultureInfo.InvariantCulture, out double dblEntryStrengthValue))
+			{
+				return;
+			}
+
+			if (dblEntryStrengthValue <= 0)
 			{
 				// Clamped to the slider minimum, with no recalculation of target fields on this
 				// pass.
@@ -231,7 +253,11 @@ namespace SharedCode.UI.Scene.NewThreshold
 				return;
 			}
 
-			double dblEntryGradientValue = double.Parse(strEntryGradientText, CultureInfo.InvariantCulture);
+			if (!double.TryParse(strEntryGradientText, NumberStyles.Float | NumberStyles.AllowThousands,
+				CultureInfo.InvariantCulture, out double dblEntryGradientValue))
+			{
+				return;
+			}
 
 			if (dblEntryGradientValue <= 0)
 			{
