@@ -199,6 +199,11 @@ namespace SharedCode.UI.Scene.ViewSensorData.Templates
 
             viewModel = BindingContext as SensorDataGraphPresenter;
 
+            if (viewModel == null)
+            {
+                return;
+            }
+
             if (viewModel != null)
             {
                 // Hands the XAML zoom/pan behaviour to the presenter so it can drive zoom and pan
