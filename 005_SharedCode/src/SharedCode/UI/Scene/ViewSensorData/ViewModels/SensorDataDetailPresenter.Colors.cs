@@ -17,9 +17,7 @@ namespace SharedCode.UI.Scene.ViewSensorData.ViewModels
         private Color _labelTempMinReachedColor;
         private Color _labelTempMaxReachedColor;
         private Color _colorStrength;
-        /// <summary>
-        /// Shared by ThresholdMinColor and ThresholdMaxColor.
-        /// </summary>
         private Color _thresholdMinColor;
+        private Color _thresholdMaxColor;
     }
 }

@@ -540,10 +540,10 @@ namespace SharedCode.UI.Scene.ViewSensorData.ViewModels
 
         public Color ThresholdMaxColor
         {
-            get => _thresholdMinColor;
+            get => _thresholdMaxColor;
             set
             {
-                _thresholdMinColor = value;
+                _thresholdMaxColor = value;
                 OnPropertyChanged(nameof(ThresholdMaxColor));
             }
         }
@@ -707,6 +707,7 @@ namespace SharedCode.UI.Scene.ViewSensorData.ViewModels
             // through the setters.
             _labelThresholdMaxColor = Color.Gray;
             _thresholdMinColor = Color.Black;
+            _thresholdMaxColor = Color.Black;
             _sensorSettingsList = new ObservableCollection<SensorSettings>();
         }
     }
