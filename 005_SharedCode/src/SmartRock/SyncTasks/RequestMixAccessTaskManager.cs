@@ -16,7 +16,7 @@ namespace SmartRock.SyncTasks
     {
         /// <summary>
         /// Sends a mix-access request. Bad-request and invalid-token errors are rethrown; any other
-        /// IException fails in the bool cast.
+        /// IException or a null result returns false.
         /// </summary>
         public static async Task<bool> RequestMixAccess(string body)
         {
@@ -38,7 +38,7 @@ namespace SmartRock.SyncTasks
                 }
             }
 
-            return (bool)result;
+            return result is bool && (bool)result;
         }
     }
 }
