@@ -32,7 +32,7 @@ namespace SmartRock.Utility
 
         private static bool isEmailValid()
         {
-            Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,3})+)$");
+            Regex regex = new Regex(@"^([\w\.\-]+)@([\w\-]+)((\.(\w){2,})+)$");
             var match = regex.Match(Email);
 
             if (match.Success)
