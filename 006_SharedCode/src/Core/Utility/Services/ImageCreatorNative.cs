@@ -85,9 +85,8 @@ namespace Core.Utility.Services
 
             // The Forms layout is set first so the native layout below matches it.
             view.Layout(size);
-            // The native bounds come from WidthRequest and HeightRequest, not from the size
-            // argument, so a view with unset requests gets no usable size.
-            viewGroup.Layout(0, 0, (int)view.WidthRequest, (int)view.HeightRequest);
+            // The native bounds come from the size argument, so they match the Forms layout.
+            viewGroup.Layout(0, 0, (int)size.Width, (int)size.Height);
 
             return viewGroup;
         }
