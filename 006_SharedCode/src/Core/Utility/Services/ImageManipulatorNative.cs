@@ -89,9 +89,9 @@ namespace Core.Utility.Services
                 left = (squareSideLength - bmp.Width) / 2;
             else top = (squareSideLength - bmp.Height) / 2;
 
-            // The destination reaches the full output size, so the offset image is stretched to
-            // fill the rest of the square rather than copied at its own size.
-            Rect pasteRect = new Rect(left, top, output.Width, output.Height);
+            // The destination matches the bitmap's own size at the offset, so the image is padded
+            // rather than stretched.
+            Rect pasteRect = new Rect(left, top, left + bmp.Width, top + bmp.Height);
             RectF rectF = new RectF(rect);
 
             paint.AntiAlias = true;
@@ -103,7 +103,7 @@ namespace Core.Utility.Services
             canvas.DrawRoundRect(rectF, pixelFillerRadius, pixelFillerRadius, paint);
             // With SrcIn, the bitmap only draws where the white fill already lies.
             paint.SetXfermode(new PorterDuffXfermode(PorterDuff.Mode.SrcIn));
-            canvas.DrawBitmap(bmp, rect, pasteRect, paint);
+            canvas.DrawBitmap(bmp, new Rect(0, 0, bmp.Width, bmp.Height), pasteRect, paint);
 
             if (squareSideLength > sideLength)
             {
