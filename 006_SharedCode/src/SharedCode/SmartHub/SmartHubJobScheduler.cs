@@ -48,7 +48,8 @@ namespace SharedCode.SmartHub
         public static void StopSchedule()
         {
             // CancelAll removes every job this app has scheduled, not only the hub job.
-            _jobScheduler?.CancelAll();
+            var jobScheduler = _jobScheduler ?? (JobScheduler)Application.Context.GetSystemService(Context.JobSchedulerService);
+            jobScheduler?.CancelAll();
             _jobScheduler = null;
         }
     }
