@@ -116,6 +116,7 @@ namespace SharedCode.SmartHub
 
         public override void OnDestroy()
         {
+            BLEScanningDownloadingTaskManager.ScanDownloadTaskInstance.Progress -= Instance_Progress;
             base.OnDestroy();
         }
 
@@ -151,8 +152,9 @@ namespace SharedCode.SmartHub
                 return;
             }
 
-            // The handler is attached on every run that reaches here, so repeated runs add further
-            // subscriptions.
+            // The handler is detached before attaching, so repeated runs keep a single
+            // subscription.
+            BLEScanningDownloadingTaskManager.ScanDownloadTaskInstance.Progress -= Instance_Progress;
             BLEScanningDownloadingTaskManager.ScanDownloadTaskInstance.Progress += Instance_Progress;
 
             Logger.Debug("SmartHub-before the background task started for whole process");
