@@ -39,11 +39,11 @@ namespace SharedCode.SmartHub
             Intent startService = new Intent(context, typeof(SmartHubService));
             startService.SetAction("STOPFOREGROUND_ACTION");
 
-            // A stop request is sent as a start command, so the service receives it in
-            // OnStartCommand and stops there.
+            // Below API 26 a stop request is sent as a start command, so the service receives it in
+            // OnStartCommand and stops there. From API 26 the service is stopped directly.
             if (Android.OS.Build.VERSION.SdkInt >= Android.OS.BuildVersionCodes.O)
             {
-                context.StartForegroundService(startService);
+                context.StopService(startService);
             }
             else
             {
