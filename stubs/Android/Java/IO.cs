@@ -1,4 +1,4 @@
-// Stand-in for Mono.Android's Java.IO.File (a path on System.IO).
+// Stand-in for Mono.Android's Java.IO.File (a path on System.IO) and IOException.
 namespace Java.IO
 {
     public class File : Java.Lang.Object
@@ -13,5 +13,11 @@ namespace Java.IO
         public string AbsolutePath => System.IO.Path.GetFullPath(Path);
 
         public override string ToString() => Path;
+    }
+
+    public class IOException : Java.Lang.Exception
+    {
+        public IOException() { }
+        public IOException(string message) : base(message) { }
     }
 }

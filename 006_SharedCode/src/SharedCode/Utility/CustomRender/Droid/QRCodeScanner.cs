@@ -27,6 +27,7 @@ namespace SharedCode.Utility.CustomRender.Droid
         private SurfaceView surfaceView;
         private BarcodeDetector barcodeDetector;
         private string str_previous_scanned = "";
+        private volatile bool scanning = true;
 
         CameraSource cameraSource;
 
@@ -73,14 +74,14 @@ namespace SharedCode.Utility.CustomRender.Droid
         private void StopScanning(object sender, EventArgs e)
         {
             //Stop the BarCode Reader
-            barcodeDetector.Release();
+            scanning = false;
         }
 
         private void StartScanning(object sender, EventArgs e)
         {
             //Restart the Barcode Reader
-            barcodeDetector.Release();
             barcodeDetector.SetProcessor(this);
+            scanning = true;
         }
 
         public void ReceiveDetections(Detector.Detections detections)
@@ -89,14 +90,14 @@ namespace SharedCode.Utility.CustomRender.Droid
 
             SparseArray barcodes = detections.DetectedItems;
 
-            if (barcodes != null && barcodes.Size() > 0)
+            if (scanning && barcodes != null && barcodes.Size() > 0)
             {
-                // Only the first barcode in a batch is reported. Releasing the detector ends this
-                // scan, and StartScanning re-attaches the processor.
+                // Only the first barcode in a batch is reported. Clearing the flag ends this
+                // scan, and StartScanning resumes it.
                 str_previous_scanned = ((Barcode)barcodes.ValueAt(0)).DisplayValue;
                 view.Scanned(str_previous_scanned);
 
-                barcodeDetector.Release();
+                scanning = false;
             }
 
 
@@ -108,6 +109,15 @@ namespace SharedCode.Utility.CustomRender.Droid
         /// </summary>
         public void Release()
         {
+        }
+
+        protected override void Dispose(bool disposing)
+        {
+            if (disposing)
+            {
+                barcodeDetector?.Release();
+            }
+            base.Dispose(disposing);
         }
 
         public void SurfaceChanged(ISurfaceHolder holder, Android.Graphics.Format format, int width, int height)
@@ -124,8 +134,17 @@ namespace SharedCode.Utility.CustomRender.Droid
                 //Assign the Surface View to Camera Resource to bind the holder view
                 cameraSource.Start(surfaceView.Holder);
             }
-            catch (InvalidOperationException)
+            catch (InvalidOperationException ex)
             {
+                Logger.Debug(ex);
+            }
+            catch (Java.IO.IOException ex)
+            {
+                Logger.Debug(ex);
+            }
+            catch (Java.Lang.RuntimeException ex)
+            {
+                Logger.Debug(ex);
             }
         }
 
