@@ -38,6 +38,7 @@ namespace SharedCode.Utility.Services {
             // not the previous gzip output.
             var content = request.Content;
             HttpResponseMessage response = null;
+            var retried = false;
             do {
                 await SetAuthorizationHeader(request);
                 if (content != null) {
@@ -66,12 +67,12 @@ namespace SharedCode.Utility.Services {
                 }
 
                 // The loop ends on any non-401 response, or when no access token was last fetched.
-                // There is no retry count: it repeats while responses are 401 and getToken keeps
-                // returning an access token.
+                // The request is resent at most once after the token has been removed.
                 if (response.StatusCode != System.Net.HttpStatusCode.Unauthorized ||
-                    _token?.AccessToken == null)
+                    _token?.AccessToken == null || retried)
                     break;
 
+                retried = true;
                 await removeToken();
             } while (true);
 
