@@ -9,6 +9,7 @@ namespace Android.Content
 {
     public abstract class Context : Java.Lang.Object
     {
+        public const string BatteryService = "batterymanager";
         public const string BluetoothService = "bluetooth";
         public const string InputMethodService = "input_method";
         public const string JobSchedulerService = "jobscheduler";
@@ -42,6 +43,7 @@ namespace Android.Content
             {
                 switch (name)
                 {
+                    case BatteryService: return new OS.BatteryManager();
                     case BluetoothService: return bluetoothManager ??= new Bluetooth.BluetoothManager();
                     case InputMethodService: return inputMethodManager ??= new Views.InputMethods.InputMethodManager();
                     case JobSchedulerService: return jobScheduler ??= new Android.App.Job.JobScheduler();

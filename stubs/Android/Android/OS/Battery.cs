@@ -1,6 +1,6 @@
 // Stand-in for Mono.Android's Android.OS battery types. The sticky ACTION_BATTERY_CHANGED intent
 // is read from the machine's power supply (/sys/class/power_supply); a machine without a battery
-// reports a full battery on mains power.
+// reports a full battery on mains power. BatteryManager's current properties are read there too.
 using System;
 using System.IO;
 using Android.Content;
@@ -111,6 +111,17 @@ namespace Android.OS
             if (long.TryParse(Read(battery, "voltage_now"), out var microVolts))
                 intent.PutExtra(ExtraVoltage, (int)(microVolts / 1000));
             return intent;
+        }
+
+        /// <summary>
+        /// The battery's current in microamperes, as sysfs gives it; long.MinValue where the
+        /// machine has no battery or does not report the property.
+        /// </summary>
+        public long GetLongProperty(BatteryProperty id)
+        {
+            var name = id == BatteryProperty.CurrentNow ? "current_now" : id == BatteryProperty.CurrentAverage ? "current_avg" : null;
+            var battery = Directory.Exists(PowerSupply) ? Array.Find(Directory.GetDirectories(PowerSupply), supply => Read(supply, "type") == "Battery") : null;
+            return battery != null && name != null && long.TryParse(Read(battery, name), out var value) ? value : long.MinValue;
         }
 
         static string Read(string dir, string name)

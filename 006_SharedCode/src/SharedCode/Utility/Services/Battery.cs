@@ -160,11 +160,11 @@ namespace SharedCode.Utility.Services
             {
                 try
                 {
-                using var filter = new IntentFilter(Intent.ActionBatteryChanged);
-                using var battery = Android.App.Application.Context.RegisterReceiver(null, filter);
-                // The enum name serves as the extra key. The raw value is divided by 1000, and 0
-                // is returned when it is absent.
-                return (float)(battery.GetLongExtra(BatteryProperty.CurrentAverage.ToString(), 0) / 1000d);
+                // The value is read from the battery manager property and divided by 1000. An
+                // unsupported property reads long.MinValue, and 0 is returned for it.
+                var manager = (BatteryManager)Android.App.Application.Context.GetSystemService(Context.BatteryService);
+                var current = manager.GetLongProperty(BatteryProperty.CurrentAverage);
+                return current == long.MinValue ? 0 : (float)(current / 1000d);
                 }
                 catch
                 {
@@ -179,11 +179,10 @@ namespace SharedCode.Utility.Services
             {
                 try
                 {
-                using var filter = new IntentFilter(Intent.ActionBatteryChanged);
-                using var battery = Android.App.Application.Context.RegisterReceiver(null, filter);
-
                 // Same scaling as CurrentAverage: 250000 gives 250.
-                return (float)(battery.GetLongExtra(BatteryProperty.CurrentNow.ToString(), 0) / 1000d);
+                var manager = (BatteryManager)Android.App.Application.Context.GetSystemService(Context.BatteryService);
+                var current = manager.GetLongProperty(BatteryProperty.CurrentNow);
+                return current == long.MinValue ? 0 : (float)(current / 1000d);
                 }
                 catch
                 {
