@@ -29,6 +29,10 @@ namespace SharedCode.Utility.Services.Droid
                 
             var view = e.NewElement as ExtendedButton;
             var btn = Control as Button;
+            if (view == null)
+            {
+                return;
+            }
             if (!view.IsSaveButton)
             {
                 minClickedDelta = 2000;
