@@ -55,19 +55,21 @@ public class GTUserDialogsImplExtention : UserDialogsImpl, IUserDialogsExtention
     }
 
     /// <summary>
-    /// When neither builder type is stored, no dialog is shown and null is returned.
+    /// When neither builder type is stored, the standard confirm dialog is shown.
     /// </summary>
     public override IDisposable Confirm(ConfirmConfig config) {
         var activity = this.TopActivityFunc();
-        var builder = _dialogBuilder as RememberConfirmBuilder;
+        var stored = _dialogBuilder;
+        _dialogBuilder = null;
+        var builder = stored as RememberConfirmBuilder;
         if (builder != null)
             return this.Show(activity, () => builder.BuildDialog(activity, config, this._rememberText));
 
-        var customerBuilder = _dialogBuilder as ImageHeaderConfirmBuilder;
+        var customerBuilder = stored as ImageHeaderConfirmBuilder;
         if (customerBuilder != null)
             return this.Show(activity, () => customerBuilder.BuildDialog(activity, config, this._headerImage));
         
-        return null;
+        return base.Confirm(config);
         
     }
 
