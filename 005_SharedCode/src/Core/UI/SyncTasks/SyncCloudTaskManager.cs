@@ -25,6 +25,7 @@ namespace Core.UI.SyncTasks
         #region Private Variables
 
         private static bool _isInitialedPeriodicSync;
+        private static int _periodicSyncGeneration;
         private static int _countTryToStartedTimerForSync;
 
         #endregion
@@ -48,9 +49,11 @@ namespace Core.UI.SyncTasks
             if (_isInitialedPeriodicSync) return;
 
             _isInitialedPeriodicSync = true;
+            var generation = ++_periodicSyncGeneration;
 
             Device.StartTimer(TimeSpan.FromSeconds(60), () =>
             {
+                if (generation != _periodicSyncGeneration) return false;
                 StartTimerForSync();
                 return _isInitialedPeriodicSync;
             });
