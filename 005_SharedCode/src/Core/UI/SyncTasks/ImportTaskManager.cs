@@ -302,9 +302,8 @@ namespace Core.UI.SyncTasks
             }
             else
             {
-                // The direct cast throws if the task runner returns null or an exception object
-                // instead of a bool.
-                return (bool)await TaskManager.StartNetworkBackgroundTask(async token => 
+                // A null result or an exception object from the task runner gives false.
+                return await TaskManager.StartNetworkBackgroundTask(async token => 
                 {
                     var response = false;
 
@@ -321,7 +320,7 @@ namespace Core.UI.SyncTasks
                     {
                         return false;
                     }
-                }, "Importing", 45);
+                }, "Importing", 45) is true;
             }
         }
         #endregion
