@@ -1635,7 +1635,7 @@ namespace SharedCode.UI.Scene.ListSensors
             // ResetItemsSignal and ResetBoosterUI falls below this, which marks a row as having no
             // signal. Without a booster the value comes from the device's own advertisement. With
             // a booster it comes from the row, which UpdateSensorSignal fills.
-            var hasSignal = Booster == null ? device.RSSI != null && device.RSSI > -200 : sensor.Rssi != null && sensor.Rssi > -200;
+            var hasSignal = Booster == null ? device?.RSSI != null && device.RSSI > -200 : sensor.Rssi != null && sensor.Rssi > -200;
 
             // A sensor can be opened if it either holds stored data or is currently in range.
             // Otherwise only a toast is shown.
