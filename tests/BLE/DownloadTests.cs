@@ -195,7 +195,15 @@ namespace Tests.BLE
                 Assert.True(await relay.DownloadSensorData(0, CancellationToken.None, null));
                 Assert.Equal("900130", relay.ModelNumber);
                 Assert.Equal(new[] { 24.99f, 23.28f, 31.81f }, relay.Data.ToArray());
+                // A second download on the same link reads the log again, from the count given.
+                Assert.True(await relay.DownloadSensorData(2, CancellationToken.None, null));
+                Assert.Equal(new[] { 31.81f }, relay.Data.ToArray());
                 Assert.True(await relay.DisconnectSensor(CancellationToken.None));
+
+                // A scan asked for while a sensor is connected lets the sensor go first.
+                Assert.True(await relay.ConnectSensor("C4:4F:33:0B:00:05".ConvertToRawMacAddress(), CancellationToken.None));
+                var scan = relay.ScanSensor();
+                Assert.Same(scan, await Task.WhenAny(scan, Task.Delay(5000)));
             }
             finally
             {

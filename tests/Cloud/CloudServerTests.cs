@@ -340,6 +340,18 @@ namespace Tests.Cloud
             // Every second reading goes out; the service answers 7 (the last flat one sent).
             Assert.Equal(14, await AIDetectPourtingTimeTaskManager.GetPouringIndex(data, 2));
             Assert.Equal(0, await AIDetectPourtingTimeTaskManager.GetPouringIndex(data.Select(v => 20f).ToList(), 2));
+
+            // An hourly sensor (its task reads the Production store) sends every reading, and the
+            // pour time found is proposed.
+            var sensor = new Sensor { Name = "hourly", MacAddress = "CC:00:00:00:0A:01", LogInterval = 60, StartTimeAt = 1700000000 };
+            sensor.SetTemperatures(Enumerable.Range(0, 25).Select(i => i <= 8 ? 20f : 20f + i - 8).ToList());
+            Assert.True(new DALServiceManager("Production").Update(sensor));
+            AppProperties.Instance().IsAIEnabled = true;
+            using (var log = new MessageLog())
+            {
+                await AIDetectPourtingTimeTaskManager.CheckAIPouringTime(sensor.UUID);
+                Assert.Contains(log.Messages, message => message.Type == Core.Utility.Messages.MessageType.ConfirmCustom);
+            }
         }
 
         [Fact]

@@ -120,6 +120,22 @@ namespace Tests.SharedCode
         }
 
         [Fact]
+        public async Task ASensorOfAnUnknownKindIsListedAndATapSaysItHasNoData()
+        {
+            var sensor = new Sensor { Name = "odd", MacAddress = "CC:00:00:00:09:01", DeviceType = (int)DeviceType.Unknown };
+            Assert.True(_dal.AddSensorToSection(sensor, _section));
+            var presenter = Open();
+            Assert.Equal(new[] { "odd" }, Names(presenter));
+
+            ServiceLocator.RegisterService<IDevicePermission>(new DevicePermission());
+            using (var log = new MessageLog())
+            {
+                await presenter.Interactor.ClickOnItem(presenter.AllItems.Single());
+                await SceneFixture.Until(() => log.Messages.Any(message => message.Code == (int)Core.Utility.Messages.MessageCodeType.SensorNoData));
+            }
+        }
+
+        [Fact]
         public async Task AScannedQRCodeOpensTheNewSensorPageForItsMac()
         {
             var navigation = Application.Current.MainPage.Navigation;
@@ -152,10 +168,12 @@ namespace Tests.SharedCode
 
             page.Presenter.FormFields.Name = " Pier 9 ";
             page.Presenter.FormFields.SelectedProjectUser = "Kim";
+            var display = page.Presenter.DisplayFormFields;
+            display.SelectedInterval = display.Intervals.Single(interval => interval.FriendlyName.StartsWith("12 "));
             page.Presenter.BottomButtonCommand.Execute(null);
 
             var stored = Assert.Single(_section.Sensors, sensor => sensor.MacAddress == "CC:00:00:00:03:01");
-            Assert.Equal(("Pier 9", "Kim"), (stored.Name, stored.CreatedBy));
+            Assert.Equal(("Pier 9", "Kim", 720), (stored.Name, stored.CreatedBy, stored.LogInterval));
         }
 
         [Fact]

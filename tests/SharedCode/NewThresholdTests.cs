@@ -151,6 +151,34 @@ namespace Tests.SharedCode
         }
 
         [Fact]
+        public async Task TheTargetStrengthIsAtMostTheSpecifiedStrength()
+        {
+            var form = Open();
+            _presenter.StrengthCheckChanged.Execute(null);
+            form.SpecifiedStrength = "40";
+            form.TargetStrength = "50";
+
+            await AssertRefused(43, "The maximum strength must be greater than the minimum strength.");
+        }
+
+        [Fact]
+        public async Task AnImperialGradientIsStoredAsACelsiusDifferenceAndReadBackUnchanged()
+        {
+            AppSettingValues.SetUnit(UnitType.Imperial);
+            var form = Open();
+            _presenter.GradientCheckChanged.Execute(null);
+            form.GradientThreshold = "36";
+
+            var store = await Save();
+
+            Assert.Empty(_log.Messages);
+            var stored = DALServiceManager.UISingleton().GetThresholdByUUID(store.CreatedThreshold.UUID);
+            Assert.Equal(20, stored.TempLimitUpper.Value, 6);
+            Assert.Equal("36.00", Open(stored).GradientThreshold);
+            Assert.False(CanSave);
+        }
+
+        [Fact]
         public async Task ImperialLimitsAreStoredInCelsius()
         {
             AppSettingValues.SetUnit(UnitType.Imperial);

@@ -43,7 +43,7 @@ namespace Tests.SharedCode
         }
 
         [Fact]
-        public void AMalformedEmailIsMarked()
+        public void AMalformedEmailIsMarkedAndALongTopLevelDomainIsNot()
         {
             _form.Email = "dan@site";
 
@@ -53,6 +53,11 @@ namespace Tests.SharedCode
             Assert.Equal("Please enter a valid email address.", _fields.EmailErrorText);
             Assert.False(_fields.IsCompanyError || _fields.IsCountryError || _fields.IsPasswordError);
             AssertNothingSent();
+
+            _form.Email = "dan@site.info";
+            _form.IsTermAndConditionAccepted = false;
+            SceneFixture.DialogsDuring(Register);
+            Assert.False(_fields.IsEmailError);
         }
 
         [Fact]
