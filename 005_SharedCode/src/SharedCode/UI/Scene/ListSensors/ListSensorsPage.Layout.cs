@@ -16,7 +16,7 @@ namespace SharedCode.UI.Scene.ListSensors
     /// The parts of the sensor list page that its XAML file does not declare: the tabs (list and
     /// floor plan), the sort options, the selection bar, the booster tile and popup, the new-sensor
     /// button and the floor plan editor. They are built once the page gets its presenter, around
-    /// the list view of the XAML. The XAML is compiled, as the left-out .4 part asked.
+    /// the list view of the XAML. The XAML is compiled, as the left-out SensorItemTemplate part asked.
     /// </summary>
     [XamlCompilation(XamlCompilationOptions.Compile)]
     public partial class ListSensorsPage
