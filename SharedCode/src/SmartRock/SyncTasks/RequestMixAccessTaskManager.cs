@@ -38,7 +38,7 @@ namespace SmartRock.SyncTasks
                 }
             }
 
-            return result is bool && (bool)result;
+            return result is true;
         }
     }
 }

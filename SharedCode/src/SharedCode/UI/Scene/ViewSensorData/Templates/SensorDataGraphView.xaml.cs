@@ -204,12 +204,9 @@ namespace SharedCode.UI.Scene.ViewSensorData.Templates
                 return;
             }
 
-            if (viewModel != null)
-            {
-                // Hands the XAML zoom/pan behaviour to the presenter so it can drive zoom and pan
-                // on the chart.
-                viewModel.ZoomPanGraphBehaviour = zoomPan;
-            }
+            // Hands the XAML zoom/pan behaviour to the presenter so it can drive zoom and pan on
+            // the chart.
+            viewModel.ZoomPanGraphBehaviour = zoomPan;
 
             dataSeriesBody.EnableTooltip = true;
             // The body series gets a tooltip but no trackball template. The trackball label comes
