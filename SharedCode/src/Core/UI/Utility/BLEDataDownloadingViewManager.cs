@@ -326,7 +326,7 @@ namespace Core.UI.Utility
                 case DeviceState.ConnectionFailed:
                 case DeviceState.ConnectionLost:
                 case DeviceState.Disconnected:
-                    cre();
+                    ShowConnectionFailed();
                     break;
             }
             });
@@ -385,7 +385,7 @@ namespace Core.UI.Utility
             });
         }
 
-        private void cre()
+        private void ShowConnectionFailed()
         {
             progressViewModel.StatusText = StringService.GetLocalizedString("all_connect_sensor_failed");
             progressViewModel.StatusTextColor = Color.DarkRed;
