@@ -1,4 +1,4 @@
-// Stand-in for the bitmap part of the Splat package: BitmapLoader.Current makes bitmaps and IBitmap
+// Stand-in for the bitmap part of the Splat package: BitmapLoader.Current makes and decodes bitmaps and IBitmap
 // saves them, encoded by SkiaSharp.
 using System;
 using System.IO;
