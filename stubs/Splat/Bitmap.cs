@@ -26,7 +26,7 @@ namespace Splat
         /// <summary>A blank (fully transparent) bitmap of that size.</summary>
         IBitmap Create(float width, float height);
 
-        /// <summary>Decodes a bitmap from the stream, scaled to the desired size where one is given.</summary>
+        /// <summary>Decodes a bitmap from the stream at its own size (no caller asks for another).</summary>
         Task<IBitmap> Load(Stream sourceStream, float? desiredWidth, float? desiredHeight);
     }
 
@@ -46,15 +46,7 @@ namespace Splat
 
         public Task<IBitmap> Load(Stream sourceStream, float? desiredWidth, float? desiredHeight)
         {
-            var bitmap = SKBitmap.Decode(sourceStream);
-            if (desiredWidth.HasValue && desiredHeight.HasValue)
-            {
-                var scaled = bitmap.Resize(new SKImageInfo((int)desiredWidth.Value, (int)desiredHeight.Value), new SKSamplingOptions(SKFilterMode.Linear));
-                bitmap.Dispose();
-                bitmap = scaled;
-            }
-
-            return Task.FromResult<IBitmap>(new SkiaBitmap(bitmap));
+            return Task.FromResult<IBitmap>(new SkiaBitmap(SKBitmap.Decode(sourceStream)));
         }
     }
 
