@@ -304,6 +304,19 @@ namespace Tests.SharedCode
         }
 
         [Fact]
+        public void AnImperialMixWithoutPointsKeepsItsCoefficientsWhenARowIsAdded()
+        {
+            AppSettingValues.SetUnit(UnitType.Imperial);
+            var mix = new ConcreteMix { UUID = Guid.NewGuid().ToString(), Name = "C30 typed", MethodType = MethodType.TTF, Datum = -10, A = -16.5, B = 12.1, CalibrationsString = "None" };
+            var form = new Core.UI.Views.NewMixPage(mix).ViewModel;
+            var shown = (form.A, form.B);
+
+            form.AddMixCalibration.Execute(null);
+
+            Assert.Equal(shown, (form.A, form.B));
+        }
+
+        [Fact]
         public async Task ANewMixFromTheMixListIsStoredWithItsCalibration()
         {
             var navigation = SceneFixture.Navigation();

@@ -412,17 +412,17 @@ namespace Core.UI.Models
                 maturities.Add((double)calibration.Maturity);
             }
 
-            // With no complete pair, A and B are not refitted.
+            // With no complete pair, A and B are not refitted and stay in the display unit.
             if (strengths.Any())
             {
                 // The fit runs in MPa and Celsius units, with result[0] as A and result[1] as B.
                 // They are localized right after.
                 var result = Equation.CalculateLogarithmicRegression(maturities.ToArray(), strengths.ToArray());
                 A = result[0]; B = result[1];
-            }
 
-            LocalizeA();
-            LocalizeB();
+                LocalizeA();
+                LocalizeB();
+            }
         }
 
         public void Add(LocalConcreteMixCalibration newCalibration)
