@@ -75,28 +75,27 @@ namespace SmartRock.SyncTasks
                 {
                     IList<Project> projectsDiff = clients.SelectMany(item => item.Projects).ToList();
 
-                    lock (ThreadResourceManager.DBLocker)
+                    // The transaction runs later on the main thread, under the lock and inside the
+                    // try/catch.
+                    Device.BeginInvokeOnMainThread(() =>
                     {
-                        try
+                        lock (ThreadResourceManager.DBLocker)
                         {
-                            // The transaction runs later on the main thread, after the lock is
-                            // released, so exceptions inside it are not caught by this try/catch.
-                            Device.BeginInvokeOnMainThread(() =>
+                            try
                             {
                                 _dbwork.StartTransaction();
 
                                 CloudServiceManager.Current.ParseSyncRequestProjectsResult(ref projectsDiff, _dbwork);
 
                                 _dbwork.CommitTransaction();
-
-                            });
+                            }
+                            catch (Exception e)
+                            {
+                                Logger.Debug(e);
+                                _dbwork.CancelTransaction();
+                            }
                         }
-                        catch (Exception e)
-                        {
-                            Logger.Debug(e);
-                            _dbwork.CancelTransaction();
-                        }
-                    }
+                    });
                 }
             }
 
