@@ -41,6 +41,10 @@ namespace Core.BLE.Models
                 {
                     return new SmartConcreteDevice(deviceDiscoveryInformation);
                 }
+                if (EvraVelDevice.ServiceIdentifiers.Contains(serviceUUID))
+                {
+                    return new EvraVelDevice(deviceDiscoveryInformation);
+                }
             }
 
             if (deviceDiscoveryInformation.DeviceName != null)
