@@ -3,6 +3,7 @@ using System.Threading.Tasks;
 using Core.DAL.DBModel;
 using Core.DAL.DBServices;
 using Core.UI.Views;
+using Core.Utility;
 using Xunit;
 
 namespace Tests.SharedCode
@@ -89,6 +90,32 @@ namespace Tests.SharedCode
             var section = Assert.Single(_dal.GetProjectByUUID(_project.UUID).Sections.Where(s => !s.IsDeleted));
             Assert.Equal(("Deck", "east"), (section.Name, section.Comment));
             Assert.Equal(section.UUID, ((Section)navigation.CurrentObject[0]).UUID);
+        }
+
+        /// <summary>
+        /// A V1 store's section images are files of the images folder; the migration moves them
+        /// into the store, and a missing one does not hold it.
+        /// </summary>
+        [Fact]
+        public async Task AV1SectionImageMovesIntoTheStoreAndAMissingOneDoesNotHoldTheMigration()
+        {
+            // What the head sets before any file call.
+            GlobalValues.RootPath = GlobalValues.RootPath ?? TestSetup.DataFolder;
+            var deck = new Section { Name = "Deck" };
+            var pier = new Section { Name = "Pier" };
+            Assert.True(_dal.AddSectionToProject(deck, _project));
+            Assert.True(_dal.AddSectionToProject(pier, _project));
+            Assert.NotNull(await FileManager.SaveImageToSmartRockAsync(new byte[] { 1, 2, 3 }, "deck-v1"));
+            Assert.True(_dal.StartTransaction());
+            deck.ImageLink = "deck-v1.section";
+            pier.ImageLink = "pier-v1.section";
+            Assert.True(_dal.CommitTransaction());
+
+            var migration = _dal.MigrateDBV1ToV2();
+
+            Assert.Same(migration, await Task.WhenAny(migration, Task.Delay(5000)));
+            Assert.Equal("deck-v1", deck.ImageLink);
+            Assert.Equal(new byte[] { 1, 2, 3 }, deck.Image.ImageBytes);
         }
     }
 }

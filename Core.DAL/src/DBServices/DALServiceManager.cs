@@ -260,10 +260,11 @@ namespace Core.DAL.DBServices
                     section.Image = new LocalImage() { ImageBytes = imageByte };
                     section.ImageLink = imageName;
                 }
-                else
+                else if (await FileManager.IsImageExistInSmartRockAsync(imageName))
                 {
-                    // A missing file does not stop the loop. The section keeps its old link and is
-                    // counted, which makes the whole migration retry.
+                    // A file that exists but cannot be read does not stop the loop. The section
+                    // keeps its old link and is counted, which makes the whole migration retry.
+                    // A missing file keeps the old link too, but a retry cannot bring it back.
                     failureCountOnMigrationDBV1ToV2++;
                 }
             }
@@ -292,7 +293,7 @@ namespace Core.DAL.DBServices
                 {
                     sensor.Image = new LocalImage() { ImageBytes = imageByte };
                 }
-                else
+                else if (await FileManager.IsImageExistInSmartRockAsync(imageName))
                 {
                     failureCountOnMigrationDBV1ToV2++;
                 }
