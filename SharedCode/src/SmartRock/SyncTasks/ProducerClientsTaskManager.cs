@@ -25,8 +25,7 @@ namespace SmartRock.SyncTasks
                     return JsonConvert.DeserializeObject<List<ProducerClients>>(content);
                 });
 
-            // Other IException types fall through to the cast below, so they throw
-            // InvalidCastException and are not returned as null.
+            // Other IException types are returned as null.
             if (result != null && result is IException)
             {
                 if (result is BadRequestException)
@@ -36,6 +35,10 @@ namespace SmartRock.SyncTasks
                 else if (result is InvalidTokenException)
                 {
                     throw result as InvalidTokenException;
+                }
+                else
+                {
+                    return null;
                 }
             }
 
