@@ -111,6 +111,10 @@ namespace Tests.CoreDAL
             {
                 Assert.True(_dal.Add(project));
             }
+            // A second project under a stored UUID is refused and leaves no write open: another
+            // thread's write goes through.
+            Assert.False(_dal.Add(new Project { UUID = kept.UUID, Name = "Kept twice" }));
+            Assert.True(Task.Run(() => new DALServiceManager("Local").Add(new Project { Name = "Other" })).Wait(5000));
             Func<IEnumerable<Project>, HashSet<string>> uuids = projects => new HashSet<string>((projects ?? new Project[0]).Select(p => p.UUID));
             Assert.Subset(uuids(_dal.GetActiveProjects()), new HashSet<string> { kept.UUID, deleted.UUID, archived.UUID });
 

@@ -105,7 +105,8 @@ namespace Core.DAL.DBServices
             {
 
                 // Update flag false: adding an object whose primary key already exists throws,
-                // which lands in the catch and returns false.
+                // which lands in the catch, cancels a transaction this call would have committed,
+                // and returns false.
                 _realm.Add(entity, false);
 
                 if(commit)
@@ -123,6 +124,7 @@ namespace Core.DAL.DBServices
             catch(Exception e)
             {
                 Logger.Debug(e);
+                if (commit) { CancelTransaction(); }
             }
 
             return false;
