@@ -1,4 +1,3 @@
-using SharedCode.UI.Scene.SmartRockDetail.Tabs.BatteryLUX;
 using Xamarin.Forms.Internals;
 
 namespace SharedCode.UI.Scene.SR3Tutorials.Templates
@@ -6,9 +5,5 @@ namespace SharedCode.UI.Scene.SR3Tutorials.Templates
     [Preserve( AllMembers = true)]
     public partial class TagSensorTutorialView
     {
-        public TagSensorTutorialView()
-        {
-            InitializeComponent();
-        }
     }
 }
