@@ -166,13 +166,12 @@ namespace Tests.BLE
 
             // Under a name that no filter knows, a fresh install's generic scan knows it by its
             // advertised service.
-            AppSettingValues.SetScanningType(ScanningType.Generic);
-            WriteDevice(@"{ ""name"": ""Probe-0B0004"", ""address"": ""C4:4F:33:0B:00:04"", ""rssi"": -70,
-                ""manufacturerData"": ""FFFF C44F330B0004"", ""serviceUuids"": [""e3cc78d7-de67-4264-6999-e143957be71f""],
+            WriteDevice(@"{ ""name"": ""Probe-0B0007"", ""address"": ""C4:4F:33:0B:00:07"", ""rssi"": -70,
+                ""manufacturerData"": ""FFFF C44F330B0007"", ""serviceUuids"": [""e3cc78d7-de67-4264-6999-e143957be71f""],
                 ""modelNumber"": ""900100"", ""firmwareVersion"": ""1.0"", ""hardwareVersion"": ""1.0"", ""status"": 1,
                 ""interval"": 60, ""timerTick"": 0, ""records"": [""6666 8000"", ""5000 A000""] }");
 
-            stored = await DownloadAsync("C4:4F:33:0B:00:04");
+            stored = await DownloadAsync("C4:4F:33:0B:00:07");
 
             Assert.Equal(new[] { 56.5f, 72.13f }, stored.HumiditiesData.ToArray());
         }
