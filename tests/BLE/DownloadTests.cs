@@ -154,26 +154,23 @@ namespace Tests.BLE
         [Fact]
         public async Task EvraVelRecordsAreTemperatureThenHumidityBigEndian()
         {
+            // The second one has a name that no filter knows: a fresh install's generic scan knows
+            // it by its advertised service.
             WriteDevice(@"{ ""name"": ""EvraVel-0B0003"", ""address"": ""C4:4F:33:0B:00:03"", ""rssi"": -70,
                 ""manufacturerData"": ""FFFF C44F330B0003"", ""modelNumber"": ""900100"", ""firmwareVersion"": ""1.0"",
                 ""hardwareVersion"": ""1.0"", ""status"": 1, ""interval"": 60, ""timerTick"": 0,
-                ""records"": [""6666 8000"", ""5000 A000""] }");
-
-            var stored = await DownloadAsync("C4:4F:33:0B:00:03");
-
-            Assert.Equal(new[] { 23.44f, 8.06f }, stored.TemperaturesData.ToArray());
-            Assert.Equal(new[] { 56.5f, 72.13f }, stored.HumiditiesData.ToArray());
-
-            // Under a name that no filter knows, a fresh install's generic scan knows it by its
-            // advertised service.
-            WriteDevice(@"{ ""name"": ""Probe-0B0007"", ""address"": ""C4:4F:33:0B:00:07"", ""rssi"": -70,
+                ""records"": [""6666 8000"", ""5000 A000""] },
+                { ""name"": ""Probe-0B0007"", ""address"": ""C4:4F:33:0B:00:07"", ""rssi"": -70,
                 ""manufacturerData"": ""FFFF C44F330B0007"", ""serviceUuids"": [""e3cc78d7-de67-4264-6999-e143957be71f""],
                 ""modelNumber"": ""900100"", ""firmwareVersion"": ""1.0"", ""hardwareVersion"": ""1.0"", ""status"": 1,
                 ""interval"": 60, ""timerTick"": 0, ""records"": [""6666 8000"", ""5000 A000""] }");
 
-            stored = await DownloadAsync("C4:4F:33:0B:00:07");
+            var byService = await DownloadAsync("C4:4F:33:0B:00:07");
+            var stored = await DownloadAsync("C4:4F:33:0B:00:03");
 
+            Assert.Equal(new[] { 23.44f, 8.06f }, stored.TemperaturesData.ToArray());
             Assert.Equal(new[] { 56.5f, 72.13f }, stored.HumiditiesData.ToArray());
+            Assert.Equal(new[] { 56.5f, 72.13f }, byService.HumiditiesData.ToArray());
         }
 
         [Fact]
